@@ -1,0 +1,15 @@
+namespace CaldaRel
+{
+    public struct CanSet
+    {
+        public Head head;
+
+        public InsertByte fillWord;
+
+        public CanSet(Head head, InsertByte fillWord)
+        {
+            this.head = head;
+            this.fillWord = fillWord;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SimpleExpressionEvaluator
+{
+    internal class Symbol
+    {
+    }
+}
