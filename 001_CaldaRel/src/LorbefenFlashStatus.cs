@@ -1,7 +1,7 @@
 /// <summary>
 /// 燒錄韌體的狀態
 /// </summary>
-public enum LorbefenFlashStatus
+public enum IcmFlashStatus
 {
   /// <summary>
   /// Minus one marks a status not yet known, which keeps it apart from NoFlashPermission at zero.

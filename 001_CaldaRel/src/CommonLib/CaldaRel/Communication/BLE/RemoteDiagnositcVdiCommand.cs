@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using CaldaRel.Base;
 using CaldaRel.Data;
 using CaldaRel.Data.Unpacker;
 using CaldaRel.Database;

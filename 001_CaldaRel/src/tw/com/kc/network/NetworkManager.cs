@@ -1,4 +1,4 @@
-using Mono.Web;
+using System.Web;
 using System;
 using System.IO;
 using System.Net;
@@ -131,7 +131,7 @@ namespace tw.com.kc.network
             try
             {
                 Uri myUri = new Uri(url);
-                parameterValue = Mono.Web.HttpUtility.ParseQueryString(myUri.Query).Get(parameterName);
+                parameterValue = HttpUtility.ParseQueryString(myUri.Query).Get(parameterName);
             }
             catch (Exception ex)
             {
