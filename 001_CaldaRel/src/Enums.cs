@@ -120,6 +120,7 @@ public enum DtcDecodeType
     None = -1,
     DtcHexCompare = 0,
     BytesBitsPosDecode = 1,
+    DTC_NEW_PLATFORM = BytesBitsPosDecode,
 }
 
 /// <summary>
@@ -131,6 +132,9 @@ public enum EcuCommunicationType
     KLine = 0,
     CAN = 1,
     OBDII = 2,
+    K = KLine, KLineCAN = KLine, Triggered_At_Power_up = KLine,
+    Triggered_Every_Time = CAN,
+    NotSupported = None, Unknown = None,
 }
 
 /// <summary>
@@ -150,6 +154,7 @@ public enum EcuSystemGroup
     MCU = 30,
     ICM = 60,
     VIN = 90,
+    OBD2 = OBDII, ABS = ABS_ASC_ESP, NOT_DEFINE = None, NotSupported = None,
 }
 
 public enum FileSaveType

@@ -68,5 +68,31 @@ public enum Page
   Upload = 62,
   Map = 63,
   LvDataCloud = 64,
-  DataMonitor = 65
+  DataMonitor = 65,
+  StartFinishPage = 66,
+
+  /// <summary>
+  /// Other names the app's files use for the pages above; each means the page it is set to.
+  /// </summary>
+  HOME = Home, HomePage = Home,
+  LOG = Log, LogPage = Log,
+  LIVE_DATA = LiveData, LiveDataPage = LiveData,
+  DtcPage = DTC,
+  VALVE = Valve, ValvePage = Valve,
+  ZERO_2_HUNDRED = Speed0_100, ZeroHundredPage = Speed0_100,
+  ZERO_24_HUNDRED = Speed0_400, ZeroHundredFourtyPage = Speed0_400,
+  SHIFT = Shift, GearShiftPage = Shift,
+  SETTING = Setting,
+  MAINTENANCE = Maintenance, ResetDataPage = Maintenance,
+  LV_ICON = LVIcon, LvIconPage = LVIcon,
+  TESTFUNC = TestFunc, TestFuncPage = TestFunc, TestDetail = TestFunc,
+  LV_CLOUD = LvCloud, LvCloudPage = LvCloud,
+  ProfessionalMode = LvCloud_Professional,
+  REMOTE_DIAG = RemoteDiagnostic,
+  ECU_INFO = EcuInfo, VehicleInfoPage = EcuInfo, CreateEcu = EcuInfo,
+  FLASH_ECU = FlashEcu,
+  ACT_ACT = ActiveTest, ActuatorPage = ActiveTest, ACT_ITEM = ActiveTest,
+  ACT_MAIN = ActiveTestMenu, ActuatorMenuPage = ActiveTestMenu,
+  MAP = Map,
+  DATAMONITOR = DataMonitor, DataMonitorMode = DataMonitor, TestFunc_DM = DataMonitor
 }

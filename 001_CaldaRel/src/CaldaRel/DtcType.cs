@@ -9,6 +9,8 @@ namespace CaldaRel
     None,
     //當下發現的dtc
     Current,
+    //DTC頁面稱當下發現的dtc為MIL
+    MIL = Current,
     //等待判定
     Pending,
     //歷史發現的dtc

@@ -657,7 +657,7 @@ namespace DranoLix
 
             if (ecuGroupFunctionsSupportedDict.Count > 0)
             {
-                var dtcFunc = IcmAppFunctions.IcmAppEcuDTC;
+                var dtcFunc = IcmAppFunctions.Dtc;
                 if (ecuGroupFunctionsSupportedDict.ContainsKey(dtcFunc))
                 {
                     ecuGroupFunctionSupportedList = ecuGroupFunctionsSupportedDict[dtcFunc];

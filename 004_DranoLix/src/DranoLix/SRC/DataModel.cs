@@ -31,6 +31,7 @@ namespace DranoLix.SRC
     public class DataModel
     {
         public static readonly object DataModelOpLocker = new object();
+        public const tw.com.kc.data.cmd.CtrlCmdFunction GET_EDIT = tw.com.kc.data.cmd.CtrlCmdFunction.ProfessionalPermission;
 
         private IPESharedPreferencesExtractor spf = null;
 
@@ -500,18 +501,18 @@ namespace DranoLix.SRC
 
         #region query for some icon lvid's
 
-        public List<uint> LvIcon_OilTemperature_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.OILTEMPERATURE); } }
+        public List<uint> LvIcon_OilTemperature_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.OIL_TEMPERATURE); } }
         public List<uint> LvIcon_Speed_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.SPEED); } }
         public List<uint> LvIcon_Rpm_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.RPM); } }
-        public List<uint> LvIcon_WaterTemperature_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.WATERTEMPERATURE); } }
+        public List<uint> LvIcon_WaterTemperature_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.WATER_TEMPERATURE); } }
         public List<uint> LvIcon_Boost_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.BOOST); } }
-        public List<uint> LvIcon_FuelPressure_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.FULLPRESSURE); } }
+        public List<uint> LvIcon_FuelPressure_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.FUEL_PRESSURE); } }
         public List<uint> LvIcon_Battery_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.BATTERY); } }
-        public List<uint> LvIcon_ExhaustTemperature_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.EXHAUSTTEMPERATURE); } }
+        public List<uint> LvIcon_ExhaustTemperature_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.EXHAUST_TEMPERATURE); } }
         public List<uint> LvIcon_AFR_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.AFR); } }
-        public List<uint> LvIcon_OilPressure_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.OILPRESSURE); } }
-        public List<uint> LvIcon_ThrottlePosition_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.THROTTLEPOSITION); } }
-        public List<uint> LvIcon_IntakeTemperature_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.INTAKETEMPERATURE); } }
+        public List<uint> LvIcon_OilPressure_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.OIL_PRESSURE); } }
+        public List<uint> LvIcon_ThrottlePosition_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.TROTTLE); } }
+        public List<uint> LvIcon_IntakeTemperature_CommunicationIDs { get { return DmIconDBHelper?.GetLvIconIdList(LiveDataIconItemNames.INTAKE_TEMP); } }
 
         #endregion
         #endregion

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using Android.Content;
 using CaldaRel.Data;
 using CommonLib.CaldaRel.Data;
-using StateMachine;
+using static StateMachine;
 
 namespace UI.Adapters
 {

@@ -8,7 +8,7 @@ using Android.Widget;
 using System.Collections.Generic;
 using Android.Content;
 using CommonLib.CaldaRel.Data;
-using StateMachine;
+using static StateMachine;
 
 namespace UI.Adapters
 {

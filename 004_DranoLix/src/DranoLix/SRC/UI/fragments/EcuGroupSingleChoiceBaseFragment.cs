@@ -15,7 +15,7 @@ using Android.Content.Res;
 using Icm.AndroidOS.UI.Fragments;
 using CommonLib.CaldaRel;
 using CommonLib.CaldaRel.Data;
-using StateMachine;
+using static StateMachine;
 
 using DranoLix.SRC.UI;
 

@@ -378,7 +378,7 @@ namespace DranoLix.SRC.UI.fragments {
             if (EcuGroupFunctionsSupportedDict.Count > 0)
             {
 
-                IcmAppFunctions configFlag = IcmAppFunctions.Config_Query_SupportGeneral;
+                IcmAppFunctions configFlag = IcmAppFunctions.EcuInfo;
                 if (EcuGroupFunctionsSupportedDict.ContainsKey(configFlag))
                 {
 

@@ -763,7 +763,7 @@ namespace DranoLix.SRC.UI.fragments
             // but no LvCloud key, the supported list stays empty and every toggle is dropped.
             if (functionsSupportedDict.Count > 0)
             {
-                IcmAppFunctions function = IcmAppFunctions.LvCloud;
+                IcmAppFunctions function = IcmAppFunctions.LiveData;
                 if (functionsSupportedDict.ContainsKey(function))
                 {
                     ecuGroupFunctionSupportedList = functionsSupportedDict[function];
