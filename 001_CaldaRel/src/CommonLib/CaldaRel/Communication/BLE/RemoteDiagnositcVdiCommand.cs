@@ -19,6 +19,7 @@ namespace CommonLib.CaldaRel.Communication.BLE
         {
             Send = 0x00,
             Recv,
+            Transaction = Send,
         }
 
         public static byte[] SendCommand { get => mSendCommand.ToArray(); }
