@@ -32,7 +32,6 @@ using static DranoLix.SRC.UIModel;
 using System.Collections;
 using DranoLix;
 using SyviTec.Communication.BLE.AndroidBLE;
-using static SyviTec.BLEComLib;
 using static CaldaRel.GestureSimulator;
 using static CaldaRel.StatusSystem;
 using Android.Bluetooth.LE;

@@ -16,7 +16,6 @@ using Android.Graphics;
 
 using CaldaRel.Data;
 using Android.Hardware.Camera2;
-using RemoteCtrlCmdCore;
 
 namespace DranoLix
 {

@@ -10,7 +10,6 @@ using Java.Lang;
 using Java.Util;
 using tw.icm.com.AndroidOS.UI;
 using System.IO;
-using RemoteCtrlCmdCore;
 using Java.IO;
 
 namespace DranoLix

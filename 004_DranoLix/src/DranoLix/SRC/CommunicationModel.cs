@@ -14,7 +14,6 @@ using SyviTec.Communication.BLE;
 using SyviTec.Communication.BLE.AndroidBLE;
 using CaldaRel.Data;
 using Icm.AndroidOS.UI.Fragments;
-using Com.Icm.Zalvarix.Adapter;
 
 namespace DranoLix.SRC
 {

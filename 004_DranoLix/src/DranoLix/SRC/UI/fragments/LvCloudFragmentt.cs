@@ -14,8 +14,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using IcmCommunicationLib.Message;
-using LevDataModel;
 using CommonLib.CaldaRel.Data;
 using CommonLib.CaldaRel.Message;
 using DranoLix.SRC.UI.activities;
@@ -25,21 +23,16 @@ using tw.icm.com.AndroidOS.UI;
 using Android.Graphics.Drawables;
 using DranoLix.SRC.GoogleMap;
 using tw.com.icm.android.Tools;
-using AggregationBindingLib;
 using CommonLib;
 using CommonLib.CaldaRel;
 using DranoLix.SRC.UI.fragments;
 using tw.icm.com.AndroidOS.UI.FragmentAniamtion;
 using DranoLix.SRC.UI.custom;
-using ChartCtrls;
 using System.Data;
-using LocalDataBase;
 using tw.com.icm.android.BLL.Manager;
 using DranoLix.SRC.UI.widgets;
 using tw.com.icm.android.ui.custom;
 
-using LocalDataBase.Tables;
-using EventArgLib;
 
 namespace DranoLix.SRC.UI.fragments
 {
