@@ -97,7 +97,7 @@ namespace DranoLix
             isRemoteDiagnosticStart = false;
             if (amqManager != null)
             {
-                amqManager.Disconnect();
+                amqManager.Close();
             }
             messageProducer = null;
             messageConsumer = null;

@@ -96,7 +96,7 @@ namespace DranoLix
             IsStartAqmCommunication = false;
             if (amqManager != null)
             {
-                amqManager.Disconnect();
+                amqManager.Close();
                 amqManager = null;
             }
             dataProducer = null;

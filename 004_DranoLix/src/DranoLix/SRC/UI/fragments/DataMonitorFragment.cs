@@ -210,7 +210,7 @@ namespace Icm.AndroidOS.UI.Fragments
             IsAmqCtrlChPermissionEnable = false;
             if (amqManager != null)
             {
-                amqManager.Disconnect();
+                amqManager.Close();
                 amqManager = null;
             }
         }
