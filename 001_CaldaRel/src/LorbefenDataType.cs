@@ -1,7 +1,7 @@
 //------------------------------------------------
 // 對應【LorbefenSpec.xlsx】中的【DataType】
 //------------------------------------------------
-public enum LorbefenDataType
+public enum IcmDataType
 {
   /// <summary>
   /// The numbers have gaps (8, 35, 36, 132) and must match the numeric DataType codes in the spec

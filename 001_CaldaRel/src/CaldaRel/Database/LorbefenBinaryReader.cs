@@ -9,21 +9,21 @@ namespace CaldaRel.Database
    /// BinaryReader whose integer reads return big-endian (network order) values, converted to host
    /// order.
    /// </summary>
-   public class LorbefenBinaryReader:BinaryReader
+   public class IcmBinaryReader:BinaryReader
     {
-        public LorbefenBinaryReader(Stream input, Encoding encoding) : base(input, encoding)
+        public IcmBinaryReader(Stream input, Encoding encoding) : base(input, encoding)
         {
         }
 
-        public LorbefenBinaryReader(Stream input) : base(input)
+        public IcmBinaryReader(Stream input) : base(input)
         {
         }
 
-        public LorbefenBinaryReader(byte[] datas) : base(new MemoryStream(datas))
+        public IcmBinaryReader(byte[] datas) : base(new MemoryStream(datas))
         {
         }
 
-        public LorbefenBinaryReader(byte[] datas, Encoding encoding) : base(new MemoryStream(datas), encoding)
+        public IcmBinaryReader(byte[] datas, Encoding encoding) : base(new MemoryStream(datas), encoding)
         {
         }
 

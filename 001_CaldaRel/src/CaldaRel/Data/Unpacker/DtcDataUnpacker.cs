@@ -42,6 +42,13 @@ namespace CaldaRel.Data.Unpacker {
             // 2-byte blocks, each holding a 2-byte code at offset 0.
             return Unpack(datas, 2, 0, 2);
         }   
+
+        /// <summary>
+        /// Each block of perDtcDataBlockLen bytes is one whole code.
+        /// </summary>
+        public bool Unpack(byte[] datas, int perDtcDataBlockLen) {
+            return Unpack(datas, perDtcDataBlockLen, 0, perDtcDataBlockLen);
+        }
         /// <summary>
         /// dtc 数据 和 ItemNameDicitonary
         /// </summary>

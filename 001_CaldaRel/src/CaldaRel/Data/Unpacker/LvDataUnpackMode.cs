@@ -9,10 +9,10 @@ namespace CaldaRel.Data.Unpacker
   {
     None = 0,
     /// <summary>
-    /// Implicit values follow None, so WithDmLorbefenDB is 1 and WithoutDmLorbefenDB is 2; inserting
+    /// Implicit values follow None, so WithDmIcmDB is 1 and WithoutDmIcmDB is 2; inserting
     /// a member shifts both.
     /// </summary>
-    WithDmLorbefenDB,
-    WithoutDmLorbefenDB
+    WithDmIcmDB,
+    WithoutDmIcmDB
   }
 }

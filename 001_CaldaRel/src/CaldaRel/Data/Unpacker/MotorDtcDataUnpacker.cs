@@ -1,5 +1,5 @@
 using CaldaRel.Database;
-using CaldaRel.Database.LorbefenDBHelper;
+using CaldaRel.Database.IcmDBHelper;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -16,8 +16,8 @@ namespace CaldaRel.Data.Unpacker
     /// </summary>
     public class MotorDtcDataUnpacker : DtcDataUnpacker
     {
-        // MotorDtcLorbefenDBHelper
-        protected MotorDtcLorbefenDBHelper motorDtcDBHelper = null;
+        // MotorDtcIcmDBHelper
+        protected MotorDtcIcmDBHelper motorDtcDBHelper = null;
 
         // ecu id
         protected uint ecuId = 0;
@@ -39,41 +39,41 @@ namespace CaldaRel.Data.Unpacker
         public MotorDtcDataUnpacker(Stream stream, string fileName,
             string iso3CountryCodeStr = null,
             Encoding encoding = null,
-            MultiLangLorbefenDBHelper itemNameMultiLangDb = null,
-            MultiLangLorbefenDBHelper patternMultiLangDb = null)
+            MultiLangIcmDBHelper itemNameMultiLangDb = null,
+            MultiLangIcmDBHelper patternMultiLangDb = null)
             : base(stream, fileName, iso3CountryCodeStr, encoding)
         {
             // The field initializer has just set motorDtcDBHelper to null, so this check always
             // passes and the helper is always built here.
             if (motorDtcDBHelper == null)
             {
-                motorDtcDBHelper = new MotorDtcLorbefenDBHelper(stream, fileName, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
+                motorDtcDBHelper = new MotorDtcIcmDBHelper(stream, fileName, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
             }
         }
 
         public MotorDtcDataUnpacker(string dtcLorbefenDbPath,
             string iso3CountryCodeStr = null,
             Encoding encoding = null,
-            MultiLangLorbefenDBHelper itemNameMultiLangDb = null,
-           MultiLangLorbefenDBHelper patternMultiLangDb = null)
+            MultiLangIcmDBHelper itemNameMultiLangDb = null,
+           MultiLangIcmDBHelper patternMultiLangDb = null)
             : base(dtcLorbefenDbPath, iso3CountryCodeStr, encoding)
         {
             if (motorDtcDBHelper == null)
             {
-                motorDtcDBHelper = new MotorDtcLorbefenDBHelper(dtcLorbefenDbPath, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
+                motorDtcDBHelper = new MotorDtcIcmDBHelper(dtcLorbefenDbPath, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
             }
         }
 
-        public MotorDtcDataUnpacker(LorbefenDB dtcDB,
+        public MotorDtcDataUnpacker(IcmDB dtcDB,
             string iso3CountryCodeStr = null,
             Encoding encoding = null,
-            MultiLangLorbefenDBHelper itemNameMultiLangDb = null,
-            MultiLangLorbefenDBHelper patternMultiLangDb = null)
+            MultiLangIcmDBHelper itemNameMultiLangDb = null,
+            MultiLangIcmDBHelper patternMultiLangDb = null)
             : base(dtcDB, iso3CountryCodeStr, encoding)
         {
             if (motorDtcDBHelper == null)
             {
-                motorDtcDBHelper = new MotorDtcLorbefenDBHelper(dtcDB, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
+                motorDtcDBHelper = new MotorDtcIcmDBHelper(dtcDB, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
             }
         }
         #endregion
@@ -118,7 +118,7 @@ namespace CaldaRel.Data.Unpacker
             dtcsDict.TryAdd(testEcu[0], dtcs);
             dtcsDict.TryAdd(testEcu[1], dtcs1);
             dtcsDict.TryAdd(testEcu[2], dtcs2);
-            motorDtcDBHelper.GetInfoFromLorbefenDB(ref dtcsDict);
+            motorDtcDBHelper.GetInfoFromIcmDB(ref dtcsDict);
             return true;
         }
         #endregion
@@ -147,7 +147,7 @@ namespace CaldaRel.Data.Unpacker
             ConcurrentDictionary<uint, List<int>> dtcsDict = new ConcurrentDictionary<uint, List<int>>();
 
             // unpack stream
-            using (LorbefenBinaryReader ibr = new LorbefenBinaryReader(datas))
+            using (IcmBinaryReader ibr = new IcmBinaryReader(datas))
             {
                 try
                 {
@@ -204,7 +204,7 @@ namespace CaldaRel.Data.Unpacker
                     }
 
                     // DB Query to get description strings
-                    motorDtcDBHelper.GetInfoFromLorbefenDB(ref dtcsDict);
+                    motorDtcDBHelper.GetInfoFromIcmDB(ref dtcsDict);
                     unpackStatus = true;
                 }
                 catch (Exception)
@@ -243,7 +243,7 @@ namespace CaldaRel.Data.Unpacker
             ConcurrentDictionary<uint, List<int>> dtcsDict = new ConcurrentDictionary<uint, List<int>>();
 
             // unpack stream
-            using (LorbefenBinaryReader ibr = new LorbefenBinaryReader(datas))
+            using (IcmBinaryReader ibr = new IcmBinaryReader(datas))
             {
                 try
                 {
@@ -302,7 +302,7 @@ namespace CaldaRel.Data.Unpacker
                     dtcs.Clear();
 
                     // DB Query to get description strings
-                    motorDtcDBHelper.GetInfoFromLorbefenDB(ref dtcsDict, dtcCountPerUnit);
+                    motorDtcDBHelper.GetInfoFromIcmDB(ref dtcsDict, dtcCountPerUnit);
                     unpackStatus = true;
                 }
                 catch (Exception)
@@ -371,15 +371,15 @@ namespace CaldaRel.Data.Unpacker
         }
 
         /// <summary>
-        /// Current item name Multi-lang LorbefenDB
+        /// Current item name Multi-lang IcmDB
         /// </summary>
-        public override MultiLangLorbefenDBHelper CurrentItemNameMultiLangLorbefenDb
+        public override MultiLangIcmDBHelper CurrentItemNameMultiLangIcmDb
         {
             get
             {
                 if (motorDtcDBHelper != null)
                 {
-                    return motorDtcDBHelper.CurrentItemMultiLangLorbefenDb;
+                    return motorDtcDBHelper.CurrentItemMultiLangIcmDb;
                 }
                 else
                 {
@@ -391,21 +391,21 @@ namespace CaldaRel.Data.Unpacker
             {
                 if (motorDtcDBHelper != null)
                 {
-                    motorDtcDBHelper.CurrentItemMultiLangLorbefenDb = value;
+                    motorDtcDBHelper.CurrentItemMultiLangIcmDb = value;
                 }
             }
         }
 
         /// <summary>
-        ///  Pattern Multi-lang LorbefenDB
+        ///  Pattern Multi-lang IcmDB
         /// </summary>
-        public override MultiLangLorbefenDBHelper CurrentPatternMultiLangLorbefenDb
+        public override MultiLangIcmDBHelper CurrentPatternMultiLangIcmDb
         {
             get
             {
                 if (motorDtcDBHelper != null)
                 {
-                    return motorDtcDBHelper.CurrentPatternMultiLangLorbefenDb;
+                    return motorDtcDBHelper.CurrentPatternMultiLangIcmDb;
                 }
                 else
                 {
@@ -416,7 +416,7 @@ namespace CaldaRel.Data.Unpacker
             {
                 if (motorDtcDBHelper != null)
                 {
-                    motorDtcDBHelper.CurrentPatternMultiLangLorbefenDb = value;
+                    motorDtcDBHelper.CurrentPatternMultiLangIcmDb = value;
                 }
             }
         }

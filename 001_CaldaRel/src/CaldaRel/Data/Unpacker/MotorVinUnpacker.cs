@@ -1,5 +1,5 @@
 using CaldaRel.Database;
-using CaldaRel.Database.LorbefenDBHelper;
+using CaldaRel.Database.IcmDBHelper;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +18,7 @@ namespace CaldaRel.Data.Unpacker
         private uint EcuID = 0;
         #region Instances
         // DB Helper
-        protected MotorVinLorbefenDBHelper motorVinDBHelper = null;
+        protected MotorVinIcmDBHelper motorVinDBHelper = null;
         protected Dictionary<string, MotorVinData> CurrentMotorVinDatas
         {
             get
@@ -50,35 +50,35 @@ namespace CaldaRel.Data.Unpacker
 
         public MotorVinUnpacker(Stream stream, string fileName,
             string iso3CountryCodeStr = null, Encoding encoding = null,
-            MultiLangLorbefenDBHelper itemNameMultiLangDb = null,
-            MultiLangLorbefenDBHelper patternMultiLangDb = null)
+            MultiLangIcmDBHelper itemNameMultiLangDb = null,
+            MultiLangIcmDBHelper patternMultiLangDb = null)
         {
             if (motorVinDBHelper == null)
             {
-                motorVinDBHelper = new MotorVinLorbefenDBHelper(stream, fileName, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
+                motorVinDBHelper = new MotorVinIcmDBHelper(stream, fileName, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
             }
         }
 
         public MotorVinUnpacker(string motorVinLorbefenDbPath,
             string iso3CountryCodeStr = null, Encoding encoding = null,
-            MultiLangLorbefenDBHelper itemNameMultiLangDb = null,
-            MultiLangLorbefenDBHelper patternMultiLangDb = null)
+            MultiLangIcmDBHelper itemNameMultiLangDb = null,
+            MultiLangIcmDBHelper patternMultiLangDb = null)
         {
             if (motorVinDBHelper == null)
             {
-                motorVinDBHelper = new MotorVinLorbefenDBHelper(motorVinLorbefenDbPath, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
+                motorVinDBHelper = new MotorVinIcmDBHelper(motorVinLorbefenDbPath, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
             }
 
         }
 
-        public MotorVinUnpacker(LorbefenDB motorVinDB,
+        public MotorVinUnpacker(IcmDB motorVinDB,
             string iso3CountryCodeStr = null, Encoding encoding = null,
-            MultiLangLorbefenDBHelper itemNameMultiLangDb = null,
-            MultiLangLorbefenDBHelper patternMultiLangDb = null)
+            MultiLangIcmDBHelper itemNameMultiLangDb = null,
+            MultiLangIcmDBHelper patternMultiLangDb = null)
         {
             if (motorVinDBHelper == null)
             {
-                motorVinDBHelper = new MotorVinLorbefenDBHelper(motorVinDB, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
+                motorVinDBHelper = new MotorVinIcmDBHelper(motorVinDB, iso3CountryCodeStr, encoding, itemNameMultiLangDb, patternMultiLangDb);
             }
 
         }
@@ -89,7 +89,7 @@ namespace CaldaRel.Data.Unpacker
         /// <summary>
         ///  Vin  Database Helper
         /// </summary>
-        public MotorVinLorbefenDBHelper VinLorbefenDBHelper
+        public MotorVinIcmDBHelper VinLorbefenDBHelper
         {
             get
             {
@@ -204,7 +204,7 @@ namespace CaldaRel.Data.Unpacker
                 datas = this.SimulateVinRawData;
             }
 
-            using (LorbefenBinaryReader ibr = new LorbefenBinaryReader(datas))
+            using (IcmBinaryReader ibr = new IcmBinaryReader(datas))
             {
                 // ecu id
                 ushort ecuId = ibr.ReadUInt16();
@@ -272,7 +272,7 @@ namespace CaldaRel.Data.Unpacker
                 datas = this.SimulateVinRawData;
             }
 
-            using (LorbefenBinaryReader ibr = new LorbefenBinaryReader(datas))
+            using (IcmBinaryReader ibr = new IcmBinaryReader(datas))
             {
                 int blockLen = datas.Count();
                 if (blockLen <= 0)
@@ -367,7 +367,7 @@ namespace CaldaRel.Data.Unpacker
             bool rtn = false;
 
             byte[] curDecoderData = null;
-            using (LorbefenBinaryReader ibr = new LorbefenBinaryReader(datas))
+            using (IcmBinaryReader ibr = new IcmBinaryReader(datas))
             {
                 try
                 {

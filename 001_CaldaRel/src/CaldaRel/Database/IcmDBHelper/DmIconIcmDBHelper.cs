@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 
 using CommonLib.CaldaRel.Data;
-using CommonLib.CaldaRel.Extension;
 
 namespace CaldaRel.Database.IcmDBHelper
 {

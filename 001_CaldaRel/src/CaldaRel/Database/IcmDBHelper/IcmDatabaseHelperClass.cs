@@ -1,5 +1,4 @@
 using CommonLib.CaldaRel.Data;
-using IcmDB = CommonLib.Database.IcmDB.IcmDB;
 
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
-namespace CaldaRel.Database.LorbefenDBHelper
+namespace CaldaRel.Database.IcmDBHelper
 {
-  public enum MultiLangTypeForLorbefenDB
+  public enum MultiLangTypeForIcmDB
   {
     /// <summary>
     /// Zero is None so a default value selects no language type.
