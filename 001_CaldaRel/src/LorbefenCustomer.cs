@@ -2,7 +2,7 @@
 /// Car brands use 0 to 32 and motorcycle brands start at 129, so the numeric range alone tells the
 /// two groups apart. None is minus one so zero stays a real brand.
 /// </summary>
-public enum LorbefenCustomer
+public enum IcmCustomer
 {
   None = -1,
   // Auto
@@ -102,6 +102,10 @@ public enum LorbefenCustomer
   Dafra = 188,
   Kasinski = 189,
   Stels = 190,
+  // Customers matched by serial number (IcmCustomerManager)
+  Norrelia = 191,
+  Telbenia = 192,
+  Calroria = 193,
   /// <summary>
   /// Values jump from 190 to 240; the entries from here to the end sit in a separate high block.
   /// </summary>

@@ -6,7 +6,7 @@ using CommonLib.CaldaRel.Utilities;
 
 namespace CommonLib.CaldaRel.Utilities
 {
-	public class CustomerManager
+	public class IcmCustomerManager
 	{
         /// <summary>
         /// 硬體序號解析類型
@@ -51,10 +51,10 @@ namespace CommonLib.CaldaRel.Utilities
         /// <summary> 
         /// 客戶資料包含三項: (amqHostUrl, amqDestination, youtubeVideoId) 
         /// </summary>
-        protected Dictionary<LorbefenCustomer, Tuple<string, string, string>> customerAssetsDict = new Dictionary<LorbefenCustomer, Tuple<string, string, string>>
+        protected Dictionary<IcmCustomer, Tuple<string, string, string>> customerAssetsDict = new Dictionary<IcmCustomer, Tuple<string, string, string>>
         {
-            {LorbefenCustomer.None, defaultCustomerAssets},
-            {LorbefenCustomer.Pelvetro, defaultCustomerAssets}
+            {IcmCustomer.None, defaultCustomerAssets},
+            {IcmCustomer.Pelvetro, defaultCustomerAssets}
         };
 
         protected readonly string ProductName = @"V.Dialogue_BLE";
@@ -63,17 +63,17 @@ namespace CommonLib.CaldaRel.Utilities
         /// <summary>
         /// Serial-number ranges are inclusive at both ends, per Range.ContainsValue.
         /// </summary>
-        protected Dictionary<LorbefenCustomer, List<Range<long>>> serialNumbersDict = new Dictionary<LorbefenCustomer, List<Range<long>>>
+        protected Dictionary<IcmCustomer, List<Range<long>>> serialNumbersDict = new Dictionary<IcmCustomer, List<Range<long>>>
         {
-            {LorbefenCustomer.Pelvetro, new List<Range<long>>{ new Range<long>(1460, 1489) } },
-            {LorbefenCustomer.Norrelia, new List<Range<long>>{ new Range<long>(1490, 1491) } },
-            {LorbefenCustomer.Telbenia, new List<Range<long>>{ new Range<long>(1802, 1821) } },
-            {LorbefenCustomer.Calroria, new List<Range<long>>{ new Range<long>(2350, 2351) } }
+            {IcmCustomer.Pelvetro, new List<Range<long>>{ new Range<long>(1460, 1489) } },
+            {IcmCustomer.Norrelia, new List<Range<long>>{ new Range<long>(1490, 1491) } },
+            {IcmCustomer.Telbenia, new List<Range<long>>{ new Range<long>(1802, 1821) } },
+            {IcmCustomer.Calroria, new List<Range<long>>{ new Range<long>(2350, 2351) } }
         };
 
         protected string mProductNumber = "";
         protected long mSerialNumber = -1;
-        protected LorbefenCustomer mLorbefenCustomer = LorbefenCustomer.None;
+        protected IcmCustomer mLorbefenCustomer = IcmCustomer.None;
         protected LorbefenVehicleType vehicleType = LorbefenVehicleType.None;
         protected string mAmqHostUrl = @"tcp://203.0.113.10:61616";
         protected string mAmqDestination = @"topic://VTMS_Data";
@@ -142,7 +142,7 @@ namespace CommonLib.CaldaRel.Utilities
                 // customer becomes value 0.
                 isSuccessParseSn = int.TryParse(customerSsitchHexStr, NumberStyles.HexNumber, null, out result);
 
-                mLorbefenCustomer = (LorbefenCustomer)result;
+                mLorbefenCustomer = (IcmCustomer)result;
 
                 if (result != -1)
                 {
@@ -163,7 +163,7 @@ namespace CommonLib.CaldaRel.Utilities
             catch (Exception ex)
             {
                 Console.WriteLine(ex.StackTrace);
-                mLorbefenCustomer = LorbefenCustomer.None;
+                mLorbefenCustomer = IcmCustomer.None;
                 return false;
             }
 
@@ -173,7 +173,7 @@ namespace CommonLib.CaldaRel.Utilities
 
         #region Customer ---------------------
 
-        protected void AddSerialNumbers(LorbefenCustomer customer, Range<long> newSerialNumbers)
+        protected void AddSerialNumbers(IcmCustomer customer, Range<long> newSerialNumbers)
         {
             if (serialNumbersDict.ContainsKey(customer))
             {
@@ -184,7 +184,7 @@ namespace CommonLib.CaldaRel.Utilities
             serialNumbersDict.Add(customer, new List<Range<long>> { newSerialNumbers });
         }
 
-        protected void AddSerialNumbers(LorbefenCustomer customer, List<Range<long>> newSerialNumbersList)
+        protected void AddSerialNumbers(IcmCustomer customer, List<Range<long>> newSerialNumbersList)
         {
             // The caller's list itself is stored when the customer is new, so later changes to
             // that list show up here.
@@ -193,14 +193,14 @@ namespace CommonLib.CaldaRel.Utilities
             serialNumbersDict.Add(customer, newSerialNumbersList);
         }
 
-        protected bool RemoveSerialNumbers(LorbefenCustomer customer, Range<long> newSerialNumbers)
+        protected bool RemoveSerialNumbers(IcmCustomer customer, Range<long> newSerialNumbers)
         {
             if (!serialNumbersDict.ContainsKey(customer)) { return false; }
 
             return serialNumbersDict[customer].Remove(newSerialNumbers);
         }
 
-        protected bool RemoveSerialNumbers(LorbefenCustomer customer, List<Range<long>> newSerialNumbersList)
+        protected bool RemoveSerialNumbers(IcmCustomer customer, List<Range<long>> newSerialNumbersList)
         {
             if (!serialNumbersDict.ContainsKey(customer)) { return false; }
 
@@ -217,7 +217,7 @@ namespace CommonLib.CaldaRel.Utilities
             serialNumbersDict?.Clear();
         }
 
-        protected bool AddCustomerAssets(LorbefenCustomer customer, params string[] assets)
+        protected bool AddCustomerAssets(IcmCustomer customer, params string[] assets)
         {
             // Exactly three assets are required, in the order host URL, destination, video id.
             if (assets == null || assets.Length != 3) { return false; }
@@ -230,7 +230,7 @@ namespace CommonLib.CaldaRel.Utilities
             return true;
         }
 
-        protected bool AddCustomerAssets(LorbefenCustomer customer, Tuple<string, string, string> assetsTuple)
+        protected bool AddCustomerAssets(IcmCustomer customer, Tuple<string, string, string> assetsTuple)
         {
             if (assetsTuple == null) { return false; }
 
@@ -239,7 +239,7 @@ namespace CommonLib.CaldaRel.Utilities
             return true;
         }
 
-        protected bool RemoveCustomerAssets(LorbefenCustomer customer)
+        protected bool RemoveCustomerAssets(IcmCustomer customer)
         {
             return customerAssetsDict.Remove(customer);
         }
@@ -257,7 +257,7 @@ namespace CommonLib.CaldaRel.Utilities
         #endregion ---------------------------
 
         #region Constructor ------------------
-        public CustomerManager(string pn, bool parse = true)
+        public IcmCustomerManager(string pn, bool parse = true)
         {
             if (!parse) { return; }
 
@@ -312,23 +312,23 @@ namespace CommonLib.CaldaRel.Utilities
             return isSuccessParseSn;
         }
 
-        protected virtual LorbefenCustomer ConvertSnToCustomer(long sn)
+        protected virtual IcmCustomer ConvertSnToCustomer(long sn)
         {
-            LorbefenCustomer customer = LorbefenCustomer.None;
+            IcmCustomer customer = IcmCustomer.None;
 
             // Only the first range of each customer is checked. If nothing matches, the default
             // key is used.
             customer = serialNumbersDict.FirstOrDefault(x => { return x.Value.FirstOrDefault().ContainsValue(sn); }).Key;
 
             // An unknown or zero customer falls back to Pelvetro.
-            if (customer == LorbefenCustomer.None || (int)customer == 0) { customer = LorbefenCustomer.Pelvetro; }
+            if (customer == IcmCustomer.None || (int)customer == 0) { customer = IcmCustomer.Pelvetro; }
 
             SetEnvironmentVariable(customer);
 
             return customer;
         }
 
-        protected virtual void SetEnvironmentVariable(LorbefenCustomer customer = LorbefenCustomer.Pelvetro)
+        protected virtual void SetEnvironmentVariable(IcmCustomer customer = IcmCustomer.Pelvetro)
         {
             var customerAssets = defaultCustomerAssets;
             if (customerAssetsDict.ContainsKey(customer)) { customerAssets = customerAssetsDict[customer]; }
@@ -342,7 +342,7 @@ namespace CommonLib.CaldaRel.Utilities
 
             // The logo name is left unchanged for None. Otherwise it becomes "logo_" plus the
             // lowercase enum name, for example "logo_pelvetro".
-            if (customer != LorbefenCustomer.None)
+            if (customer != IcmCustomer.None)
             {
                 //setting path and images
                 mLogoImageName = string.Format(@"logo_" + customer.ToString().ToLower());
@@ -351,7 +351,7 @@ namespace CommonLib.CaldaRel.Utilities
         #endregion ---------------------------
 
         #region Properties -------------------
-        public LorbefenCustomer LorbefenCustomer { get { return mLorbefenCustomer; } }
+        public IcmCustomer IcmCustomer { get { return mLorbefenCustomer; } }
 
         /// <summary>
         /// 為AMQ更改連接位置
@@ -381,17 +381,17 @@ namespace CommonLib.CaldaRel.Utilities
         /// <summary>
         /// 資料庫目錄路徑，依客戶加上前綴
         /// </summary>
-        public string LorbefenDbDirPath
+        public string IcmDbDirPath
         {
             get
             {
 
-                string LorbefenDbDirPathTemp = "LorbefenDB";
+                string LorbefenDbDirPathTemp = "IcmDB";
                 string LorbefenDbDirPathResult = LorbefenDbDirPathTemp;
 
-                if (this.mLorbefenCustomer != LorbefenCustomer.None)
+                if (this.mLorbefenCustomer != IcmCustomer.None)
                 {
-                    // For example, customer Pelvetro gives "Pelvetro_LorbefenDB".
+                    // For example, customer Pelvetro gives "Pelvetro_IcmDB".
                     LorbefenDbDirPathResult = string.Format(this.mLorbefenCustomer.ToString() + "_" + LorbefenDbDirPathTemp);
                 }            
                 return LorbefenDbDirPathResult;
