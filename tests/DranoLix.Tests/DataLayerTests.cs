@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using CaldaRel.Data.Unpacker;
+using CaldaRel.Database.IcmDBHelper;
+using CommonLib.CaldaRel.Database;
+using Xunit;
+
+namespace DranoLix.Tests
+{
+    /// <summary>
+    /// Reads the shipped Assets/IcmDB files the way DataModel wires the helpers: one stream per
+    /// file, Encoding.Unicode, the multi-language helpers handed to the others.
+    /// </summary>
+    public class DataLayerTests
+    {
+        static Stream Asset(string name)
+        {
+            return File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Assets", "IcmDB", name));
+        }
+
+        static MultiLangIcmDBHelper MultiLang(string file, MultiLangTypeForIcmDB type, string iso3)
+        {
+            return new MultiLangIcmDBHelper(Asset(file), file, type, iso3, Encoding.Unicode);
+        }
+
+        [Fact]
+        public void DtcPayloadGivesCodesAndNames()
+        {
+            var dtcMtl = MultiLang("DTC_MTL.dat", MultiLangTypeForIcmDB.Dtc, "TWN");
+            var unpacker = new MotorDtcDataUnpacker(Asset("DTC.dat"), "DTC.dat", "TWN", Encoding.Unicode, dtcMtl);
+
+            var cmd = unpacker.DtcCmdsDict[1][0];
+            Assert.Equal(DtcDecodeType.DtcHexCompare, cmd.DtcDecodeType);
+            Assert.True(unpacker.UnpackJ1939(new byte[] { 0x00, 0x00, 0x01, 0x01, 0x03, 0x35 }, 1, cmd.UnpackPerBytes));
+
+            var dtcs = unpacker.ValuesMap[1];
+            Assert.Equal("P0101", dtcs[0x0101].DtcCodeForDisplay);
+            Assert.Equal("空氣流量電路範圍", dtcs[0x0101].DtcName);
+            Assert.Equal("Crankshaft position sensor circuit", dtcs[0x0335].DtcName);
+            // A code of the other ECU is not taken for this one.
+            Assert.True(unpacker.UnpackJ1939(new byte[] { 0x00, 0x00, 0x00, 0x21 }, 1, 2));
+            Assert.Equal("No DTC", unpacker.ValuesMap[1].Values.Single().DtcCodeForDisplay);
+        }
+
+        [Fact]
+        public void LiveDataIdGivesNameUnitAndPatternText()
+        {
+            var lvMtl = MultiLang("LV_MTL.dat", MultiLangTypeForIcmDB.Lv, "TWN");
+            var patternMtl = MultiLang("Pattern_MTL.dat", MultiLangTypeForIcmDB.Pattern, "TWN");
+            var dm = new DmIcmDBHelper(Asset("DM.dat"), "DM.dat", "TWN", Encoding.Unicode, lvMtl, patternMtl);
+            var vdi = new BleVdiDataUnpacker(dm);
+
+            byte[] ids = { 0x00, 0x02, 0x03, 0x87, 0x00, 0x32 };
+            vdi.Add(ids);
+            vdi.Setting(ids);
+            // Mask 0x0005: slots 0 and 2 (ids 2 and 50), then their floats.
+            Assert.True(vdi.Unpack(new byte[] { 0x00, 0x05, 0x44, 0xBB, 0x80, 0x00, 0x3F, 0x80, 0x00, 0x00 }));
+
+            Assert.Equal(1500f, vdi.Values[2]);
+            Assert.Equal("引擎轉速", dm.DmValues[2].Name);
+            Assert.Equal("rpm", dm.DmValues[2].Unit);
+            var fan = dm.DmValues[50];
+            Assert.Equal("開", fan.PatternDisplayCollection.GetDisplayValueString((decimal)vdi.Values[50], fan.NumberOfDecimals));
+            Assert.Equal("7", fan.PatternDisplayCollection.GetDisplayValueString(7, fan.NumberOfDecimals));
+        }
+
+        [Fact]
+        public void ModelCodeGivesBrandAndVehicleName()
+        {
+            var vinMtl = MultiLang("VIN_MTL.dat", MultiLangTypeForIcmDB.VIN, "USA");
+            var vin = new MotorVinUnpacker(Asset("MOTOR_VIN.dat"), "MOTOR_VIN.dat", "USA", Encoding.Unicode, vinMtl);
+
+            Assert.True(vin.Unpack(1, "300", "Brand"));
+            Assert.Equal("PELVETRO", vin.MotorVinData.Brand);
+            Assert.Equal("GR 125", vin.MotorVinData.VehicleName);
+
+            Assert.False(vin.Unpack(1, "999", "Brand"));
+            Assert.Equal("Brand", vin.MotorVinData.Brand);
+            Assert.Equal("Unknown", vin.MotorVinData.VehicleName);
+        }
+
+        [Fact]
+        public void EcuInfoRawValueGivesDisplayText()
+        {
+            var infoMtl = MultiLang("INFO_MTL.dat", MultiLangTypeForIcmDB.EcuInfo, "USA");
+            var ecuInfo = new EcuInfoIcmDBHelper(Asset("ECU_INFO.dat"), "ECU_INFO.dat", "USA", Encoding.Unicode, infoMtl);
+
+            var infos = ecuInfo.AllEcuInfosByEcuIds(new List<uint> { 1 });
+            infos[4097].RawValues = Encoding.ASCII.GetBytes("V1.02");
+            infos[4098].RawValues = new byte[] { 0x7B };
+            infos[4099].RawValues = new byte[] { 0x01 };
+
+            Assert.Equal("V1.02", infos[4097].DisplayValue);
+            Assert.Equal("12.3 V", infos[4098].DisplayValue);
+            Assert.Equal("Active", infos[4099].DisplayValue);
+            Assert.Equal("Engine", ecuInfo.EcuGroupsDict[1].GroupName);
+        }
+
+        [Fact]
+        public void DemoBinGivesTimedLiveDataRecords()
+        {
+            var demo = new DemoBinUnpacker(Asset("Bin/M3_F6A_GR125_demo.bin"));
+            Assert.Equal(2, demo.Values.Count);
+            Assert.Equal(1800f, demo.Values[1].DmDataDict[2].MinValue);
+        }
+
+        [Fact]
+        public void MissingFileTableOrColumnTakesTheCodesErrorPath()
+        {
+            Assert.Equal("NO DB FILE.", Assert.Throws<Exception>(() => new DmIcmDBHelper("/no/such/DM.dat", "USA", Encoding.Unicode)).Message);
+
+            var noDmTable = new MemoryStream(Encoding.Unicode.GetBytes("[DTC_TYPE]\r\nDTC_TYPE\r\n0\r\n"));
+            Assert.Equal("NO DM TABLE.", Assert.Throws<Exception>(() => new DmIcmDBHelper(noDmTable, "DM.dat", "USA", Encoding.Unicode)).Message);
+
+            // No DE column: every row is skipped, so no text is found, not even the English one.
+            var german = MultiLang("LV_MTL.dat", MultiLangTypeForIcmDB.Lv, "DEU");
+            Assert.Null(german.GetMultiLangTextByKey("1_2"));
+            Assert.Equal("Engine speed", MultiLang("LV_MTL.dat", MultiLangTypeForIcmDB.Lv, "USA").GetMultiLangTextByKey("1_2"));
+        }
+    }
+}
