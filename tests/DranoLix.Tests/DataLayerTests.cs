@@ -108,6 +108,18 @@ namespace DranoLix.Tests
         }
 
         [Fact]
+        public void ConfigIniGivesTheExternalSettings()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ini");
+            File.WriteAllText(path, "[External]\nAmqUrl = tcp://127.0.0.1:61613\nYoutubeVideoId = abc\n");
+            var settings = new CustomIniFileSettingManager(path);
+            File.Delete(path);
+            Assert.Equal("tcp://127.0.0.1:61613", settings.ExternalAmqUrl);
+            Assert.Equal("abc", settings.ExternalYoutubeVideoId);
+            Assert.Null(settings.ExternalAmqDestination);
+        }
+
+        [Fact]
         public void MissingFileTableOrColumnTakesTheCodesErrorPath()
         {
             Assert.Equal("NO DB FILE.", Assert.Throws<Exception>(() => new DmIcmDBHelper("/no/such/DM.dat", "USA", Encoding.Unicode)).Message);
