@@ -1,3 +1,4 @@
+using CommonLib.CaldaRel.Utilities;
 using Android.App;
 using Android.Bluetooth;
 using Android.Content;
@@ -1164,7 +1165,7 @@ public class StateMachine : MonitorModel
                     {
                         using (MemoryStream sw = new MemoryStream(uploadLvIdChunk.Count))
                         {
-                            ByteBufferWriter bw = new ByteBufferWriter(sw, ByteOrder.LITTLE_ENDIAN);
+                            ByteBufferWriter bw = new ByteBufferWriter(sw, ByteOrder.LITTLE_EBDIAN);
                             foreach (int uploadLvId in uploadLvIdChunk)
                             {
                                 bw.Write((short)uploadLvId);

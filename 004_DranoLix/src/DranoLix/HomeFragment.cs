@@ -1,3 +1,4 @@
+using CommonLib.CaldaRel.Utilities;
 using System;
 using Android.App;
 using Android.OS;

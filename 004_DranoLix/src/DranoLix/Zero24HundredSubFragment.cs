@@ -182,7 +182,7 @@ namespace DranoLix
                         int count = (int)(realStream.Length / 14);
 
                         // 設定該 byte[] 以 enddian little 的型態儲存
-                        ByteBufferReader byteData = new ByteBufferReader(realStream, ByteOrder.LITTLE_ENDIAN);
+                        ByteBufferReader byteData = new ByteBufferReader(realStream, ByteOrder.LITTLE_EBDIAN);
                         // The position goes back to 0 after CopyTo, which leaves it at the end, so
                         // reading starts from the first record.
                         realStream.Position = 0;

@@ -1,3 +1,4 @@
+using CommonLib.CaldaRel.Utilities;
 using System;
 using System.Linq;
 using Android.App;
@@ -1228,7 +1229,7 @@ namespace DranoLix.SRC
                 ioStream = this.mActivity.Assets.Open(icmdbFilePathInAssets);
                 patternMultiLangIcmDBHelper = new MultiLangIcmDBHelper(ioStream,
                                                         "file:///android.assets/" + icmdbFilePathInAssets,
-                                                        MultiLangTypeForIcmDB.PATTERN,
+                                                        MultiLangTypeForIcmDB.Pattern,
                                                         this.mAppIso3CountryStr,
                                                             System.Text.Encoding.Unicode);
             }
@@ -1242,7 +1243,7 @@ namespace DranoLix.SRC
                 ioStream = this.mActivity.Assets.Open(icmdbFilePathInAssets);
                 lvMultiLangIcmDBHelper = new MultiLangIcmDBHelper(ioStream,
                                                         "file:///android.assets/" + icmdbFilePathInAssets,
-                                                        MultiLangTypeForIcmDB.LVNAME,
+                                                        MultiLangTypeForIcmDB.Lv,
                                                         this.mAppIso3CountryStr,
                                                             System.Text.Encoding.Unicode);
             }
@@ -1256,7 +1257,7 @@ namespace DranoLix.SRC
                 ioStream = this.mActivity.Assets.Open(icmdbFilePathInAssets);
                 dtcMultiLangIcmDBHelper = new MultiLangIcmDBHelper(ioStream,
                                                         "file:///android.assets/" + icmdbFilePathInAssets,
-                                                        MultiLangTypeForIcmDB.DTC,
+                                                        MultiLangTypeForIcmDB.Dtc,
                                                         this.mAppIso3CountryStr,
                                                             System.Text.Encoding.Unicode);
             }
@@ -1270,7 +1271,7 @@ namespace DranoLix.SRC
                 ioStream = this.mActivity.Assets.Open(icmdbFilePathInAssets);
                 ecuInfoMultiLangIcmDBHelper = new MultiLangIcmDBHelper(ioStream,
                                                         "file:///android.assets/" + icmdbFilePathInAssets,
-                                                        MultiLangTypeForIcmDB.ECUINFO,
+                                                        MultiLangTypeForIcmDB.EcuInfo,
                                                         this.mAppIso3CountryStr,
                                                             System.Text.Encoding.Unicode);
             }
@@ -1414,7 +1415,7 @@ namespace DranoLix.SRC
 
                 patternMultiLangIcmDBHelper = new MultiLangIcmDBHelper(ioStream,
                                                         "file:///android.assets/" + iIcmdbFilePathInAssets,
-                                                        MultiLangTypeForIcmDB.PATTERN,
+                                                        MultiLangTypeForIcmDB.Pattern,
                                                         this.mAppIso3CountryStr,
                                                             System.Text.Encoding.Unicode);
             }
@@ -1436,7 +1437,7 @@ namespace DranoLix.SRC
                 }
                 lvMultiLangIcmDBHelper = new MultiLangIcmDBHelper(ioStream,
                                                         "file:///android.assets/" + iIcmdbFilePathInAssets,
-                                                        MultiLangTypeForIcmDB.LVNAME,
+                                                        MultiLangTypeForIcmDB.Lv,
                                                         this.mAppIso3CountryStr,
                                                             System.Text.Encoding.Unicode);
             }
@@ -1462,7 +1463,7 @@ namespace DranoLix.SRC
 
                 dtcMultiLangIcmDBHelper = new MultiLangIcmDBHelper(ioStream,
                                                         "file:///android.assets/" + iIcmdbFilePathInAssets,
-                                                        MultiLangTypeForIcmDB.DTC,
+                                                        MultiLangTypeForIcmDB.Dtc,
                                                         this.mAppIso3CountryStr,
                                                             System.Text.Encoding.Unicode);
             }
@@ -1485,7 +1486,7 @@ namespace DranoLix.SRC
                 }
                 ecuInfoMultiLangIcmDBHelper = new MultiLangIcmDBHelper(ioStream,
                                                         "file:///android.assets/" + iIcmdbFilePathInAssets,
-                                                        MultiLangTypeForIcmDB.ECUINFO,
+                                                        MultiLangTypeForIcmDB.EcuInfo,
                                                         this.mAppIso3CountryStr,
                                                             System.Text.Encoding.Unicode);
             }
@@ -1796,7 +1797,7 @@ namespace DranoLix.SRC
             {
                 using (var memStream = new MemoryStream(allRawBytes))
                 {
-                    using (var reader = new ByteBufferReader(memStream, CaldaRel.Data.ByteOrder.BigEndian))
+                    using (var reader = new ByteBufferReader(memStream, CaldaRel.Data.ByteOrder.BIG_ENDIAN))
                     {
                         for (int index = 0; index < itemCount; index++)
                         {

@@ -1,3 +1,4 @@
+using CommonLib.CaldaRel.Utilities;
 using System;
 using System.Linq;
 using System.Threading;
