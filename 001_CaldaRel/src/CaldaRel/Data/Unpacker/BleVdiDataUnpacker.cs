@@ -63,7 +63,7 @@ namespace CaldaRel.Data.Unpacker {
         /// </summary>
         public BleVdiDataUnpacker(DmIcmDBHelper dmHelper) {
             if (dmHelper == null) {
-                this.unpackMode = LvDataUnpackMode.WithoutDmIcmDB;
+                this.unpackMode = LvDataUnpackMode.WithoutDmLorbefenDB;
                 return;
             } else {
                 this.mDmHelper = dmHelper;
@@ -73,7 +73,7 @@ namespace CaldaRel.Data.Unpacker {
                         dmIcmDBLvIds.Add(index++, (int)value.ID);
                     }
                 }
-                this.unpackMode = LvDataUnpackMode.WithDmIcmDB;
+                this.unpackMode = LvDataUnpackMode.WithDmLorbefenDB;
             }
         }
         /// <summary>
@@ -87,7 +87,7 @@ namespace CaldaRel.Data.Unpacker {
                 return;
             }
 
-            if (unpackMode == LvDataUnpackMode.WithDmIcmDB) {
+            if (unpackMode == LvDataUnpackMode.WithDmLorbefenDB) {
                 MemoryStream stream = new MemoryStream(lvIds);
                 beReader = new ByteBufferReader(stream, ByteOrder.BIG_ENDIAN);
                 // Integer division drops a trailing odd byte, so it is never read.
@@ -142,7 +142,7 @@ namespace CaldaRel.Data.Unpacker {
                 // isInit is set even when no id was accepted, so Unpack will run after any Add
                 // that did not throw.
                 this.isInit = true;
-            } else if (unpackMode == LvDataUnpackMode.WithoutDmIcmDB) {
+            } else if (unpackMode == LvDataUnpackMode.WithoutDmLorbefenDB) {
                 MemoryStream stream = new MemoryStream(lvIds);
                 beReader = new ByteBufferReader(stream, ByteOrder.BIG_ENDIAN);
                 // Each entry is taken as 4 bytes, yet only one 2-byte read is made per entry.

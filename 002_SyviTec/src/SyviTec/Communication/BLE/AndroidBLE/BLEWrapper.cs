@@ -21,6 +21,8 @@ using CaldaRel.Database.IcmDBHelper;
 using Java.Text;
 using Java.Util;
 using BleTimestampLogRecord = CommonLib.CaldaRel.Log.BleTimestampLogRecord;
+using IcmUuid = SyviTec.Communication.BLE.AndroidBLE.LorbefenUuid;
+using IcmNotificationProtocol = SyviTec.Communication.BLE.AndroidBLE.LorbefenNotificationProtocol;
 using Environment = System.Environment;
 #pragma warning disable CS0612
 
@@ -404,7 +406,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
         protected int mLvIdCount = 0;
         protected bool? mSettingResult = null;
 
-        protected CaldaRel.GesturePos mGesturePos = CaldaRel.GesturePos.Init;
+        protected CaldaRel.GesturePos mGesturePos = CaldaRel.GesturePos.NONE;
 
         protected bool mRWMemoryIsOK = false;
         protected float mRWMemoryResultValue = 0f;
@@ -1420,7 +1422,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
 
         public void InitGestureValue()
         {
-            mGesturePos = CaldaRel.GesturePos.Init;
+            mGesturePos = CaldaRel.GesturePos.NONE;
             mReadGestureValue = null;
         }
 
@@ -2069,39 +2071,39 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             mProtocolType = protocolType;
             switch (protocolType)
             {
-                case ProtocolType.GetLvItemId:
+                case ProtocolType.DATA_MONITOR_ITEM:
                     if (lvUnpacker == null)
                     {
                         lvUnpacker = new BleVdiDataUnpacker(null);
                     }
                     return SettingUuid(IcmUuid.DM_ITEM_SERVICE_UUID, IcmUuid.DM_ITEM_MULTIPLE_BLOCK_SEND, IcmUuid.DM_ITEM_MULTIPLE_BLOCK_RECV);
-                case ProtocolType.SendLvItemData:
+                case ProtocolType.DATA_MONITOR:
                     if (lvUnpacker == null)
                     {
                         lvUnpacker = new BleVdiDataUnpacker(null);
                     }
                     return SettingUuid(IcmUuid.DM_SERVICE_UUID, IcmUuid.DM_SEND_UUID, IcmUuid.DM_RECV_UUID);
-                case ProtocolType.Info:
+                case ProtocolType.INFO:
                     return SettingUuid(IcmUuid.INFO_SERVICE_UUID, IcmUuid.INFO_SEND_UUID, IcmUuid.INFO_RECV_UUID);
                 case ProtocolType.DTC:
                     return SettingUuid(IcmUuid.DTC_SERVICE_UUID, IcmUuid.DTC_MULTIPLE_BLOCK_SEND_UUID, IcmUuid.DTC_MULTIPLE_BLOCK_RECV_UUID);
-                case ProtocolType.Setting:
+                case ProtocolType.SETTING:
                     return SettingUuid(IcmUuid.SETTING_SERVICE_UUID, IcmUuid.SETTING_SEND_UUID, IcmUuid.SETTING_RECV_UUID);
-                case ProtocolType.Log:
+                case ProtocolType.LOG:
                     return SettingUuid(IcmUuid.LOG_SERVICE_UUID, IcmUuid.LOG_MULTIPLE_BLOCK_SEND_UUID, IcmUuid.LOG_MULTIPLE_BLOCK_RECV_UUID);
-                case ProtocolType.RW:
+                case ProtocolType.READ_WRITE_MEMORY:
                     return SettingUuid(IcmUuid.RW_SERVICE_UUID, IcmUuid.RW_SEND_UUID, IcmUuid.RW_RECV_UUID);
-                case ProtocolType.CustomizedRead:
+                case ProtocolType.CUSTOM_AND_GESTURE:
                     return SettingUuid(IcmUuid.CUSTOM_SERVICE_UUID, null, IcmUuid.CUSTOM_READ_UUID);
-                case ProtocolType.CustomizedWrite:
+                case ProtocolType.TEST_PRESENT:
                     return SettingUuid(IcmUuid.CUSTOM_SERVICE_UUID, IcmUuid.CUSTOM_WRITE_UUID, null);
-                case ProtocolType.CommandProtocol:
+                case ProtocolType.COMMAND:
                     return SettingUuid(CommandProtocol.ServiceUuid, CommandProtocol.WriteUuid, CommandProtocol.ReadUuid);
-                case ProtocolType.EcuExistCheck:
+                case ProtocolType.ECU_EXIST_CHECK:
                     return SettingUuid(IcmUuid.ECU_EXIST_CHECK_SERVICE_UUID, null, IcmUuid.ECU_EXIST_CHECK_READ_UUID);
-                case ProtocolType.DataLink:
+                case ProtocolType.DATA_LINK_J1939:
                     return SettingUuid(DataLinkProtocol.ServiceUuid,DataLinkProtocol.WriteUuid, DataLinkProtocol.ReadUuid);
-                case ProtocolType.IcmNotification:
+                case ProtocolType.LORBEFEN_NOTIFICATION:
                     return SettingUuid(IcmNotificationProtocol.ServiceUuid, IcmNotificationProtocol.WriteUuid, IcmNotificationProtocol.ReadUuid);
                 default:
                     return false;
@@ -2120,28 +2122,28 @@ namespace SyviTec.Communication.BLE.AndroidBLE
 
         protected void InitRawValue()
         {
-            if (mProtocolType == ProtocolType.Setting)
+            if (mProtocolType == ProtocolType.SETTING)
             {
                 InitSettingValue();
             }
-            else if (mProtocolType == ProtocolType.GetLvItemId)
+            else if (mProtocolType == ProtocolType.DATA_MONITOR_ITEM)
             {
                 InitLvIdValue();
                 InitLvIdCount();
             }
-            else if (mProtocolType == ProtocolType.SendLvItemData)
+            else if (mProtocolType == ProtocolType.DATA_MONITOR)
             {
                 InitLvDataValue();
             }
-            else if (mProtocolType == ProtocolType.Info)
+            else if (mProtocolType == ProtocolType.INFO)
             {
                 InitInfoValue();
             }
-            else if (mProtocolType == ProtocolType.Log)
+            else if (mProtocolType == ProtocolType.LOG)
             {
                 InitLogValue();
             }
-            else if (mProtocolType == ProtocolType.RW)
+            else if (mProtocolType == ProtocolType.READ_WRITE_MEMORY)
             {
                 InitRWMemoryValue();
             }
@@ -2149,15 +2151,15 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             {
                 InitDTCValue();
             }
-            else if(mProtocolType==ProtocolType.CommandProtocol)
+            else if(mProtocolType==ProtocolType.COMMAND)
             {
                 CommandProtocol.InitReadValue();
             }
-            else if (mProtocolType == ProtocolType.DataLink)
+            else if (mProtocolType == ProtocolType.DATA_LINK_J1939)
             {
                 DataLinkProtocol.InitReadValue();
             }
-            else if (mProtocolType == ProtocolType.IcmNotification)
+            else if (mProtocolType == ProtocolType.LORBEFEN_NOTIFICATION)
             {
                 IcmNotificationProtocol.InitReadValue();
             }
@@ -2210,7 +2212,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
 
                 lock (BLE_OP_LOCKER)
                 {
-                    if (mProtocolType == ProtocolType.Setting)
+                    if (mProtocolType == ProtocolType.SETTING)
                     {
                         if (GetReadValue() != null)
                         {
@@ -2224,7 +2226,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             }
                         }
                     }
-                    else if (mProtocolType == ProtocolType.GetLvItemId)
+                    else if (mProtocolType == ProtocolType.DATA_MONITOR_ITEM)
                     {
                         if (GetLvIdValue() != null && GetLvIdValue() != null)
                         {
@@ -2233,7 +2235,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             return recvLen;
                         }
                     }
-                    else if (mProtocolType == ProtocolType.SendLvItemData)
+                    else if (mProtocolType == ProtocolType.DATA_MONITOR)
                     {
                         // The unpacker is handed the command on every poll iteration until a reply
                         // arrives.
@@ -2245,7 +2247,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             return recvLen;
                         }
                     }
-                    else if (mProtocolType == ProtocolType.Info)
+                    else if (mProtocolType == ProtocolType.INFO)
                     {
                         if (GetInfoValue() != null)
                         {
@@ -2261,7 +2263,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             return recvLen;
                         }
                     }
-                    else if (mProtocolType == ProtocolType.CustomizedRead)
+                    else if (mProtocolType == ProtocolType.CUSTOM_AND_GESTURE)
                     {
                         if (GetGetsuteValue() != null)
                         {
@@ -2269,7 +2271,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             return recvLen;
                         }
                     }
-                    else if(mProtocolType==ProtocolType.CommandProtocol)
+                    else if(mProtocolType==ProtocolType.COMMAND)
                     {
                         if(this.CommandProtocol.ReadValue!=null)
                         {
@@ -2277,7 +2279,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             return recvLen;
                         }
                     }
-                    else if (mProtocolType == ProtocolType.DataLink)
+                    else if (mProtocolType == ProtocolType.DATA_LINK_J1939)
                     {
                         if(DataLinkProtocol.ReadValue!=null)
                         {
@@ -2285,7 +2287,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             return recvLen;
                         }
                     }
-                    else if (mProtocolType == ProtocolType.IcmNotification)
+                    else if (mProtocolType == ProtocolType.LORBEFEN_NOTIFICATION)
                     {
                         if(IcmNotificationProtocol.ReadValue!=null)
                         {
@@ -2477,14 +2479,14 @@ namespace SyviTec.Communication.BLE.AndroidBLE
 
                 lock (BLE_OP_LOCKER)
                 {
-                    if (mProtocolType == ProtocolType.Setting)
+                    if (mProtocolType == ProtocolType.SETTING)
                     {
                         if (GetSettingValue() != null)
                         {
                             return GetSettingValue().Clone() as byte[];
                         }
                     }
-                    else if (mProtocolType == ProtocolType.GetLvItemId)
+                    else if (mProtocolType == ProtocolType.DATA_MONITOR_ITEM)
                     {
                         if (GetLvIdValue() != null && GetLvIdValue() != null)
                         {
@@ -2492,7 +2494,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             return GetLvIdValue().Clone() as byte[];
                         }
                     }
-                    else if (mProtocolType == ProtocolType.SendLvItemData)
+                    else if (mProtocolType == ProtocolType.DATA_MONITOR)
                     {
                         lvUnpacker?.Setting(cmd);
 
@@ -2504,7 +2506,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             return GetLvDataValue().Clone() as byte[];
                         }
                     }
-                    else if (mProtocolType == ProtocolType.Info)
+                    else if (mProtocolType == ProtocolType.INFO)
                     {
                         if (GetInfoValue() != null)
                         {
@@ -2518,42 +2520,42 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             return GetDTCValue().Clone() as byte[];
                         }
                     }
-                    else if (mProtocolType == ProtocolType.CustomizedRead)
+                    else if (mProtocolType == ProtocolType.CUSTOM_AND_GESTURE)
                     {
                         if (GetGetsuteValue() != null)
                         {
                             return GetGetsuteValue().Clone() as byte[];
                         }
                     }
-                    else if (mProtocolType == ProtocolType.RW)
+                    else if (mProtocolType == ProtocolType.READ_WRITE_MEMORY)
                     {
                         if (GetRWMemoryValue() != null)
                         {
                             return GetRWMemoryValue().Clone() as byte[];
                         }
                     }
-                    else if (mProtocolType == ProtocolType.Log)
+                    else if (mProtocolType == ProtocolType.LOG)
                     {
                         if (GetLogValue() != null)
                         {
                             return GetLogValue().Clone() as byte[];
                         }
                     }
-                    else if (mProtocolType == ProtocolType.CommandProtocol)
+                    else if (mProtocolType == ProtocolType.COMMAND)
                     {
                         if(this.CommandProtocol.ReadValue!=null)
                         {
                             return this.CommandProtocol.ReadValue.Clone() as byte[];
                         }
                     }
-                    else if (mProtocolType == ProtocolType.DataLink)
+                    else if (mProtocolType == ProtocolType.DATA_LINK_J1939)
                     {
                         if (this.DataLinkProtocol.ReadValue != null)
                         {
                             return this.DataLinkProtocol.ReadValue.Clone() as byte[];
                         }
                     }
-                    else if (mProtocolType == ProtocolType.IcmNotification)
+                    else if (mProtocolType == ProtocolType.LORBEFEN_NOTIFICATION)
                     {
                         if(this.IcmNotificationProtocol.ReadValue!=null)
                         {
@@ -2790,10 +2792,10 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                             // A byte outside the known GesturePos values falls back to Init.
                             switch (mReadGestureValue[0])
                             {
-                                case (int)CaldaRel.GesturePos.Init: mGesturePos = CaldaRel.GesturePos.Init; break;
-                                case (int)CaldaRel.GesturePos.RightSlide: mGesturePos = CaldaRel.GesturePos.RightSlide; break;
-                                case (int)CaldaRel.GesturePos.LeftSlide: mGesturePos = CaldaRel.GesturePos.LeftSlide; break;
-                                default: mGesturePos = CaldaRel.GesturePos.Init; break;
+                                case (int)CaldaRel.GesturePos.NONE: mGesturePos = CaldaRel.GesturePos.NONE; break;
+                                case (int)CaldaRel.GesturePos.RIGHT: mGesturePos = CaldaRel.GesturePos.RIGHT; break;
+                                case (int)CaldaRel.GesturePos.LEFT: mGesturePos = CaldaRel.GesturePos.LEFT; break;
+                                default: mGesturePos = CaldaRel.GesturePos.NONE; break;
                             }
                             lvUnpacker.GesturePosValue = mGesturePos;
                         }
@@ -3022,7 +3024,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             if (mReadRWMemoryValue[0] == 0x62)
             {
                 MemoryStream memoryStream = new MemoryStream(mReadRWMemoryValue);
-                ByteBufferReader binaryReader = new ByteBufferReader(memoryStream, ByteOrder.BigEndian);
+                ByteBufferReader binaryReader = new ByteBufferReader(memoryStream, ByteOrder.BIG_ENDIAN);
                 binaryReader.ReadByte();
                 mRWMemoryResultValue = binaryReader.ReadSingle();
                 float ret = mRWMemoryResultValue;
@@ -3090,7 +3092,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             if (mReadRWMemoryValue[0] == 0x62)
             {
                 MemoryStream memoryStream = new MemoryStream(mReadRWMemoryValue);
-                ByteBufferReader binaryReader = new ByteBufferReader(memoryStream, ByteOrder.BigEndian);
+                ByteBufferReader binaryReader = new ByteBufferReader(memoryStream, ByteOrder.BIG_ENDIAN);
                 binaryReader.ReadByte();
                 mRWMemoryResultValue = binaryReader.ReadSingle();
                 float ret = mRWMemoryResultValue;
@@ -3151,8 +3153,8 @@ namespace SyviTec.Communication.BLE.AndroidBLE
 
                 MemoryStream writeMemoryStream = new MemoryStream(mCurrentCmd);
                 MemoryStream memoryStream = new MemoryStream(mReadRWMemoryValue);
-                ByteBufferReader writeBinaryReader = new ByteBufferReader(writeMemoryStream, ByteOrder.BigEndian);
-                ByteBufferReader binaryReader = new ByteBufferReader(memoryStream, ByteOrder.BigEndian);
+                ByteBufferReader writeBinaryReader = new ByteBufferReader(writeMemoryStream, ByteOrder.BIG_ENDIAN);
+                ByteBufferReader binaryReader = new ByteBufferReader(memoryStream, ByteOrder.BIG_ENDIAN);
                 var singleValueRecv = (mReadRWMemoryValue.Length - 1) / 4;
                 writeBinaryReader.ReadByte();
                 binaryReader.ReadByte();
@@ -3588,7 +3590,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             byte[] rawValue = null;
             if (IsConnected)
             {
-                Setting(ProtocolType.Setting);
+                Setting(ProtocolType.SETTING);
                 rawValue = SendAndReadDataAsync(cmd).Result;
             }
             return rawValue;
@@ -3604,7 +3606,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                 // them to 0.
                 VdiCommand.GetDMItemMultiBlockIdCmd[0] = 0;
                 VdiCommand.GetDtcItemMultiBlockIdCmd[0] = 0;
-                Setting(ProtocolType.Setting);
+                Setting(ProtocolType.SETTING);
                 var rawValue = CommunicationSettingService(VdiCommand.InitCmd);
                 recvLen = rawValue == null ? -1 : rawValue.Length;
                 if (recvLen > 0)
@@ -3882,7 +3884,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             }
             mlvItemIdDict.Clear();
             lvItemRawValuesDict.Clear();
-            Setting(ProtocolType.GetLvItemId);
+            Setting(ProtocolType.DATA_MONITOR_ITEM);
             var rawValue = SendAndReadDataAsync(VdiCommand.GetDMItemMultiBlockIdCmd).Result;
             recvLen = rawValue == null ? -1 : rawValue.Length;
             var countOfBlocks = 0;
@@ -3953,7 +3955,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             }
 
             MemoryStream memoryStream = new MemoryStream(allLvIdsRawDatas);
-            ByteBufferReader binaryReader = new ByteBufferReader(memoryStream, ByteOrder.BigEndian);
+            ByteBufferReader binaryReader = new ByteBufferReader(memoryStream, ByteOrder.BIG_ENDIAN);
 
             int dataLen = allLvIdsRawDatas.Length;
             int range = dataLen / 4;
@@ -4016,7 +4018,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             // is at most 20 bytes.
             var blockLvItems = lvItemIdList.ChunkBy(10);
             byte[] cmd = null;
-            Setting(ProtocolType.SendLvItemData);
+            Setting(ProtocolType.DATA_MONITOR);
             if (lvUnpacker == null)
             {
                 lvUnpacker = new BleVdiDataUnpacker(null);
@@ -4033,7 +4035,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                 var lvItemId = blockLvItems[i];
                 using (MemoryStream memoryStream = new MemoryStream(lvItemId.Count))
                 {
-                    ByteBufferWriter binaryWriter = new ByteBufferWriter(memoryStream, ByteOrder.BigEndian);
+                    ByteBufferWriter binaryWriter = new ByteBufferWriter(memoryStream, ByteOrder.BIG_ENDIAN);
                     foreach (uint id in lvItemId)
                     {
                         binaryWriter.Write((short)id);

@@ -8,6 +8,7 @@ using Exception = System.Exception;
 using SyviTec.Communication.BLE;
 using System.Collections.Generic;
 using System.Linq;
+using LorbefenNotificationProtocolCmdFactory = IcmNotificationProtocolCmdFactory;
 
 namespace SyviTec.Communication.BLE.AndroidBLE
 {
@@ -69,7 +70,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
 
             // Update Communication Protocol
             WriteValue = cmd.Clone() as byte[];
-            BLEPeripheral.Setting(ProtocolType.CommandType);
+            BLEPeripheral.Setting(ProtocolType.COMMAND);
             // Blocks the calling thread on the asynchronous send until the reply arrives.
             ReadValue = BLEPeripheral.SendAndReadDataAsync(WriteValue).Result;
 
@@ -236,7 +237,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             WriteValue = cmd.Clone() as byte[];
             // Differs from CommandProtocol only in the protocol type set on the peripheral before
             // sending.
-            BLEPeripheral.Setting(ProtocolType.MultiBlockDataReadType);
+            BLEPeripheral.Setting(ProtocolType.DATA_LINK_J1939);
             ReadValue = BLEPeripheral.SendAndReadDataAsync(WriteValue).Result;
 
             if (ReadValue.Length == 0) return -1;
@@ -588,7 +589,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             this.InitVariables();
 
             WriteValue = cmd.Clone() as byte[];
-            BLEPeripheral.Setting(ProtocolType.LorbefenDTCInfoInterfaceType);
+            BLEPeripheral.Setting(ProtocolType.LORBEFEN_NOTIFICATION);
             int recv = 1;
             // The factory may split one command into several packets; a null or empty result
             // returns -1 without sending anything.

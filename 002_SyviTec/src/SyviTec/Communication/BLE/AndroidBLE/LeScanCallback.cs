@@ -2,11 +2,10 @@ using Android.App;
 using Android.Bluetooth;
 using Android.Bluetooth.LE;
 using Android.Util;
-using Android.Views;
 using Android.Widget;
-using Java.Util.Concurrent.Locks;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Activity = Android.App.Activity;
 
 namespace SyviTec.Communication.BLE.AndroidBLE
 {

@@ -1,14 +1,8 @@
 using Android.Bluetooth;
 using Android.Bluetooth.LE;
 using Android.Content;
-using Android.Runtime;
 using CommonLib;
-using CommonLib.BleListGatt;
-using CommonLib.Communication.Request;
-using CommonLib.Utility;
 using Java.Util;
-using Java.Util.Concurrent;
-using Java.Util.Concurrent.Locks;
 using System.Collections.Generic;
 
 namespace SyviTec.Communication.BLE.AndroidBLE

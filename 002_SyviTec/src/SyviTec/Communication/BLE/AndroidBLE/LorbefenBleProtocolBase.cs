@@ -178,7 +178,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             if (BLEPeripheral == null) return -1;
 
             WriteValue = cmd.Clone() as byte[];
-            BLEPeripheral.Setting(ProtocolType.CommandType);
+            BLEPeripheral.Setting(ProtocolType.COMMAND);
             // The caller's array is sent as given, while WriteValue holds a copy of it.
             ReadValue = BLEPeripheral.SendAndReadDataAsync(cmd).Result;
             if ( ReadValue == null || ReadValue.Length == 0 ) return -1; 

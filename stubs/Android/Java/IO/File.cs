@@ -1,0 +1,51 @@
+// Stand-in for java.io.File, FileOutputStream and IOException (Mono.Android Java.IO), over the local file system.
+namespace Java.IO
+{
+    public class File : Java.Lang.Object
+    {
+        public static readonly string Separator = "/";
+
+        public string Path { get; }
+
+        public File(string path) { Path = path; }
+
+        public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
+
+        public bool Mkdirs()
+        {
+            if (Exists()) { return false; }
+            System.IO.Directory.CreateDirectory(Path);
+            return true;
+        }
+
+        public override string ToString() => Path;
+    }
+
+    public class IOException : Java.Lang.Exception
+    {
+        public IOException(string message) : base(message) { }
+    }
+
+    public class FileNotFoundException : IOException
+    {
+        public FileNotFoundException(string message) : base(message) { }
+    }
+
+    public class FileOutputStream : Java.Lang.Object
+    {
+        private readonly System.IO.FileStream stream;
+
+        public FileOutputStream(File file, bool append)
+        {
+            try { stream = new System.IO.FileStream(file.Path, append ? System.IO.FileMode.Append : System.IO.FileMode.Create); }
+            catch (System.IO.IOException e) { throw new FileNotFoundException(file.Path + ": " + e.Message); }
+            catch (System.UnauthorizedAccessException e) { throw new FileNotFoundException(file.Path + ": " + e.Message); }
+        }
+
+        public void Write(byte[] buffer) { stream.Write(buffer, 0, buffer.Length); }
+
+        public void Flush() { stream.Flush(); }
+
+        public void Close() { stream.Dispose(); }
+    }
+}
