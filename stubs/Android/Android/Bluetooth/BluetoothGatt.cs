@@ -55,6 +55,7 @@ namespace Android.Bluetooth
                 }
                 dongle.Connected();
                 State = ProfileState.Connected;
+                new Thread(Stream) { IsBackground = true, Name = "GattStream" }.Start();
                 callback.OnConnectionStateChange(this, GattStatus.Success, ProfileState.Connected);
             });
         }
@@ -115,12 +116,27 @@ namespace Android.Bluetooth
                 {
                     // One connection interval passes before the peripheral's notification arrives.
                     Thread.Sleep(DongleStandIn.NotifyLatencyMillis);
-                    BluetoothGattCharacteristic notifyCh = dongle.Characteristic(uuid);
-                    if (notifyCh == null || State != ProfileState.Connected || !IsNotifying(notifyCh)) { continue; }
-                    notifyCh.SetValue(reply);
-                    callback.OnCharacteristicChanged(this, notifyCh);
+                    Notify(uuid, reply);
                 }
             });
+        }
+
+        private void Notify(Java.Util.UUID uuid, byte[] value)
+        {
+            BluetoothGattCharacteristic notifyCh = dongle.Characteristic(uuid);
+            if (notifyCh == null || State != ProfileState.Connected || !IsNotifying(notifyCh)) { return; }
+            notifyCh.SetValue(value);
+            callback.OnCharacteristicChanged(this, notifyCh);
+        }
+
+        /// <summary> While connected, the dongle's live-data stream is notified every 100 ms. </summary>
+        private void Stream()
+        {
+            while (State == ProfileState.Connected && !queue.IsAddingCompleted)
+            {
+                Thread.Sleep(100);
+                foreach ((Java.Util.UUID uuid, byte[] value) in dongle.Stream()) { Post(() => Notify(uuid, value)); }
+            }
         }
 
         public bool WriteDescriptor(BluetoothGattDescriptor descriptor)

@@ -60,7 +60,7 @@ namespace Android.Bluetooth
 
         internal List<BluetoothDevice> KnownDevices() { lock (devices) { return devices.Values.ToList(); } }
 
-        /// <summary> Reports the dongle's advertisement every 100 ms on a background thread until StopLeScan. </summary>
+        /// <summary> Reports the dongle's advertisement at once and then every 100 ms on a background thread until StopLeScan. </summary>
         public bool StartLeScan(ILeScanCallback callback)
         {
             if (!IsEnabled) { return false; }
@@ -69,10 +69,10 @@ namespace Android.Bluetooth
             {
                 while (true)
                 {
-                    Thread.Sleep(100);
                     lock (scans) { if (!scans.Contains(callback)) { return; } }
                     DongleStandIn dongle = DongleStandIn.Current;
                     if (dongle != null) { callback.OnLeScan(GetRemoteDevice(dongle.Address), dongle.Rssi, new byte[0]); }
+                    Thread.Sleep(100);
                 }
             }) { IsBackground = true, Name = "LeScan" }.Start();
             return true;

@@ -45,6 +45,9 @@ namespace Android.Bluetooth
         private List<byte> writePayload;
         private List<byte[]> readBlocks;
 
+        // Live data (f100): the last answered request's replies repeat until the app writes FF FF.
+        private List<byte[]> stream;
+
         public DongleStandIn(string path)
         {
             foreach (string raw in File.ReadAllLines(path))
@@ -116,6 +119,7 @@ namespace Android.Bluetooth
                 writeBlocks = 0;
                 writePayload = null;
                 readBlocks = null;
+                stream = null;
             }
         }
 
@@ -136,8 +140,14 @@ namespace Android.Bluetooth
             lock (this)
             {
                 replies = service == 0xfa00 ? DataLink(value) : table.TryGetValue((service, Key(value)), out var r) ? r : new List<byte[]>();
+                if (service == 0xf100 && (replies.Count > 0 || Key(value) == "FF-FF")) { stream = replies.Count > 0 && Key(value) != "FF-FF" ? replies : null; }
             }
             return replies.Select(r => (notify, r)).ToList();
+        }
+
+        internal List<(UUID, byte[])> Stream()
+        {
+            lock (this) { return stream == null ? new List<(UUID, byte[])>() : stream.Select(r => (Vendor(0xf102), r)).ToList(); }
         }
 
         /// <summary>

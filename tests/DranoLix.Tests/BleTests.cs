@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Android.App;
+using Android.Bluetooth;
+using Android.OS;
+using CommonLib.CaldaRel.Communication.BLE;
+using CommonLib.CaldaRel.Data;
+using SyviTec.Communication.BLE;
+using SyviTec.Communication.BLE.AndroidBLE;
+using Xunit;
+
+namespace DranoLix.Tests
+{
+    /// <summary> One BLEWrapper scanned and connected to the stand-in dongle, with a main looper running. </summary>
+    public class BleFixture
+    {
+        public readonly BLEWrapper Ble;
+        public readonly BleDeviceInfo Info = new BleDeviceInfo();
+        public readonly string FoundName;
+
+        public BleFixture()
+        {
+            var looperReady = new ManualResetEventSlim();
+            new Thread(() => { Looper.PrepareMainLooper(); looperReady.Set(); Looper.Loop(); }) { IsBackground = true }.Start();
+            looperReady.Wait();
+
+            string file = Path.Combine(Path.GetTempPath(), "ble-test-dongle.txt");
+            File.WriteAllLines(file, new[]
+            {
+                "name V.Dialogue_BLE_T1", "address 00:80:E1:00:00:07", "2A25 SN7", "2A26 C21", "2A28 1.05,2",
+                "f300 10 01 AA 55 -> 01",
+                "f200 0F 44 -> 00 01",
+                "f100 00 01 00 02 -> 00 00 00 03 45 3B 80 00 42 B4 00 00",
+                "fa00 F0 0F 3F -> 00 31 48 47 43 4D 38 32 36 33 33 41 30 30 34 33 35 32",
+            });
+            DongleStandIn.DeviceFile = file;
+
+            Ble = new BLEWrapper(new Activity(), "V.Dialogue_BLE_");
+            Ble.BindBleDeviceInfo(Info);
+            Ble.BLEConnectOverTime = () => { };
+            Ble.BLEDiscoveredDeviceAction = (name, mac, rssi) => { };
+            if (Ble.GetPeripheralAwait())
+            {
+                FoundName = Ble.DeviceName;
+                Ble.Connect();
+                Wait(() => Ble.IsConnected, 10000);
+            }
+        }
+
+        public static bool Wait(Func<bool> done, int millis)
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            while (!done()) { if (sw.ElapsedMilliseconds > millis) { return false; } Thread.Sleep(5); }
+            return true;
+        }
+    }
+
+    public class BleTests : IClassFixture<BleFixture>
+    {
+        private readonly BLEWrapper ble;
+        private readonly BleFixture fixture;
+
+        public BleTests(BleFixture fixture)
+        {
+            this.fixture = fixture;
+            ble = fixture.Ble;
+        }
+
+        [Fact]
+        public void ScanFindsTheDongleByNameAndConnectDiscoversItsServices()
+        {
+            Assert.Equal("V.Dialogue_BLE_T1", fixture.FoundName);
+            Assert.True(ble.IsConnected);
+            Assert.Equal("V.Dialogue_BLE_T1", fixture.Info.DeviceName);
+            Assert.Contains(ble.GetServices(), s => s.Uuid.Equals(LorbefenUuid.SETTING_SERVICE_UUID));
+        }
+
+        [Fact]
+        public void SettingHandshakeIsAnsweredOk()
+        {
+            Assert.True(ble.InitCommunication());
+            Assert.Equal(new byte[] { 0x01 }, ble.GetSettingValue());
+        }
+
+        [Fact]
+        public void InfoReadGivesTheEcuId()
+        {
+            Assert.True(ble.Setting(ProtocolType.INFO));
+            Assert.Equal(new byte[] { 0x00, 0x01 }, ble.SendAndReadDataAsync(VdiCommand.GetEcuIdCmd).Result);
+        }
+
+        [Fact]
+        public void LiveDataReplyIsDecodedWithTheFirmwaresMaskWidth()
+        {
+            ble.ReadFirmwareRevision();
+            Assert.True(BleFixture.Wait(() => ble.FirmwareMajorVersion == 'C', 2000));
+            ConcurrentDictionary<int, float> values = null;
+            ble.GetLvDataAction = v => values = v;
+
+            Assert.True(ble.SendLvData(new List<uint> { 1, 2 }));
+            Assert.True(BleFixture.Wait(() => values != null && values.Count == 2, 1000));
+            Assert.Equal(3000f, values[1]);
+            Assert.Equal(90f, values[2]);
+            ble.SendAndReadDataAsync(VdiCommand.StopLVCmd).Wait();
+        }
+
+        [Fact]
+        public void DataLinkReadOfTheVinIsUnframed()
+        {
+            DataLinkProtocol dlp = ble.DataLinkProtocol;
+            Assert.True(ble.Setting(ProtocolType.DATA_LINK_J1939));
+            RemoteDiagnositcVdiCommand.Build(new byte[] { 0xF0, 0x0F, 0x3F }, RemoteDiagnositcVdiCommand.Mode.Send);
+            Assert.Equal(new byte[] { 0x91, 0x01, 0x01 }, ble.SendAndReadDataAsync(RemoteDiagnositcVdiCommand.SendCommand).Result);
+            Assert.Equal(1, ble.SendDataAsync(RemoteDiagnositcVdiCommand.SendDataValues[0].ToArray()).Result);
+
+            Assert.True(BleFixture.Wait(() => dlp.ReadValue != null && dlp.ReadValue[0] == 0x90, 1000));
+            Assert.Equal(1, ble.SendDataAsync(new byte[] { 0x91, (byte)dlp.RecvTotalBlockCount, 0x01 }).Result);
+            Assert.True(BleFixture.Wait(() => dlp.IsReadCompleted, 1000));
+            Assert.Equal("1HGCM82633A004352", Encoding.ASCII.GetString(dlp.AllRecvDataBytes.Skip(1).ToArray()));
+        }
+
+        [Fact]
+        public void RequestTheDongleDoesNotAnswerTimesOutWithNull()
+        {
+            Assert.True(ble.Setting(ProtocolType.INFO));
+            Assert.Null(ble.SendAndReadDataAsync(new byte[] { 0x0F, 0x77 }).Result);
+            Assert.Null(ble.GetInfoValue());
+        }
+    }
+}
