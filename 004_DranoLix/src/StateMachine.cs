@@ -720,7 +720,7 @@ public class StateMachine : MonitorModel
                     {
                         BLEComModel.SetScanTimeout(5000);
                     }
-                    ret = BLEComModel.ComProcess(CommMode.SCAN_DEVICE);
+                    ret = BLEComModel.ComProcess(CommMode.BLE_INIT);
 
                     if (ret > 0)
                     {
@@ -756,7 +756,7 @@ public class StateMachine : MonitorModel
 
                     Status = StateMachineStatus.MSG_DEVICE_ONLY_CONNECT;
 
-                    int ret = BLEComModel.ComProcess(CommMode.READ_CONNECT_ONLY);
+                    int ret = BLEComModel.ComProcess(CommMode.CONNECT);
                     if (ret > 0 || BLEComModel.IsConnected)
                     {
                         myDebug.WriteLine("DeviceConnectCount : {0} ", DeviceConnectCount++);
@@ -784,7 +784,7 @@ public class StateMachine : MonitorModel
                         break;
                     }
 
-                    int ret = BLEComModel.ComProcess(CommMode.READ_INFO);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_INIT);
                     if (BLEComModel.SettingResultValue == true)
                     {
                         IsCommunicationInited = true;
@@ -863,7 +863,7 @@ public class StateMachine : MonitorModel
             case StateMachineStatus.MSG_SETTING_RESET_MEMORY:
                 {
                     Status = StateMachineStatus.MSG_SETTING_RESET_MEMORY;
-                    int ret = BLEComModel.ComProcess(CommMode.RESRT_MEMORY);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_RESET_MEMORY);
                     if (ret > 0)
                     {
                         myDebug.WriteLine("Reset Memory Cmd OK.");
@@ -900,7 +900,7 @@ public class StateMachine : MonitorModel
                 {
                     Status = StateMachineStatus.MSG_SETTING_MODEL_CODE;
                     BLEComModel.SettingCmd(VdiCommand.GetEcuIdCmd);
-                    int ret = BLEComModel.ComProcess(CommMode.GET_LV_DATA);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_INFO);
                     if (ret > 0)
                     {
                         byte[] bytes = BLEComModel.InfoValue;
@@ -917,7 +917,7 @@ public class StateMachine : MonitorModel
                 {
                     Status = StateMachineStatus.MSG_SETTING_ECU_INFO;
                     BLEComModel.SettingCmd(VdiCommand.GetVINCmd);
-                    int ret = BLEComModel.ComProcess(CommMode.GET_LV_DATA);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_INFO);
                     // Fewer than 3 bytes but more than 0 matches neither branch, so the same step
                     // is queued again.
                     if (ret >= 3)
@@ -966,7 +966,7 @@ public class StateMachine : MonitorModel
                 {
                     Status = StateMachineStatus.MSG_SETTING_FUEL_CONSUMPTION;
                     BLEComModel.SettingCmd(VdiCommand.GetFuelConsumptionCmd);
-                    int ret = BLEComModel.ComProcess(CommMode.GET_LV_DATA);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_INFO);
                     if (ret > 0)
                     {
                         mDataModel.ConvertInfoValue2FuelConsumption();
@@ -982,7 +982,7 @@ public class StateMachine : MonitorModel
             case StateMachineStatus.MSG_SETTING_ECU_INFO_AND_DATABASE_OK:
                 {
                     Status = StateMachineStatus.MSG_SETTING_ECU_INFO_AND_DATABASE_OK;
-                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_INIT);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_LV_ID);
 
                     if (ret > 0)
                     {
@@ -1205,7 +1205,7 @@ public class StateMachine : MonitorModel
             case StateMachineStatus.MSG_SETTING_MONITTOR_DATA:
                 {
                     Status = StateMachineStatus.MSG_SETTING_MONITTOR_DATA;
-                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_DM);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_LV_VALUE);
                     if (ret > 0)
                     {
                         Status = StateMachineStatus.MSG_UI_CloseAlertDialog;
@@ -1241,7 +1241,7 @@ public class StateMachine : MonitorModel
                             break;
                         }
 
-                        if (BLEComModel.ComProcess(CommMode.READ_DTC) > 0)
+                        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_DTC) > 0)
                         {
                             if (UIModel.CurrentPage == Page.DtcPage || UIModel.CurrentPage == Page.DataMonitorMode)
                             {
@@ -1272,7 +1272,7 @@ public class StateMachine : MonitorModel
             case StateMachineStatus.MSG_SETTING_ACTUATOR_MODE:
                 {
                     Status = StateMachineStatus.MSG_SETTING_ACTUATOR_MODE;
-                    int ret = BLEComModel.ComProcess(CommMode.VALVE_TEST_MODE);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_ACT_VALVE);
                     if (ret > 0)
                     {
                         Status = StateMachineStatus.MSG_UI_CloseAlertDialog;
@@ -1308,7 +1308,7 @@ public class StateMachine : MonitorModel
                 {
                     Status = StateMachineStatus.COMMUNICATION_START0_100;
                     BLEComModel.SettingCmd(VdiCommand.Setting0_100_ON);
-                    if (BLEComModel.ComProcess(CommMode.COMMON) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_SETTING) > 0)
                     {
                         if (BLEComModel.SettingResultValue == true)
                         {
@@ -1329,7 +1329,7 @@ public class StateMachine : MonitorModel
                 {
                     Status = StateMachineStatus.COMMUNICATION_STOP0_100;
                     BLEComModel.SettingCmd(VdiCommand.Setting0_100_OFF);
-                    if (BLEComModel.ComProcess(CommMode.COMMON) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_SETTING) > 0)
                     {
                         if (BLEComModel.SettingResultValue == true)
                         {
@@ -1347,7 +1347,7 @@ public class StateMachine : MonitorModel
                 {
                     Status = StateMachineStatus.COMMUNICATION_START0_400;
                     BLEComModel.SettingCmd(VdiCommand.Setting0_400_ON);
-                    if (BLEComModel.ComProcess(CommMode.COMMON) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_SETTING) > 0)
                     {
                         if (BLEComModel.SettingResultValue == true)
                         {
@@ -1366,7 +1366,7 @@ public class StateMachine : MonitorModel
                 {
                     Status = StateMachineStatus.COMMUNICATION_STOP0_400;
                     BLEComModel.SettingCmd(VdiCommand.Setting0_400_OFF);
-                    if (BLEComModel.ComProcess(CommMode.COMMON) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_SETTING) > 0)
                     {
                         if (BLEComModel.SettingResultValue == true)
                         {
@@ -1401,7 +1401,7 @@ public class StateMachine : MonitorModel
                         BLEComModel.SettingCmd(VdiCommand.ClearDtcCmd);
                         // A failed clear re-queues itself, so it keeps retrying until the device
                         // confirms.
-                        if (BLEComModel.ComProcess(CommMode.COMMON) > 0)
+                        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_SETTING) > 0)
                         {
                             if (BLEComModel.SettingResultValue == true)
                             {
@@ -1421,7 +1421,7 @@ public class StateMachine : MonitorModel
             case StateMachineStatus.COMMUNICATION_TestPresent:
                 {
                     Status = StateMachineStatus.COMMUNICATION_TestPresent;
-                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_TestPresent);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_TEST_PRESENT);
 
                     if (ret > 0)
                     {
@@ -1468,7 +1468,7 @@ public class StateMachine : MonitorModel
 
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
 
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_SunModeBrightness Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1489,7 +1489,7 @@ public class StateMachine : MonitorModel
                     writeMemoryKeyValues.Add(201, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
 
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_NightModeBrightness Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1511,7 +1511,7 @@ public class StateMachine : MonitorModel
 
                     writeMemoryKeyValues.Add(202, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_ValveNormalMode Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1531,7 +1531,7 @@ public class StateMachine : MonitorModel
                     float wmVal = ((SettingFragment)mFragmentTable["settingFragment"]).GetAutoMode1RpmText();
                     writeMemoryKeyValues.Add(0x01, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_ValveAutoMode1RpmSetting Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1551,7 +1551,7 @@ public class StateMachine : MonitorModel
                     float wmVal = ((SettingFragment)mFragmentTable["settingFragment"]).GetAutoMode2RpmText();
                     writeMemoryKeyValues.Add(0x04, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_ValveAutoMode2RpmSetting Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1571,7 +1571,7 @@ public class StateMachine : MonitorModel
                     float wmVal = ((SettingFragment)mFragmentTable["settingFragment"]).GetAutoMode3RpmText();
                     writeMemoryKeyValues.Add(0x07, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_ValveAutoMode3RpmSetting Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1591,7 +1591,7 @@ public class StateMachine : MonitorModel
                     float wmVal = ((SettingFragment)mFragmentTable["settingFragment"]).GetAutoMode1TpsText();
                     writeMemoryKeyValues.Add(0x02, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_ValveAutoMode1TpsSetting Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1611,7 +1611,7 @@ public class StateMachine : MonitorModel
                     float wmVal = ((SettingFragment)mFragmentTable["settingFragment"]).GetAutoMode2TpsText();
                     writeMemoryKeyValues.Add(0x05, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_ValveAutoMode2TpsSetting Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1631,7 +1631,7 @@ public class StateMachine : MonitorModel
                     float wmVal = ((SettingFragment)mFragmentTable["settingFragment"]).GetAutoMode3TpsText();
                     writeMemoryKeyValues.Add(0x08, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_ValveAutoMode3TpsSetting Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1651,7 +1651,7 @@ public class StateMachine : MonitorModel
                     float wmVal = ((SettingFragment)mFragmentTable["settingFragment"]).GetAutoMode1DelaytimeText();
                     writeMemoryKeyValues.Add(0x03, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_ValveAutoMode1DelayTimeSetting Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1671,7 +1671,7 @@ public class StateMachine : MonitorModel
                     float wmVal = ((SettingFragment)mFragmentTable["settingFragment"]).GetAutoMode2DelaytimeText();
                     writeMemoryKeyValues.Add(0x06, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_ValveAutoMode2DelayTimeSetting Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1691,7 +1691,7 @@ public class StateMachine : MonitorModel
                     float wmVal = ((SettingFragment)mFragmentTable["settingFragment"]).GetAutoMode3DelaytimeText();
                     writeMemoryKeyValues.Add(0x09, wmVal);
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("WriteMemory_ValveAutoMode3DelayTimeSetting Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1721,7 +1721,7 @@ public class StateMachine : MonitorModel
 
                     Status = StateMachineStatus.Communication_WriteMemory_For_ClearFuel;
                     BLEComModel.SettingCmd(VdiCommand.WriteMemory_ClearFuel);
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         Status = StateMachineStatus.MSG_UI_CloseAlertDialog;
                     }
@@ -1741,7 +1741,7 @@ public class StateMachine : MonitorModel
 
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
 
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("Communication_WriteMemory_For_ClearODO Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1762,7 +1762,7 @@ public class StateMachine : MonitorModel
 
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
 
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("Communication_WriteMemory_For_SettingODO Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1783,7 +1783,7 @@ public class StateMachine : MonitorModel
 
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
 
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("Communication_WriteMemory_For_ClearTrip Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1804,7 +1804,7 @@ public class StateMachine : MonitorModel
 
                     BLEComModel.SettingCmd(VdiCommand.SettingWriteMemoryCommand(writeMemoryKeyValues));
 
-                    if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
                     {
                         myDebug.WriteLine("Communication_WriteMemory_For_SettingTrip Cmd OK. Write Value : {0}", wmVal);
                     }
@@ -1933,7 +1933,7 @@ public class StateMachine : MonitorModel
                         }
                     }
 
-                    int ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Write);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_WRITE);
                     if (ret > 0)
                     {
                         Status = StateMachineStatus.Communication_Remote_Diagnostic_Read_Process;
@@ -1967,7 +1967,7 @@ public class StateMachine : MonitorModel
                     Status = StateMachineStatus.Communication_Remote_Diagnostic_Read_Process;
                     BLEComModel.IsStartJ1939DataLinkProtocol = true;
 
-                    int ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Read);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_READ);
                     if (ret > 0)
                     {
                         // With the broker relay on, each reply goes back to the broker; without
@@ -2008,7 +2008,7 @@ public class StateMachine : MonitorModel
                         break;
                     }
 
-                    int ret = BLEComModel.ComProcess(CommMode.MSG_DEVICE_READ_RECORD_MODE_OK);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_EXIT);
                     if (BLEComModel.SettingResultValue == true)
                     {
                         myDebug.WriteLine("Remote Diagnostic Exit Cmd OK.");
@@ -2035,12 +2035,12 @@ public class StateMachine : MonitorModel
                     byte[] ecuIdsReqValues = { 0xF0, 0x0F, 0x44 };
                     BLEComModel.SettingCmd(ecuIdsReqValues);
 
-                    int ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Write);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_WRITE);
 
                     if (ret > 0)
                     {
                         myDebug.WriteLine("Communication_AllEcuId_With_J1939_Protocol Write Cmd OK.");
-                        ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Read);
+                        ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_READ);
                         if (ret > 0)
                         {
                             myDebug.WriteLine("Communication_AllEcuId_With_J1939_Protocol Read Cmd OK.");
@@ -2091,12 +2091,12 @@ public class StateMachine : MonitorModel
 
                     BLEComModel.SettingCmd(vinReqValues);
 
-                    int ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Write);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_WRITE);
 
                     if (ret > 0)
                     {
                         myDebug.WriteLine("Communication_VIN_With_J1939_Protocol Write Cmd OK.");
-                        ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Read);
+                        ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_READ);
                         if (ret > 0)
                         {
                             myDebug.WriteLine("Communication_VIN_With_J1939_Protocol Read Cmd OK.");
@@ -2180,12 +2180,12 @@ public class StateMachine : MonitorModel
                     for (int i = 0; i < ecuInfoCmdCombinations.Count; ++i)
                     {
                         BLEComModel.SettingCmd(ecuInfoCmdCombinations[i]);
-                        ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Write);
+                        ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_WRITE);
 
                         if (ret > 0)
                         {
                             myDebug.WriteLine("Communication_EcuInfos_With_J1939DataLink_Protocol Write Cmd OK.");
-                            ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Read);
+                            ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_READ);
 
                             if (ret > 0)
                             {
@@ -2340,12 +2340,12 @@ public class StateMachine : MonitorModel
                     for (int i = 0; i < vehicleInfoCmdCombinations.Count; ++i)
                     {
                         BLEComModel.SettingCmd(vehicleInfoCmdCombinations[i]);
-                        ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Write);
+                        ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_WRITE);
 
                         if (ret > 0)
                         {
                             myDebug.WriteLine("Communication_VehicleInfos_With_J1939_Protocol Write Cmd OK.");
-                            ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Read);
+                            ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_READ);
 
                             if (ret > 0)
                             {
@@ -2509,12 +2509,12 @@ public class StateMachine : MonitorModel
                         {
                             byte[] VinCmd = motorVinData.CmdByteValue;
                             BLEComModel.SettingCmd(VinCmd);
-                            ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Write);
+                            ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_WRITE);
 
                             if (ret > 0)
                             {
                                 myDebug.WriteLine("Communication_VehicleInfos_With_J1939_Protocol Write Cmd OK.");
-                                ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Read);
+                                ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_READ);
 
                                 if (ret > 0)
                                 {
@@ -2602,12 +2602,12 @@ public class StateMachine : MonitorModel
 
                         byte[] dtcCmd = DataModel.CurrentDtcCmd;
                         BLEComModel.SettingCmd(dtcCmd);
-                        int ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Write);
+                        int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_WRITE);
 
                         if (ret > 0)
                         {
                             myDebug.WriteLine("Communication_DTC_With_J1939DataLink_Protocol Write Cmd OK.");
-                            ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Read);
+                            ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_READ);
 
                             if (ret > 0)
                             {
@@ -2784,12 +2784,12 @@ public class StateMachine : MonitorModel
                         DataModel.CurrentClearDtcCmdId = dtcCmdId;
                         byte[] dtcClearCmd = DataModel.CurrentClearDtcCmd;
                         BLEComModel.SettingCmd(dtcClearCmd);
-                        int ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Write);
+                        int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_WRITE);
 
                         if (ret > 0)
                         {
                             myDebug.WriteLine("Communication_Clear_DTC_With_J1939DataLink_Protocol Write Cmd OK.");
-                            ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Read);
+                            ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_READ);
 
                             if (ret > 0)
                             {
@@ -2855,12 +2855,12 @@ public class StateMachine : MonitorModel
                     RecordModeTimeSettingCmd[8] = (byte)(now.Second);
 
                     BLEComModel.SettingCmd(RecordModeTimeSettingCmd);
-                    int ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Write);
+                    int ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_WRITE);
 
                     if (ret > 0)
                     {
                         myDebug.WriteLine("Communication_Set_Record_Mode_Time_With_J1939DataLink_Protocol Write Cmd OK.");
-                        ret = BLEComModel.ComProcess(CommMode.Communication_Remote_Diagnostic_Read);
+                        ret = BLEComModel.ComProcess(CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_READ);
 
                         if (ret > 0)
                         {
@@ -3195,7 +3195,7 @@ public class StateMachine : MonitorModel
         Status = StateMachineStatus.Communication_ReadMemory_For_Setting;
         #region ReadMemory_SunModeBrightness
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_SunModeBrightness);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             int st_rwmVals = mDataModel.ReadMemory_SunModeBrightnessValue;
             mActivity.RunOnUiThread(() =>
@@ -3211,7 +3211,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_NightModeBrightness
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_NightModeBrightness);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             int st_rwmVals = mDataModel.ReadMemory_NightModeBrightnessValue;
             mActivity.RunOnUiThread(() =>
@@ -3227,7 +3227,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_ValveMode
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_ValveMode);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             int readValue = mDataModel.ReadMemory_ValveNormalOpenCloseMode;
 
@@ -3248,7 +3248,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_Auto_Mode_1_Rpm
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_AutoMode1RPM);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             int st_rwmVals = mDataModel.ReadMemory_ValveAutoMode1RpmValue;
             mActivity.RunOnUiThread(() =>
@@ -3264,7 +3264,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_Auto_Mode_1_Tps
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_AutoMode1TPS);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             float st_rwmVals = mDataModel.ReadMemory_ValveAutoMode1TpsValue;
             mActivity.RunOnUiThread(() =>
@@ -3281,7 +3281,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_Auto_Mode_1_DelayTime
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_AutoMode1DelayTime);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             int st_rwmVals = mDataModel.ReadMemory_ValveAutoMode1DelayTime;
             mActivity.RunOnUiThread(() =>
@@ -3297,7 +3297,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_Auto_Mode_2_Rpm
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_AutoMode2RPM);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             int st_rwmVals = mDataModel.ReadMemory_ValveAutoMode2RpmValue;
             mActivity.RunOnUiThread(() =>
@@ -3313,7 +3313,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_Auto_Mode_2_TPS
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_AutoMode2TPS);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             float st_rwmVals = mDataModel.ReadMemory_ValveAutoMode2TpsValue;
             mActivity.RunOnUiThread(() =>
@@ -3330,7 +3330,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_Auto_Mode_2_DelayTime
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_AutoMode2DelayTime);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             int st_rwmVals = mDataModel.ReadMemory_ValveAutoMode2DelayTime;
             mActivity.RunOnUiThread(() =>
@@ -3346,7 +3346,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_Auto_Mode_3_Rpm
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_AutoMode3RPM);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             int st_rwmVals = mDataModel.ReadMemory_ValveAutoMode3RpmValue;
             mActivity.RunOnUiThread(() =>
@@ -3362,7 +3362,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_Auto_Mode_3_TPS
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_AutoMode3TPS);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             float st_rwmVals = mDataModel.ReadMemory_ValveAutoMode3TpsValue;
             mActivity.RunOnUiThread(() =>
@@ -3379,7 +3379,7 @@ public class StateMachine : MonitorModel
         #endregion
         #region ReadMemory_Auto_Mode_3_DelayTime
         BLEComModel.SettingCmd(VdiCommand.ReadMemory_AutoMode3DelayTime);
-        if (BLEComModel.ComProcess(CommMode.WRITE_MEMORY) > 0)
+        if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_WRITE_MEMORY) > 0)
         {
             int st_rwmVals = mDataModel.ReadMemory_ValveAutoMode3DelayTime;
             mActivity.RunOnUiThread(() =>

@@ -111,7 +111,7 @@ namespace DranoLix.SRC
 			{
 				// Connect is queued before the task starts, so it is always the first request
 				// handled.
-				messageQueue.Enqueue(CommMode.Connect);
+				messageQueue.Enqueue(CommMode.CONNECT);
 
 				// One task serves the whole connection. Each pass handles at most one queued
 				// request, and requests run in the order they were queued.
@@ -404,7 +404,7 @@ namespace DranoLix.SRC
 				recvLen = 0;
 				switch (msg)
 				{
-					case CommMode.Init:
+					case CommMode.BLE_INIT:
 						{							
 							// Blocks the worker until the async init finishes. Every later
 							// SendAndReadDataAsync(...).Result call blocks the same way, which
@@ -412,19 +412,19 @@ namespace DranoLix.SRC
 							return (mBLECentral.InitAsync().Result) ? 1 : -1;
 						}
 
-					case CommMode.Scan:
+					case CommMode.SCAN:
 						{
 							mBLECentral.StartScanning();
 						}
 						break;
 
-					case CommMode.StopScan:
+					case CommMode.STOP_SCAN:
 						{
 							mBLECentral.StopScanning();
 						}
 						break;
 
-					case CommMode.Connect:
+					case CommMode.CONNECT:
 						{
 							if (mBLECentral != null && ! mBLECentral.IsConnected)
 							{
@@ -433,13 +433,13 @@ namespace DranoLix.SRC
 							return -1;
 						}
 
-					case CommMode.Disconnect:
+					case CommMode.DISCONNECT:
 						{
 							mBLECentral.Disconnect();
 						}
 						break;
 
-					case CommMode.Login:
+					case CommMode.COMMUNICATION_INIT:
 						{
 
 							if (mBLECentral.IsConnected == true)
@@ -451,7 +451,7 @@ namespace DranoLix.SRC
 								VdiCommand.GetDMItemMultiBlockIdCmd[0] = 0;
 								VdiCommand.GetDtcItemMultiBlockIdCmd[0] = 0;
 
-								mBLECentral.Setting(ProtocolType.For_Gatt_Transaction_1);
+								mBLECentral.Setting(ProtocolType.SETTING);
 
 								resultVal = mBLECentral.SendAndReadDataAsync(VdiCommand.InitCmd).Result;
 								recvLen = (resultVal == null) ? -1 : resultVal.Length;
@@ -467,11 +467,11 @@ namespace DranoLix.SRC
 							return -1;
 						}
 
-					case CommMode.RecordMode:
+					case CommMode.COMMUNICATION_CHANGE_TO_RECORD_MODE:
 						{
 							if (mBLECentral.IsConnected == true)
 							{
-								mBLECentral.Setting(ProtocolType.For_Gatt_Transaction_1);
+								mBLECentral.Setting(ProtocolType.SETTING);
 
 								resultVal = mBLECentral.SendAndReadDataAsync(VdiCommand.RecordModeCmd).Result;
 								recvLen = (resultVal == null) ? -1 : resultVal.Length;
@@ -486,12 +486,12 @@ namespace DranoLix.SRC
 
 							return -1;
 						}
-					case CommMode.EraseMemory:
+					case CommMode.COMMUNICATION_RESET_MEMORY:
 						{
 
 							if (mBLECentral.IsConnected == true)
 							{								
-								mBLECentral.Setting(ProtocolType.For_Gatt_Transaction_1);
+								mBLECentral.Setting(ProtocolType.SETTING);
 								resultVal = mBLECentral.SendAndReadDataAsync(VdiCommand.eraseMemoryCmd).Result;
 								recvLen = (resultVal == null) ? -1 : resultVal.Length;
 								if (recvLen > 0)
@@ -501,11 +501,11 @@ namespace DranoLix.SRC
 							}
 							return -1;
 						}
-					case CommMode.ActiveValioCtrl:
+					case CommMode.COMMUNICATION_ACT_VALVE:
 						{
 							int ValveValue = StateMachine.DataModel.ValveValue;
 
-							mBLECentral.Setting(ProtocolType.For_Gatt_Transaction_1);
+							mBLECentral.Setting(ProtocolType.SETTING);
 
 							// Byte 2 of the shared command carries the valve value. It is set back
 							// to 0 only when the adapter accepts the command.
@@ -528,11 +528,11 @@ namespace DranoLix.SRC
 
 							return -1;
 						}
-					case CommMode.GetLvIDsCmd:
+					case CommMode.COMMUNICATION_LV_ID:
 						{							
 							if (IsAlreadGetLvIDs == false)
 							{
-								mBLECentral.Setting(ProtocolType.For_Gatt_GetLvIds);
+								mBLECentral.Setting(ProtocolType.DATA_MONITOR_ITEM);
 								//取得LV項目數
 								resultVal = mBLECentral.SendAndReadDataAsync(VdiCommand.GetDMItemMultiBlockIdCmd).Result;
 
@@ -585,16 +585,16 @@ namespace DranoLix.SRC
 
 							return -1;
 						}
-					case CommMode.SetLVNotifyCh:
+					case CommMode.COMMUNICATION_GESTURE:
 						{							
 							return mBLECentral.SetNotifyCh(IcmUuid.CUSTOM_READ_UUID, true) ? 1 : -1;
 						}
-					case CommMode.StartLVCmd:
+					case CommMode.COMMUNICATION_LV:
 						{							
 							// The selected ids are recorded before the start command, so incoming
 							// LV frames can be matched to them.
 							mDataModel.SettingSelectedLvIds(mCmdBuffer);
-							mBLECentral.Setting(ProtocolType.For_Gatt_NonTransaction);
+							mBLECentral.Setting(ProtocolType.DATA_MONITOR);
 							// A copy is sent so that a later SettingCmd call cannot change the
 							// buffer while it is in use.
 							resultVal = mBLECentral.SendAndReadDataAsync((Byte[])mCmdBuffer.Clone()).Result;
@@ -607,20 +607,20 @@ namespace DranoLix.SRC
 
 							return -1;
 						}
-					case CommMode.GetLVData:
+					case CommMode.COMMUNICATION_READ_LV_VALUE:
 						{
 							byte[] bytes = mBLECentral.GetLvDataValue();
 							mDataModel.UnpackLvDatas(bytes);
 
 							// Re-queues itself, so LV data keeps being unpacked on every pass
 							// until the queue is cleared or another request takes over the loop.
-							SetMessageQueue(CommMode.GetLVData);
+							SetMessageQueue(CommMode.COMMUNICATION_READ_LV_VALUE);
 						}
 						break;
-					case CommMode.StopLVCmd:
+					case CommMode.COMMUNICATION_LV_STOP:
 						{
 							mDataModel.ClearLvDatas();
-							mBLECentral.Setting(ProtocolType.For_Gatt_NonTransaction);
+							mBLECentral.Setting(ProtocolType.DATA_MONITOR);
 
 							resultVal = mBLECentral.SendAndReadDataAsync(VdiCommand.StopLVCmd).Result;
 							recvLen = (resultVal == null) ? -1 : resultVal.Length;
@@ -634,13 +634,13 @@ namespace DranoLix.SRC
 							// this point.
 							return 1;
 						}
-					case CommMode.DtcCmd:
+					case CommMode.COMMUNICATION_DTC:
 						{
 							// Serialises DTC reading, which rewrites the shared
 							// GetDtcItemMultiBlockIdCmd index byte.
 							lock (DTC_OP_LOCKER)
 							{
-								mBLECentral.Setting(ProtocolType.For_Gatt_Transaction_1);
+								mBLECentral.Setting(ProtocolType.SETTING);
 								resultVal = mBLECentral.SendAndReadDataAsync(VdiCommand.DtcSettingCmd).Result;
 								recvLen = (resultVal == null) ? -1 : resultVal.Length;
 
@@ -653,7 +653,7 @@ namespace DranoLix.SRC
 										return -1;
 									}
 
-									mBLECentral.Setting(ProtocolType.For_Gatt_Transaction_2);
+									mBLECentral.Setting(ProtocolType.DTC);
 									Console.WriteLine("***** DTC COMMUNICATION START *****");
 
 									while (true)
@@ -813,9 +813,9 @@ namespace DranoLix.SRC
 
 							return -1;
 						}
-					case CommMode.SettingCmdWithResult:
+					case CommMode.COMMUNICATION_SETTING:
 						{							
-							mBLECentral.Setting(ProtocolType.For_Gatt_Transaction_1);
+							mBLECentral.Setting(ProtocolType.SETTING);
 							resultVal = mBLECentral.SendAndReadDataAsync(mCmdBuffer).Result;
 							recvLen = (resultVal == null) ? -1 : resultVal.Length;
 							if (recvLen > 0)
@@ -824,9 +824,9 @@ namespace DranoLix.SRC
 							}
 							return -1;
 						}
-					case CommMode.InfoCmd:
+					case CommMode.COMMUNICATION_INFO:
 						{
-							mBLECentral.Setting(ProtocolType.Without_Transaction);
+							mBLECentral.Setting(ProtocolType.INFO);
 							resultVal = mBLECentral.SendAndReadDataAsync(mCmdBuffer).Result; //答
 							recvLen = (resultVal == null) ? -1 : resultVal.Length;
 
@@ -851,11 +851,11 @@ namespace DranoLix.SRC
 							return -1;
 						}
 
-					case CommMode.GetLogFile:
+					case CommMode.COMMUNICATION_LOG:
 						{
 							if (mBLECentral.IsConnected == true)
 							{
-								mBLECentral.Setting(ProtocolType.JsonTransaction_GetLogMode);
+								mBLECentral.Setting(ProtocolType.LOG);
 
 								resultVal = mBLECentral.SendAndReadDataAsync(VdiCommand.GetLogItemMultiBlockIdCmd).Result;
 								recvLen = (resultVal == null) ? -1 : resultVal.Length;
@@ -915,9 +915,9 @@ namespace DranoLix.SRC
 
 							return -1;
 						}
-					case CommMode.SetRWMemory:
+					case CommMode.COMMUNICATION_READ_WRITE_MEMORY:
 						{
-							mBLECentral.Setting(ProtocolType.For_Gatt_Transaction_3);
+							mBLECentral.Setting(ProtocolType.READ_WRITE_MEMORY);
 							resultVal = mBLECentral.SendAndReadDataAsync(mCmdBuffer).Result;
 							recvLen = (resultVal == null) ? -1 : resultVal.Length;
 							if (recvLen > 0)
@@ -926,7 +926,7 @@ namespace DranoLix.SRC
 							}
 							return -1;
 						}
-					case CommMode.TestPresent:
+					case CommMode.COMMUNICATION_TEST_PRESENT:
 						{
 							recvLen = mBLECentral.WriteTestPresentCharacteristic();
 							// -100 from the test-present write clears IsSendInitCommand, so init
@@ -937,9 +937,9 @@ namespace DranoLix.SRC
 							}
 							return recvLen;
 						}
-					case CommMode.FlushFirmware:
+					case CommMode.COMMUNICATION_FLASH_TEST:
 						{
-							mBLECentral.Setting(ProtocolType.For_Gatt_Transaction_3);
+							mBLECentral.Setting(ProtocolType.READ_WRITE_MEMORY);
 
 							// This is a fixed test pattern, not a file. 512000 / 20 gives 25600
 							// packets of 20 bytes.
@@ -985,9 +985,9 @@ namespace DranoLix.SRC
 							Console.WriteLine($"FLASH COMPLETED. Time : {System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss.ffff")}");
 						}
 						break;
-					case CommMode.RemoteDiagnsoticCommand:
+					case CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_WRITE:
 						{
-							mBLECentral.Setting(ProtocolType.Remote_Diagnositc_Mode);
+							mBLECentral.Setting(ProtocolType.DATA_LINK_J1939);
 
 							RemoteDiagnositcVdiCommand.Build(mCmdBuffer, RemoteDiagnositcVdiCommand.Mode.Transaction);
 
@@ -1078,7 +1078,7 @@ namespace DranoLix.SRC
 							return recvLen;
 						}
 
-					case CommMode.RemoteDiagReadData:
+					case CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_READ:
 						{
 							DataLinkProtocol dlp = mBLECentral.DataLinkProtocol;
 							int maxRecvCount = 5;
@@ -1221,12 +1221,12 @@ namespace DranoLix.SRC
 							return -1;
 						}
 
-					case CommMode.RemoteDiagnsoticExit:
+					case CommMode.COMMUNICATION_REMOTE_DIAGNOSTIC_EXIT:
 						{
 							if (mBLECentral.IsConnected == true)
 							{
 								// Restore BLE setting to GATT Trans1 Mode
-								mBLECentral.Setting(ProtocolType.For_Gatt_Transaction_1);
+								mBLECentral.Setting(ProtocolType.SETTING);
 
 								// Send CMD_EndRemoteDiagnostic
 								resultVal = mBLECentral.SendAndReadDataAsync(VdiCommand.RemoteDiagnosticExit).Result;
