@@ -55,7 +55,7 @@ namespace Android.Bluetooth
                 string line = raw.Split('#')[0].Trim();
                 if (line.Length == 0) { continue; }
                 int arrow = line.IndexOf("->", StringComparison.Ordinal);
-                string[] words = (arrow < 0 ? line : line.Substring(0, arrow)).Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+                string[] words = (arrow < 0 ? line : line.Substring(0, arrow)).Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries).Select(w => w.Trim()).ToArray();
                 if (arrow >= 0)
                 {
                     // "<service> <request hex> -> <reply hex> [| <reply hex> ...]"
