@@ -106,6 +106,17 @@ public enum IcmCustomer
   Norrelia = 191,
   Telbenia = 192,
   Calroria = 193,
+  // Customer variants UIModel.SetAppFunctionsUI names
+  CustomerNonDefined = None,
+  CustomerPelvetro_1 = 194,
+  CustomerPelvetro_2 = 195,
+  CustomerPelvetro_3 = 196,
+  CustomerPelvetro_4 = 197,
+  CustomerRalsalix_Yan = 198,
+  CustomerRalsalixYang_I = 199,
+  CustomerLantavex_I = 200,
+  CustomerLantavex_II = 201,
+  CustomerLantavex_IV = 202,
   /// <summary>
   /// Values jump from 190 to 240; the entries from here to the end sit in a separate high block.
   /// </summary>

@@ -1218,7 +1218,7 @@ public class StateMachine : MonitorModel
             case StateMachineStatus.MSG_SETTING_READ_SHIFT:
                 {
                     Status = StateMachineStatus.MSG_SETTING_READ_SHIFT;
-                    if (BLEComModel.ComProcess(CommMode.READ_SHIFT) > 0)
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_READ_LV_VALUE) > 0)
                     {
                         Status = StateMachineStatus.MSG_UI_CloseAlertDialog;
                     }
@@ -3057,13 +3057,13 @@ public class StateMachine : MonitorModel
 
             switch (currentGesturePos)
             {
-                case GesturePos.FORWARD:
+                case GesturePos.LEFT:
                     pagePos--;
                     break;
-                case GesturePos.BACKWARD:
+                case GesturePos.RIGHT:
                     pagePos++;
                     break;
-                case GesturePos.NOW:
+                case GesturePos.NONE:
                     break;
                 default:
                     break;

@@ -23,9 +23,9 @@ namespace CaldaRel
       {
         while (true)
         {
-          SetGesture(GesturePos.BACKWARD);
+          SetGesture(GesturePos.RIGHT);
           Thread.Sleep((int)(periodMillisec / 2));
-          SetGesture(GesturePos.NOW);
+          SetGesture(GesturePos.NONE);
           Thread.Sleep((int)(periodMillisec / 2));
         }
       });

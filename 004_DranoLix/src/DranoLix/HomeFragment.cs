@@ -272,7 +272,7 @@ namespace DranoLix
             {
                 StateMachine.BLEComModel.SettingCmd(VdiCommand.GetVINCmd);
                 // The command is set before the queue mode is switched to blocking.
-                StateMachine.BLEComModel.SetMessageQueue(CommMode.Block_Mode);
+                StateMachine.BLEComModel.SetMessageQueue(CommMode.COMMUNICATION_INFO);
             }
         }
 

@@ -95,7 +95,7 @@ namespace DranoLix
             {
                 stream.CopyTo(realStream);
                 int count = (int)(realStream.Length / 14);
-                ByteBufferReader byteData = new ByteBufferReader(realStream, ByteOrder.LITTLE_ENDIAN);
+                ByteBufferReader byteData = new ByteBufferReader(realStream, ByteOrder.LITTLE_EBDIAN);
                 realStream.Position = 0;
 
                 ushort lastTime = 0;

@@ -18,6 +18,11 @@ namespace DranoLix.SRC
         }
 
         /// <summary>
+        /// True for the model that drives the screens (UIModel).
+        /// </summary>
+        public bool IsUIMode { get; set; }
+
+        /// <summary>
         /// Work done once before the loop starts; it may block, since it runs on the loop thread.
         /// </summary>
         public virtual void SettingPreCondition()

@@ -16,13 +16,13 @@ namespace ZalteVio.SyviTec.Utils
 
 		public void SetIsTheMetricSystemFlag(bool value)
 		{
-			SetValue<bool>(SharedPreferenceNames.IS_THE_METRICSYSTEM.ToString(), value);
+			SetValue<bool>(SharedPreferenceNames.IsTheMetricSystemFlag.ToString(), value);
 		}
 
 		public bool GetIsTheMetricSystemFlag()
 		{
 			// Reports true (metric) until a value has been stored.
-			return GetValue<bool>(SharedPreferenceNames.IS_THE_METRICSYSTEM.ToString(), true);
+			return GetValue<bool>(SharedPreferenceNames.IsTheMetricSystemFlag.ToString(), true);
 		}
 	}
 }
