@@ -32,7 +32,9 @@ namespace Java.Lang
 
         public Thread(IRunnable runnable) : this(runnable.Run) { }
 
-        public void Start() { thread.Start(); }
+        public void Start() { thread.Start(); Started(thread); }
+
+        partial void Started(System.Threading.Thread t);
 
         public static void Sleep(long millis) { System.Threading.Thread.Sleep((int)millis); }
     }

@@ -1,0 +1,22 @@
+// Stand-in for Android.Content.PM (Mono.Android): the configuration-change flags of [Activity].
+using System;
+
+namespace Android.Content.PM
+{
+    [Flags]
+    public enum ConfigChanges { Locale = 4, Orientation = 128, ScreenSize = 1024 }
+}
+
+namespace Android.App
+{
+    /// <summary> Stand-in for Android.App.ActivityAttribute: what the manifest would say of an activity. </summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public bool MainLauncher { get; set; }
+        public string Theme { get; set; }
+        public bool NoHistory { get; set; }
+        public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for Android.Util (Mono.Android): DisplayMetrics (a medium-density screen), IAttributeSet,
+// SparseBooleanArray.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Android.Util
+{
+    public class DisplayMetrics : Java.Lang.Object
+    {
+        public float Density = 1f;
+        public int WidthPixels = 1080;
+        public int HeightPixels = 1920;
+        public float Xdpi = 160f;
+        public float Ydpi = 160f;
+    }
+
+    public interface IAttributeSet { }
+
+    public class SparseBooleanArray : Java.Lang.Object
+    {
+        private readonly SortedDictionary<int, bool> map = new SortedDictionary<int, bool>();
+
+        public bool Get(int key) => map.TryGetValue(key, out bool v) && v;
+
+        public void Put(int key, bool value) { map[key] = value; }
+
+        public int Size() => map.Count;
+
+        public int KeyAt(int index) => map.Keys.ElementAt(index);
+
+        public bool ValueAt(int index) => map.Values.ElementAt(index);
+
+        public void Clear() { map.Clear(); }
+    }
+}
