@@ -117,12 +117,6 @@ namespace Android.App
 
             public Builder SetMessage(string message) { dialog.SetMessage(message); return this; }
 
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton(text, handler); return this; }
-
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton2(text, handler); return this; }
-
-            public Builder SetCancelable(bool cancelable) { return this; }
-
             public AlertDialog Create() => dialog;
 
             public AlertDialog Show() { dialog.Show(); return dialog; }

@@ -33,8 +33,6 @@ namespace Android.App
 
         public bool IsVisible => IsAdded && !IsHidden && View != null && View.IsShown;
 
-        public bool IsResumed { get; internal set; }
-
         public Resources Resources => (Activity ?? throw new InvalidOperationException("Fragment " + this + " not attached to Activity")).Resources;
 
         public FragmentManager FragmentManager => Activity?.FragmentManager;
@@ -54,15 +52,9 @@ namespace Android.App
 
         public void StartActivity(Intent intent) { Activity.StartActivity(intent); }
 
-        public virtual void OnAttach(Context context) { }
-
         public virtual void OnCreate(Bundle savedInstanceState) { }
 
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
-
-        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
 
         public virtual void OnStart() { }
 
@@ -85,10 +77,6 @@ namespace Android.App
     {
         public Dialog Dialog { get; private set; }
 
-        public bool ShowsDialog { get; set; } = true;
-
-        public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
-
         public void Show(FragmentManager manager, string tag)
         {
             manager.BeginTransaction().Add(this, tag).Commit();
@@ -102,7 +90,7 @@ namespace Android.App
         /// <summary> A dialog fragment's view goes into its own dialog window. </summary>
         internal void Attach(Activity activity)
         {
-            Dialog = OnCreateDialog(null);
+            Dialog = new Dialog(activity);
         }
 
         internal void ShowDialog()
@@ -138,11 +126,6 @@ namespace Android.App
 
         public T FindFragmentById<T>(int id) where T : Fragment => FindFragmentById(id) as T;
 
-        public Fragment FindFragmentByTag(string tag) => added.LastOrDefault(f => f.Tag == tag);
-
-        /// <summary> Runs committed transactions now (they run on the main looper otherwise). </summary>
-        public bool ExecutePendingTransactions() => Looper.MainLooper.RunPending();
-
         internal void Add(int containerId, Fragment f, string tag)
         {
             if (f.IsAdded) throw new InvalidOperationException("Fragment already added: " + f);
@@ -151,30 +134,22 @@ namespace Android.App
             f.Tag = tag;
             f.IsAdded = true;
             added.Add(f);
-            f.OnAttach(activity);
             (f as DialogFragment)?.Attach(activity);
             f.OnCreate(f.Arguments);
             ViewGroup container = containerId == 0 ? null : root()?.FindViewById(containerId) as ViewGroup
                 ?? throw new ArgumentException("No view found for id 0x" + containerId.ToString("x") + " for fragment " + f);
             View view = f.OnCreateView(LayoutInflater.From(activity), container, null);
             f.View = view;
-            if (view != null)
-            {
-                container?.AddView(view);
-                f.OnViewCreated(view, null);
-            }
-            f.OnActivityCreated(null);
+            if (view != null) container?.AddView(view);
             if (f.IsHidden && view != null) view.Visibility = ViewStates.Gone;
             (f as DialogFragment)?.ShowDialog();
             f.OnStart();
             f.OnResume();
-            f.IsResumed = true;
         }
 
         internal void Remove(Fragment f)
         {
             if (!added.Remove(f)) return;
-            f.IsResumed = false;
             f.OnPause();
             f.OnStop();
             (f as DialogFragment)?.Dialog?.Dismiss();
@@ -193,12 +168,6 @@ namespace Android.App
             f.IsHidden = hidden;
             if (f.View != null) f.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
             if (f.IsAdded) f.OnHiddenChanged(hidden);
-        }
-
-        internal void Replace(int containerId, Fragment f, string tag)
-        {
-            foreach (Fragment old in added.Where(x => x.Id == containerId && x != f).ToList()) Remove(old);
-            if (!f.IsAdded) Add(containerId, f, tag);
         }
 
         /// <summary> Pauses, stops and destroys the added fragments when the activity goes. </summary>
@@ -238,14 +207,6 @@ namespace Android.App
 
         public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
 
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
-
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
-        {
-            ops.Add(() => manager.Replace(containerViewId, fragment, tag));
-            return this;
-        }
-
         public FragmentTransaction Remove(Fragment fragment)
         {
             ops.Add(() => manager.Remove(fragment));
@@ -263,8 +224,6 @@ namespace Android.App
             ops.Add(() => manager.SetHidden(fragment, false));
             return this;
         }
-
-        public FragmentTransaction AddToBackStack(string name) => this;
 
         public int Commit()
         {

@@ -9,6 +9,8 @@ namespace Android.Content
     {
         public const string InputMethodService = "input_method";
 
+        public const string WindowService = "window";
+
         private static readonly Resources resources = new Resources();
         private static readonly AssetManager assets = new AssetManager();
 
@@ -23,7 +25,8 @@ namespace Android.Content
 
         public string GetString(int resId) => Resources.GetString(resId);
 
-        public virtual object GetSystemService(string name) => name == InputMethodService ? new Android.Views.InputMethods.InputMethodManager() : null;
+        public virtual Java.Lang.Object GetSystemService(string name) => name == InputMethodService ? new Android.Views.InputMethods.InputMethodManager()
+            : name == WindowService ? new Android.Views.WindowManager() : (Java.Lang.Object)null;
 
         public virtual void StartActivity(Intent intent) { Android.App.Activity.Start(intent); }
 

@@ -74,6 +74,13 @@ namespace Android.Graphics
             catch (UnauthorizedAccessException) { return null; }
         }
 
+        /// <summary> The app's art is not shipped: a blank 1x1 bitmap named after the resource. </summary>
+        public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id)
+        {
+            var r = Android.Content.Res.ResourceTable.Lookup(id);
+            return r.kind == "drawable" ? new Bitmap(1, 1, r.name) : null;
+        }
+
         public static Bitmap DecodeStream(Stream stream) => Decode(stream, null, null);
 
         private static Bitmap Decode(Stream s, Options opts, string source)
@@ -132,8 +139,6 @@ namespace Android.Graphics
             return false;
         }
     }
-
-    public enum TypefaceStyle { Normal = 0, Bold = 1, Italic = 2 }
 
     public class Typeface : Java.Lang.Object
     {

@@ -9,10 +9,6 @@ namespace Android.Net
 
         public static Uri Parse(string uriString) => new Uri(uriString);
 
-        public string Scheme => text.Contains(":") ? text.Substring(0, text.IndexOf(':')) : null;
-
-        public string LastPathSegment => text.Substring(text.LastIndexOf('/') + 1);
-
         public override string ToString() => text;
     }
 }

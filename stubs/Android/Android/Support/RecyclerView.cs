@@ -31,10 +31,6 @@ namespace Android.Support.V7.Widget
             public View ItemView { get; }
 
             public int Position { get; internal set; } = -1;
-
-            public int AdapterPosition => Position;
-
-            public int LayoutPosition => Position;
         }
 
         public abstract class LayoutManager : Java.Lang.Object { }
@@ -45,13 +41,9 @@ namespace Android.Support.V7.Widget
 
         public bool HasFixedSize { get; set; }
 
-        public LayoutManager GetLayoutManager() => layout;
-
         private LayoutManager layout;
 
         public void SetLayoutManager(LayoutManager layoutManager) { layout = layoutManager; }
-
-        public Adapter GetAdapter() => adapter;
 
         public void SetAdapter(Adapter a)
         {

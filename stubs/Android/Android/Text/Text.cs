@@ -15,4 +15,9 @@ namespace Android.Text
     }
 
     public interface IInputFilter { }
+
+    public static class TextUtils
+    {
+        public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
+    }
 }

@@ -15,6 +15,8 @@ namespace Android.Util
 
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
 
+        public static int Debug(string tag, string format, params object[] args) => Write("D", tag, string.Format(format, args));
+
         public static int Info(string tag, string msg) => Write("I", tag, msg);
 
         public static int Warn(string tag, string msg) => Write("W", tag, msg);

@@ -8,11 +8,14 @@ namespace Android.Util
     public class DisplayMetrics : Java.Lang.Object
     {
         public float Density = 1f;
+        public DisplayMetricsDensity DensityDpi = DisplayMetricsDensity.Medium;
         public int WidthPixels = 1080;
         public int HeightPixels = 1920;
         public float Xdpi = 160f;
         public float Ydpi = 160f;
     }
+
+    public enum DisplayMetricsDensity { Medium = 160 }
 
     public interface IAttributeSet { }
 
@@ -25,8 +28,6 @@ namespace Android.Util
         public void Put(int key, bool value) { map[key] = value; }
 
         public int Size() => map.Count;
-
-        public int KeyAt(int index) => map.Keys.ElementAt(index);
 
         public bool ValueAt(int index) => map.Values.ElementAt(index);
 

@@ -4,13 +4,7 @@ namespace Android.Views.Animations
     public abstract class Animation : Java.Lang.Object
     {
         public long Duration { get; set; }
-
-        public int RepeatCount { get; set; }
-
-        public RepeatMode RepeatMode { get; set; }
     }
-
-    public enum RepeatMode { Restart = 1, Reverse = 2 }
 
     public class AlphaAnimation : Animation
     {

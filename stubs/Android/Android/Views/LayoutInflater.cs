@@ -1,6 +1,6 @@
 // Stand-in for Android.Views.LayoutInflater (Mono.Android): builds a view tree from the app's
 // Resources/layout/<name>.xml. Element names are Android widget classes or full names of the app's
-// own views; android:id="@+id/x" takes the app's Resource.Id.x; text, hint, checked, enabled and
+// own views; android:id="@+id/x" takes the app's Resource.Id.x; text, checked, enabled and
 // visibility are read; <include layout="@layout/x"/> and <merge> are followed; a <fragment> is made when
 // its manager first looks it up by id.
 using System;
@@ -69,8 +69,6 @@ namespace Android.Views
             {
                 string text = (string)e.Attribute(A + "text");
                 if (text != null) tv.Text = ResourceTable.Text(text);
-                string hint = (string)e.Attribute(A + "hint");
-                if (hint != null) tv.Hint = ResourceTable.Text(hint);
             }
             if (view is Android.Widget.CompoundButton cb && (string)e.Attribute(A + "checked") == "true") cb.Checked = true;
             if (view is ViewGroup group) AddChildren(group, e);

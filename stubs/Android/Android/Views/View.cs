@@ -38,6 +38,8 @@ namespace Android.Views
 
         public Java.Lang.Object Tag { get; set; }
 
+        public string TransitionName { get; set; }
+
         public ViewGroup Parent { get; internal set; }
 
         public Drawable Background { get; set; }

@@ -148,7 +148,5 @@ namespace Android.Widget
         public void SetVideoURI(Android.Net.Uri uri) { VideoUri = uri; }
 
         public void Start() { IsPlaying = true; }
-
-        public void StopPlayback() { IsPlaying = false; }
     }
 }

@@ -71,6 +71,8 @@ namespace Android.Widget
 
         public void Clear() { items.Clear(); NotifyDataSetChanged(); }
 
+        public void AddAll(ICollection<T> collection) { items.AddRange(collection); NotifyDataSetChanged(); }
+
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             View view = convertView ?? (Android.Content.Res.ResourceTable.Lookup(resource).kind == "layout"

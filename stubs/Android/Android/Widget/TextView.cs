@@ -19,8 +19,6 @@ namespace Android.Widget
 
         public virtual string Text { get => text; set => text = value ?? ""; }
 
-        public string Hint { get; set; }
-
         public float TextSize { get; set; } = 14;
 
         public Typeface Typeface { get; set; }
@@ -31,17 +29,11 @@ namespace Android.Widget
 
         public Android.Text.InputTypes InputType { get; set; }
 
-        public void SetText(string value, BufferType type) { Text = value; }
-
         public void SetTextColor(Color color) { TextColors = ColorStateList.ValueOf(color); }
 
         public void SetTextColor(ColorStateList colors) { TextColors = colors; }
 
         public void SetFilters(Android.Text.IInputFilter[] filters) { }
-
-        public void SetTypeface(Typeface tf, TypefaceStyle style) { Typeface = tf; }
-
-        public enum BufferType { Normal, Spannable, Editable }
     }
 
     public class EditText : TextView
@@ -93,6 +85,8 @@ namespace Android.Widget
         }
 
         public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) { listener = l; }
+
+        public ColorStateList ButtonTintList { get; set; }
 
         public void SetButtonDrawable(Android.Graphics.Drawables.Drawable d) { }
 

@@ -18,11 +18,16 @@ namespace Android.Content.Res
         /// <summary> Folder holding Resources/ and Assets/; the program's folder unless set. </summary>
         public static string BaseDirectory { get; set; } = AppContext.BaseDirectory;
 
+        private static int scannedAssemblies;
+
+        /// <summary> The ids of every loaded assembly's top-level `Resource` class (rescanned when more are loaded). </summary>
         private static Dictionary<int, (string, string)> Ids()
         {
-            if (byId != null) return byId;
+            Assembly[] loaded = AppDomain.CurrentDomain.GetAssemblies();
+            if (byId != null && loaded.Length == scannedAssemblies) return byId;
+            scannedAssemblies = loaded.Length;
             var map = new Dictionary<int, (string, string)>();
-            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (Assembly asm in loaded)
             {
                 Type[] types;
                 try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }

@@ -7,7 +7,7 @@ using Android.Graphics.Drawables;
 
 namespace Android.Content.Res
 {
-    public class Resources : Java.Lang.Object
+    public partial class Resources : Java.Lang.Object
     {
         public class NotFoundException : Exception
         {
@@ -32,8 +32,6 @@ namespace Android.Content.Res
         }
 
         public string GetString(int id, params object[] args) => string.Format(GetString(id), args);
-
-        public string GetText(int id) => GetString(id);
 
         /// <summary> Art is not shipped: a blank drawable that knows its resource name. </summary>
         public Drawable GetDrawable(int id) => new BitmapDrawable { ResourceName = Name(id, "drawable") };
