@@ -32,7 +32,6 @@ namespace DranoLix
 
         public partial class Layout
         {
-            public const int activity_main = 0x7f0d8000;
             public const int fragment_shift = 0x7f0d8001;
             public const int fragment_maintenance = 0x7f0d8002;
             public const int fragment_lv_icon = 0x7f0d8003;

@@ -4,8 +4,5 @@ namespace Android.Content
     public abstract partial class Context
     {
         public const string BluetoothService = "bluetooth";
-
-        public virtual Java.Lang.Object GetSystemService(string name) =>
-            name == BluetoothService ? Android.Bluetooth.BluetoothManager.Instance : null;
     }
 }
