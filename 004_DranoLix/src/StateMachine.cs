@@ -19,6 +19,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Activity = Android.App.Activity;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -34,7 +35,6 @@ using System.Collections;
 using DranoLix;
 using SyviTec.Communication.BLE.AndroidBLE;
 using static CaldaRel.GestureSimulator;
-using static CaldaRel.StatusSystem;
 using Android.Bluetooth.LE;
 using Plugin.CurrentActivity;
 

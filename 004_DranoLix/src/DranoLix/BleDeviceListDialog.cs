@@ -61,7 +61,7 @@ namespace DranoLix
 
         private void OnDeviceChosen(int position)
         {
-            string deviceName = adapter.GetItem(position);
+            string deviceName = adapter.GetItem(position).ToString();
             Toast.MakeText(mActivity, mActivity.Resources.GetString(Resource.String.BleDeviceListDialog_ItemBeChoice) + deviceName, ToastLength.Short).Show();
 
             mBLEWrapper.StopScanning();

@@ -31,6 +31,11 @@ namespace DranoLix
             });
         }
 
+        public void SetValue(int value)
+        {
+            mActivity.RunOnUiThread(() => { progressDialog.Progress = value; });
+        }
+
         public void SetMax(int value)
         {
             mActivity.RunOnUiThread(() => { progressDialog.Max = value; });

@@ -19,7 +19,6 @@ using tw.icm.com.AndroidOS.UI;
 using tw.com.icm.android.ui.adapter;
 using tw.com.icm.android.ui.custom;
 
-using tw.com.icm.android.winappscustlib.adapters;
 
 using CaldaRel;
 using CaldaRel.Data;

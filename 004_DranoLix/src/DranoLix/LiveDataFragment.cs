@@ -6,13 +6,10 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using CaldaRel.Data;
-using DranoLix.SRC.Entity;
-using DranoLix.SRC.Model;
 using Steema.TeeChart.Drawing;
 using Steema.TeeChart.Styles;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using DranoLix.SRC.View.MainFragment;
 using Android.Content;
 
 namespace DranoLix

@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using CaldaRel.Data;
-using DranoLix.SRC.Entity;
 
 namespace DranoLix
 {

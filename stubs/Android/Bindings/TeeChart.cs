@@ -14,6 +14,8 @@ namespace Steema.TeeChart
         public Header Header { get; } = new Header();
 
         public Page Page { get; } = new Page();
+
+        public TChart Chart => this;
     }
 
     public class SeriesCollection : List<Styles.Series>
@@ -45,6 +47,20 @@ namespace Steema.TeeChart.Styles
         public void Add(double value) { YValues.Add(value); }
 
         public void Clear() { YValues.Clear(); }
+    }
+
+    /// <summary> A line series: its points, in the order added. </summary>
+    public class Line : Series
+    {
+        public Line(TChart chart) { chart.Series.Add(this); }
+
+        public string Title { get; set; }
+
+        public List<double> XValues { get; } = new List<double>();
+
+        public void Add(double x, double y) { XValues.Add(x); YValues.Add(y); }
+
+        public new void Clear() { XValues.Clear(); base.Clear(); }
     }
 
     public class Axis

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Activity = Android.App.Activity;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -586,7 +587,7 @@ namespace DranoLix.SRC
 						}
 					case CommMode.COMMUNICATION_GESTURE:
 						{							
-							return mBLECentral.SetNotifyCh(IcmUuid.CUSTOM_READ_UUID, true) ? 1 : -1;
+							return mBLECentral.SetNotifyCh(LorbefenUuid.CUSTOM_READ_UUID, true) ? 1 : -1;
 						}
 					case CommMode.COMMUNICATION_LV:
 						{							

@@ -15,7 +15,6 @@ using CommonLib.CaldaRel.Data;
 using System.Collections.Concurrent;
 using TheUI;
 using SyviTec.Utils.AndroidOS;
-using tw.com.icm.utils;
 using CommonLib.CaldaRel.Database;
 using Java.Util;
 using Java.Lang;

@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics.Drawables;
-using tw.icm.com.CommonLib.LvData;
 using tw.icm.com.AndroidOS.UI;
 using tw.com.kc.data.cmd;
 using CommonLib.CaldaRel.Database;
@@ -18,7 +17,6 @@ using System.Text;
 using Android.Gms.Maps.Model;
 using DranoLix.SRC.UI.fragments;
 using System.Runtime.CompilerServices;
-using DranoLix.AppEntry;
 using SyviTec.Utils.AndroidOS;
 
 namespace DranoLix.SRC

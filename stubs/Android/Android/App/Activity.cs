@@ -24,6 +24,9 @@ namespace Android.App
 
         public virtual void Finish() { IsFinishing = true; }
 
+        /// <summary> What the back key does: finishes the activity unless it is overridden. </summary>
+        public virtual void OnBackPressed() { Finish(); }
+
         /// <summary> Runs the action now on the main thread, else queues it there. </summary>
         public void RunOnUiThread(Action action)
         {

@@ -30,6 +30,10 @@ namespace Android.App
 
         public bool CanceledOnTouchOutside { get; private set; } = true;
 
+        public bool Cancelable { get; private set; } = true;
+
+        public void SetCancelable(bool cancelable) { Cancelable = cancelable; }
+
         public virtual void SetTitle(string title) { Title = title; }
 
         public void SetTitle(int titleId) { Title = Context.Resources.GetString(titleId); }
@@ -87,6 +91,20 @@ namespace Android.App
 
         public void SetMessage(string message) { Message = message; }
 
+        /// <summary> The list shown in the dialog, if any, and what a tap on a row does. </summary>
+        public Android.Widget.IListAdapter Adapter { get; private set; }
+
+        private EventHandler<DialogClickEventArgs> itemHandler;
+
+        public void SetAdapter(Android.Widget.IListAdapter adapter, EventHandler<DialogClickEventArgs> handler) { Adapter = adapter; itemHandler = handler; }
+
+        /// <summary> A tap on row `which` of the list: runs the handler and, like Android, dismisses the dialog. </summary>
+        public void PickItem(int which)
+        {
+            itemHandler?.Invoke(this, new DialogClickEventArgs(which));
+            Dismiss();
+        }
+
         public void SetIcon(int iconId) { IconId = iconId; }
 
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) { SetButton((int)DialogButtonType.Positive, text, handler); }
@@ -117,6 +135,10 @@ namespace Android.App
 
             public Builder SetMessage(string message) { dialog.SetMessage(message); return this; }
 
+            public Builder SetAdapter(Android.Widget.IListAdapter adapter, EventHandler<DialogClickEventArgs> handler) { dialog.SetAdapter(adapter, handler); return this; }
+
+            public Builder SetCancelable(bool cancelable) { dialog.SetCancelable(cancelable); return this; }
+
             public AlertDialog Create() => dialog;
 
             public AlertDialog Show() { dialog.Show(); return dialog; }
@@ -128,7 +150,20 @@ namespace Android.App
         public ProgressDialog(Context context) : base(context) { }
 
         public bool Indeterminate { get; set; }
+
+        public ProgressDialogStyle Style { get; private set; }
+
+        public int Max { get; set; } = 100;
+
+        public int Progress { get; set; }
+
+        public void SetProgressStyle(ProgressDialogStyle style) { Style = style; }
     }
+}
+
+namespace Android.App
+{
+    public enum ProgressDialogStyle { Spinner = 0, Horizontal = 1 }
 }
 
 namespace Android.Content

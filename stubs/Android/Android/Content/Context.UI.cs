@@ -8,6 +8,7 @@ namespace Android.Content
     public abstract partial class Context
     {
         public const string InputMethodService = "input_method";
+        public const string LocationService = "location";
 
         public const string WindowService = "window";
 
@@ -27,7 +28,8 @@ namespace Android.Content
 
         public virtual Java.Lang.Object GetSystemService(string name) => name == InputMethodService ? new Android.Views.InputMethods.InputMethodManager()
             : name == WindowService ? new Android.Views.WindowManager()
-            : name == BluetoothService ? Android.Bluetooth.BluetoothManager.Instance : (Java.Lang.Object)null;
+            : name == BluetoothService ? Android.Bluetooth.BluetoothManager.Instance
+            : name == LocationService ? new Android.Locations.LocationManager() : (Java.Lang.Object)null;
 
         public virtual void StartActivity(Intent intent) { Android.App.Activity.Start(intent); }
 

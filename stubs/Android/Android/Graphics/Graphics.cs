@@ -21,6 +21,8 @@ namespace Android.Graphics
 
         public static Color White => new Color(255, 255, 255);
         public static Color Red => new Color(255, 0, 0);
+        public static Color Black => new Color(0, 0, 0);
+        public static Color Yellow => new Color(255, 255, 0);
         public static Color Green => new Color(0, 128, 0);
         public static Color Silver => new Color(192, 192, 192);
         public static Color PaleTurquoise => new Color(175, 238, 238);
@@ -164,8 +166,36 @@ namespace Android.Graphics
 
     public class Paint : Java.Lang.Object
     {
+        public enum Style { Fill, Stroke, FillAndStroke }
+
         public Shader Shader { get; private set; }
 
+        public Color Color { get; set; }
+
+        public float StrokeWidth { get; set; }
+
+        public float TextSize { get; set; }
+
+        public void SetStyle(Style style) { }
+
+        /// <summary> Nothing is rendered: a character is taken as half the text size wide. </summary>
+        public float MeasureText(string text) => (text ?? "").Length * TextSize / 2;
+
         public Shader SetShader(Shader shader) { Shader = shader; return shader; }
+    }
+
+    public class RectF : Java.Lang.Object
+    {
+        public float Left, Top, Right, Bottom;
+
+        public RectF(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+    }
+
+    /// <summary> Nothing is drawn on this host. </summary>
+    public class Canvas : Java.Lang.Object
+    {
+        public void DrawArc(RectF oval, float startAngle, float sweepAngle, bool useCenter, Paint paint) { }
+
+        public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint) { }
     }
 }

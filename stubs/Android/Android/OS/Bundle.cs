@@ -11,6 +11,10 @@ namespace Android.OS
 
         public string GetString(string key) => values.TryGetValue(key, out object v) ? v as string : null;
 
+        public void PutStringArray(string key, string[] value) { values[key] = value; }
+
+        public string[] GetStringArray(string key) => values.TryGetValue(key, out object v) ? v as string[] : null;
+
         public void PutInt(string key, int value) { values[key] = value; }
 
         public int GetInt(string key) => values.TryGetValue(key, out object v) && v is int i ? i : 0;

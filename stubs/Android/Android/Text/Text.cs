@@ -14,7 +14,12 @@ namespace Android.Text
         TextFlagNoSuggestions = 524288,
     }
 
-    public interface IInputFilter { }
+    public interface IInputFilter
+    {
+        Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend);
+    }
+
+    public interface ISpanned : Java.Lang.ICharSequence { }
 
     public static class TextUtils
     {

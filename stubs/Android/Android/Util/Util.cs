@@ -19,6 +19,8 @@ namespace Android.Util
 
     public interface IAttributeSet { }
 
+    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
+
     public class SparseBooleanArray : Java.Lang.Object
     {
         private readonly SortedDictionary<int, bool> map = new SortedDictionary<int, bool>();

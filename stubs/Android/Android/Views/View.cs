@@ -48,6 +48,21 @@ namespace Android.Views
 
         public int Height { get; set; }
 
+        public int Width { get; set; }
+
+        public int PaddingLeft => 0;
+
+        public int PaddingRight => 0;
+
+        /// <summary> Nothing is drawn on this host, so invalidating does nothing. </summary>
+        public void Invalidate() { }
+
+        public void PostInvalidate() { }
+
+        protected virtual void OnDraw(Android.Graphics.Canvas canvas) { }
+
+        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh) { }
+
         /// <summary> Nothing is laid out: positions and measured sizes stay 0. </summary>
         public int Top => 0;
 

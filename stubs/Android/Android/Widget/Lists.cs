@@ -57,6 +57,8 @@ namespace Android.Widget
             items = objects as List<T> ?? new List<T>(objects);
         }
 
+        public ArrayAdapter(Context context, int resource) : this(context, resource, new List<T>()) { }
+
         public ArrayAdapter(Context context, int resource, T[] objects) : this(context, resource, new List<T>(objects)) { }
 
         public Context Context { get; }

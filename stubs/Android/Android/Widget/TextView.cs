@@ -21,6 +21,9 @@ namespace Android.Widget
 
         public float TextSize { get; set; } = 14;
 
+        /// <summary> Sizes are kept in pixels on a medium-density screen: every unit counts 1:1. </summary>
+        public void SetTextSize(Android.Util.ComplexUnitType unit, float size) { TextSize = size; }
+
         public Typeface Typeface { get; set; }
 
         public ColorStateList TextColors { get; private set; }

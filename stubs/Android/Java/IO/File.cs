@@ -9,6 +9,14 @@ namespace Java.IO
 
         public File(string path) { Path = path; }
 
+        public File(File parent, string child) : this(System.IO.Path.Combine(parent.Path, child)) { }
+
+        public string AbsolutePath => System.IO.Path.GetFullPath(Path);
+
+        public bool IsFile => System.IO.File.Exists(Path);
+
+        public bool IsDirectory => System.IO.Directory.Exists(Path);
+
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 
         public bool Mkdirs()

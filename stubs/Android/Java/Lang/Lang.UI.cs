@@ -32,7 +32,9 @@ namespace Java.Lang
         }
     }
 
-    internal sealed class String : Object
+    public interface ICharSequence { }
+
+    public sealed class String : Object, ICharSequence
     {
         private readonly string value;
 
@@ -111,4 +113,25 @@ namespace Java.Lang
 
     public sealed class StackTraceElement : Object { }
 
+}
+
+namespace Java.Lang
+{
+    public sealed class StringBuilder : Object
+    {
+        private readonly System.Text.StringBuilder sb = new System.Text.StringBuilder();
+
+        public StringBuilder Append(char c) { sb.Append(c); return this; }
+
+        public override string ToString() => sb.ToString();
+    }
+
+    public static class Character
+    {
+        public static bool IsLetter(char c) => char.IsLetter(c);
+
+        public static bool IsWhitespace(char c) => char.IsWhiteSpace(c);
+
+        public static char ToUpperCase(char c) => char.ToUpperInvariant(c);
+    }
 }

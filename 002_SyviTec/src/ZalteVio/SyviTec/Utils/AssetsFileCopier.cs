@@ -10,9 +10,7 @@ using Android.OS;
 using Java.Lang;
 
 using Java.IO;
-using Android.Webkit;
 using System;
-using Android.Hardware.Camera2.Params;
 
 using Environment = Android.OS.Environment;
 using Android.Content;

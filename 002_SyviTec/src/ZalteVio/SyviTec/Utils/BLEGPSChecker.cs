@@ -1,10 +1,8 @@
 using System;
 using Android.App;
-using Android.App.Job;
 using Android.Content;
 using Android.Locations;
 using Android.OS;
-using Android.Service;
 using Android.Util;
 using Java.Lang;
 using Process = Android.OS.Process;

@@ -14,9 +14,7 @@ namespace DranoLix.SRC.UI.fragments {
     using Com.Aigestudio.Wheelpicker;
     using Icm.AndroidOS.UI.Fragments;
     using ZalteVio.SyviTec.Utils;
-    using DranoLix.SRC.STM.SM;
     using DranoLix.SRC.UI.adapters;
-    using DranoLix.SRC.UI.controls;
     using System;
     using System.Collections.Generic;
 

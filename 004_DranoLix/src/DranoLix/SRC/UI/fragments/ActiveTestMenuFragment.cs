@@ -11,7 +11,6 @@ namespace DranoLix.SRC.UI.fragments {
     using Icm.AndroidOS.UI.Fragments;
     using ZalteVio.SyviTec.Utils;
     using Java.Lang;
-    using DranoLix.SRC.STM.SM;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 
-using DranoLix.Resources.layout;
 
 namespace DranoLix.SRC.UI.fragments
 {

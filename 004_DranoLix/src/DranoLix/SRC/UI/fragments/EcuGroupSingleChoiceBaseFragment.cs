@@ -135,9 +135,9 @@ namespace DranoLix.SRC.UI.fragments
             packageName = mActivity.ApplicationContext.PackageName;
 
             // 讀取 Ecu Group 設定檔
-            if (DataModel.EcuGroupsDefineDict != null && DataModel.EcuGroupsDefineDict.Count > 0)
+            if (StateMachine.DataModel.EcuGroupsDefineDict != null && StateMachine.DataModel.EcuGroupsDefineDict.Count > 0)
             {
-                EcuGroupDefinesDict = DataModel.EcuGroupsDefineDict;
+                EcuGroupDefinesDict = StateMachine.DataModel.EcuGroupsDefineDict;
             }
         }
 
@@ -382,8 +382,8 @@ namespace DranoLix.SRC.UI.fragments
                 }
             }
 
-            List<uint> ecuIdList = DataModel.EcuIdList;
-            Dictionary<uint, CommonLib.CaldaRel.Data.EcuGroupData> EcuGroupsDict = DataModel.EcuGroupsDict;
+            List<uint> ecuIdList = StateMachine.DataModel.EcuIdList;
+            Dictionary<uint, CommonLib.CaldaRel.Data.EcuGroupData> EcuGroupsDict = StateMachine.DataModel.EcuGroupsDict;
 
             // Groups ECUs by group id. The communication type recorded for a group is that of the
             // last ECU listed in it.

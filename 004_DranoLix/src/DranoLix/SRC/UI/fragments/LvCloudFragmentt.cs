@@ -15,22 +15,14 @@ using Android.Views;
 using Android.Widget;
 
 using CommonLib.CaldaRel.Data;
-using CommonLib.CaldaRel.Message;
-using DranoLix.SRC.UI.activities;
 
 using Android.Graphics;
 using tw.icm.com.AndroidOS.UI;
 using Android.Graphics.Drawables;
-using DranoLix.SRC.GoogleMap;
-using tw.com.icm.android.Tools;
 using CommonLib;
 using CommonLib.CaldaRel;
 using DranoLix.SRC.UI.fragments;
-using tw.icm.com.AndroidOS.UI.FragmentAniamtion;
-using DranoLix.SRC.UI.custom;
 using System.Data;
-using tw.com.icm.android.BLL.Manager;
-using DranoLix.SRC.UI.widgets;
 using tw.com.icm.android.ui.custom;
 
 

@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using tw.icm.com.AndroidOS.SQLiteclass;
 using tw.icm.com.AndroidOS.UI;
 using Android.Provider;
 using Android.Views.Animations;

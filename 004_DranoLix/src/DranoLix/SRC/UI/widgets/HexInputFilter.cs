@@ -15,7 +15,7 @@ namespace tw.com.icm.android.ui.custom
         public ICharSequence FilterFormatted(ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
         {
             string input = source.ToString().Substring(start, end - start);
-            StringBuilder sb = new StringBuilder();
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
             foreach (char c in input)
             {
                 if (System.Uri.IsHexDigit(c))

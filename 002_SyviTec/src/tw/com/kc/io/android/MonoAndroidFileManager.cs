@@ -4,7 +4,6 @@ using Android.Media;
 using Android.OS;
 using System;
 using Java.IO;
-using Java.Nio.Charset;
 
 namespace tw.com.kc.io.android
 {
