@@ -41,7 +41,7 @@ namespace Android.App
         public View FindViewById(int id) => ContentView?.FindViewById(id);
 
         /// <summary> Creates the intent's activity and runs it up to resumed on the main looper. </summary>
-        internal static void Start(Intent intent)
+        public static void Start(Intent intent)
         {
             if (intent.ComponentType == null) throw new ActivityNotFoundException("No Activity found to handle " + intent.Action + " " + intent.Data);
             var activity = (Activity)Activator.CreateInstance(intent.ComponentType);

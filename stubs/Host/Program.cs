@@ -1,0 +1,44 @@
+// Stand-in for the Android host: the console front of HostRunner. Usage:
+//   dotnet run --project stubs/Host -- <device file> [<sd card folder>]
+// Commands: tap <id>, type <id> <text>, pick <row>, press positive|negative|neutral, back, screen, wait <ms>, quit.
+using System;
+using System.IO;
+using System.Threading;
+using Android.Bluetooth;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.Error.WriteLine("usage: Host <device file> [<sd card folder>]");
+                return 2;
+            }
+            DongleStandIn.DeviceFile = Path.GetFullPath(args[0]);
+            if (args.Length > 1) Environment.SetEnvironmentVariable("ANDROID_EXTERNAL_STORAGE", Path.GetFullPath(args[1]));
+            var host = new HostRunner();
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length == 0) continue;
+                switch (parts[0])
+                {
+                    case "tap": Console.WriteLine(host.Tap(parts.Length > 1 ? parts[1] : "")); break;
+                    case "type": Console.WriteLine(host.Type(parts.Length > 1 ? parts[1] : "", parts.Length > 2 ? parts[2] : "")); break;
+                    case "pick": Console.WriteLine(host.Pick(parts.Length > 1 && int.TryParse(parts[1], out int row) ? row : -1)); break;
+                    case "press": Console.WriteLine(host.Press(parts.Length > 1 ? parts[1] : "positive")); break;
+                    case "back": host.Back(); Console.WriteLine("back"); break;
+                    case "screen": Console.Write(host.Screen()); break;
+                    case "wait": Thread.Sleep(parts.Length > 1 && int.TryParse(parts[1], out int ms) ? ms : 1000); break;
+                    case "quit": return 0;
+                    default: Console.WriteLine("commands: tap <id>, type <id> <text>, pick <row>, press positive|negative|neutral, back, screen, wait <ms>, quit"); break;
+                }
+            }
+            return 0;
+        }
+    }
+}
