@@ -107,7 +107,7 @@ public enum IcmCustomer
   Telbenia = 192,
   Calroria = 193,
   // Customer variants UIModel.SetAppFunctionsUI names
-  CustomerNonDefined = None,
+  CustomerNonDefined = 203,
   CustomerPelvetro_1 = 194,
   CustomerPelvetro_2 = 195,
   CustomerPelvetro_3 = 196,

@@ -102,7 +102,7 @@ namespace DranoLix.Tests
         [Fact]
         public void DemoBinGivesTimedLiveDataRecords()
         {
-            var demo = new DemoBinUnpacker(Asset("Bin/M3_F6A_GR125_demo.bin"));
+            var demo = new DemoBinUnpacker(File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Assets", "Bin", "M3_F6A_GR125_demo.bin")));
             Assert.Equal(2, demo.Values.Count);
             Assert.Equal(1800f, demo.Values[1].DmDataDict[2].MinValue);
         }

@@ -39,8 +39,17 @@ namespace Android.App
 
         private FragmentManager childManager;
 
-        /// <summary> Manages the fragments inside this fragment's view. </summary>
-        public FragmentManager ChildFragmentManager => childManager ??= new FragmentManager(Activity, () => View);
+        /// <summary> Manages the fragments inside this fragment's view (the one its OnCreateView inflated, while that runs). </summary>
+        public FragmentManager ChildFragmentManager => childManager ??= new FragmentManager(Activity, () => View ?? inflatedView);
+
+        [ThreadStatic] internal static Fragment creatingView;
+        private View inflatedView;
+
+        /// <summary> The first view inflated while a fragment's OnCreateView runs is that fragment's. </summary>
+        internal static void Inflated(View view)
+        {
+            if (creatingView != null && creatingView.inflatedView == null) creatingView.inflatedView = view;
+        }
 
         public Fragment TargetFragment { get; private set; }
 
@@ -138,7 +147,11 @@ namespace Android.App
             f.OnCreate(f.Arguments);
             ViewGroup container = containerId == 0 ? null : root()?.FindViewById(containerId) as ViewGroup
                 ?? throw new ArgumentException("No view found for id 0x" + containerId.ToString("x") + " for fragment " + f);
-            View view = f.OnCreateView(LayoutInflater.From(activity), container, null);
+            Fragment outer = Fragment.creatingView;
+            Fragment.creatingView = f;
+            View view;
+            try { view = f.OnCreateView(LayoutInflater.From(activity), container, null); }
+            finally { Fragment.creatingView = outer; }
             f.View = view;
             if (view != null) container?.AddView(view);
             if (f.IsHidden && view != null) view.Visibility = ViewStates.Gone;

@@ -36,6 +36,7 @@ namespace Android.Views
                 return root;
             }
             View view = Build(top);
+            Android.App.Fragment.Inflated(view);
             if (root != null && attachToRoot) { root.AddView(view); return root; }
             return view;
         }

@@ -219,10 +219,10 @@ namespace CaldaRel.Database.IcmDBHelper
                         }
                         else
                         {
-                            // When a DM_ID is present it overwrites EcuID, so the row is grouped
-                            // under that value. A value that is not a ushort gives 0.
+                            // DM_ID is the id of the F0 command that reads the VIN. A value that is
+                            // not a ushort gives 0.
                             ushort.TryParse(values[i][idx], out tmpUS);
-                            vinData.EcuID = tmpUS;
+                            vinData.CmdHexValue = tmpUS;
                         }
 
                     }
