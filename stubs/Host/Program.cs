@@ -1,6 +1,7 @@
 // Stand-in for the Android host: the console front of HostRunner. Usage:
-//   dotnet run --project stubs/Host -- <device file> [<sd card folder>]
-// Commands: tap <id>, type <id> <text>, pick <row>, press positive|negative|neutral, back, screen, wait <ms>, quit.
+//   dotnet run --project stubs/Host -- <device file> [<sd card folder>] [--bluetooth-off]
+// Commands: tap <id>, type <id> <text>, pick <row>, press positive|negative|neutral, back, screen, wait <ms>,
+// bluetooth on|off, quit.
 using System;
 using System.IO;
 using System.Threading;
@@ -18,7 +19,8 @@ namespace Host
                 return 2;
             }
             DongleStandIn.DeviceFile = Path.GetFullPath(args[0]);
-            if (args.Length > 1) Environment.SetEnvironmentVariable("ANDROID_EXTERNAL_STORAGE", Path.GetFullPath(args[1]));
+            if (args.Length > 1 && args[1] != "--bluetooth-off") Environment.SetEnvironmentVariable("ANDROID_EXTERNAL_STORAGE", Path.GetFullPath(args[1]));
+            if (Array.IndexOf(args, "--bluetooth-off") > 0) BluetoothAdapter.DefaultAdapter.Disable();
             var host = new HostRunner();
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -34,8 +36,12 @@ namespace Host
                     case "back": host.Back(); Console.WriteLine("back"); break;
                     case "screen": Console.Write(host.Screen()); break;
                     case "wait": Thread.Sleep(parts.Length > 1 && int.TryParse(parts[1], out int ms) ? ms : 1000); break;
+                    case "bluetooth":
+                        if (parts.Length > 1 && parts[1] == "off") BluetoothAdapter.DefaultAdapter.Disable(); else BluetoothAdapter.DefaultAdapter.Enable();
+                        Console.WriteLine("bluetooth " + (BluetoothAdapter.DefaultAdapter.IsEnabled ? "on" : "off"));
+                        break;
                     case "quit": return 0;
-                    default: Console.WriteLine("commands: tap <id>, type <id> <text>, pick <row>, press positive|negative|neutral, back, screen, wait <ms>, quit"); break;
+                    default: Console.WriteLine("commands: tap <id>, type <id> <text>, pick <row>, press positive|negative|neutral, back, screen, wait <ms>, bluetooth on|off, quit"); break;
                 }
             }
             return 0;

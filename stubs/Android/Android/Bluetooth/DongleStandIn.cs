@@ -142,6 +142,7 @@ namespace Android.Bluetooth
                 replies = service == 0xfa00 ? DataLink(value) : table.TryGetValue((service, Key(value)), out var r) ? r : new List<byte[]>();
                 if (service == 0xf100 && (replies.Count > 0 || Key(value) == "FF-FF")) { stream = replies.Count > 0 && Key(value) != "FF-FF" ? replies : null; }
             }
+            Android.Util.Log.Debug("DongleStandIn", service.ToString("x4") + " <- " + Key(value) + " -> " + string.Join(" | ", replies.Select(Key)));
             return replies.Select(r => (notify, r)).ToList();
         }
 
