@@ -112,7 +112,7 @@ namespace DranoLix
             // Never exits, so the thread lives as long as the process.
             while (true)
             {
-                Process process;
+                Java.Lang.Process process;
                 try
                 {
                     // Clears the log buffer so the restarted logcat does not print lines again

@@ -37,6 +37,8 @@ namespace DranoLix
             // Set before anything touches DataModel, whose static fields read resources through it.
             Instance = this;
             handler = new IcmHandler(this);
+            // A crash is written to IPE_LOG on the external storage.
+            icm.com.tw.Util.CrashHandler.Instance.Init(this);
 
             this.RequestWindowFeature(WindowFeatures.NoTitle);
             this.SetContentView(Resource.Layout.activity_main);

@@ -19,6 +19,21 @@ namespace Java.IO
 
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 
+        public bool Mkdir()
+        {
+            if (Exists() || !System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(Path)))) { return false; }
+            System.IO.Directory.CreateDirectory(Path);
+            return true;
+        }
+
+        public bool CreateNewFile()
+        {
+            if (Exists()) { return false; }
+            try { System.IO.File.Create(Path).Dispose(); }
+            catch (System.Exception e) when (e is System.IO.IOException || e is System.UnauthorizedAccessException) { throw new IOException(e.Message); }
+            return true;
+        }
+
         public bool Mkdirs()
         {
             if (Exists()) { return false; }
@@ -55,5 +70,34 @@ namespace Java.IO
         public void Flush() { stream.Flush(); }
 
         public void Close() { stream.Dispose(); }
+    }
+
+    public class FileWriter : Java.Lang.Object
+    {
+        private readonly System.IO.StreamWriter writer;
+
+        public FileWriter(File file) { writer = new System.IO.StreamWriter(file.Path); }
+
+        public FileWriter Append(string text) { writer.Write(text); return this; }
+
+        public void Flush() { writer.Flush(); }
+
+        public void Close() { writer.Dispose(); }
+    }
+
+    public class InputStreamReader : Java.Lang.Object
+    {
+        internal readonly System.IO.StreamReader Reader;
+
+        public InputStreamReader(System.IO.Stream stream) { Reader = new System.IO.StreamReader(stream); }
+    }
+
+    public class BufferedReader : Java.Lang.Object
+    {
+        private readonly System.IO.StreamReader reader;
+
+        public BufferedReader(InputStreamReader input, int size) { reader = input.Reader; }
+
+        public string ReadLine() => reader.ReadLine();
     }
 }

@@ -135,3 +135,35 @@ namespace Java.Lang
         public static char ToUpperCase(char c) => char.ToUpperInvariant(c);
     }
 }
+
+namespace Java.Lang
+{
+    /// <summary> Runs a program of this machine; one that is not there gives an IOException, as on a device. </summary>
+    public class Runtime : Object
+    {
+        private static readonly Runtime runtime = new Runtime();
+
+        public static Runtime GetRuntime() => runtime;
+
+        public Process Exec(string command) => Exec(command.Split(' ', System.StringSplitOptions.RemoveEmptyEntries));
+
+        public Process Exec(string[] command)
+        {
+            var psi = new System.Diagnostics.ProcessStartInfo(command[0]) { RedirectStandardOutput = true };
+            for (int i = 1; i < command.Length; i++) psi.ArgumentList.Add(command[i]);
+            try { return new Process(System.Diagnostics.Process.Start(psi)); }
+            catch (System.ComponentModel.Win32Exception e) { throw new Java.IO.IOException(e.Message); }
+        }
+    }
+
+    public class Process : Object
+    {
+        private readonly System.Diagnostics.Process process;
+
+        internal Process(System.Diagnostics.Process process) { this.process = process; }
+
+        public System.IO.Stream InputStream => process.StandardOutput.BaseStream;
+
+        public int WaitFor() { process.WaitForExit(); return process.ExitCode; }
+    }
+}
