@@ -23,10 +23,14 @@ fa00 F0 0F 44 -> 00 00 01
 fa00 F0 0F 45 -> 00 00 00 01 2C
 fa00 F0 0F 3F -> 00 4C 41 42 43 44 31 32 33 34 35 36 37 38 39 30 31 32
 fa00 F1 00 00 -> 00 00
+fa00 F1 00 01 -> 00 00 01 01 03 35
 ";
 
-        /// <summary> Runs the host, picks the dongle when the device list shows, and polls the screen until it contains `until`. </summary>
-        static string Run(string deviceFile, string until)
+        /// <summary>
+        /// Runs the host, picks the dongle when the device list shows, and polls the screen until it contains `until`;
+        /// then, if given, types `command` and polls until the screen contains `thenUntil`.
+        /// </summary>
+        static string Run(string deviceFile, string until, string command = null, string thenUntil = null)
         {
             string dir = Path.Combine(Path.GetTempPath(), "dranolix-start-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -51,6 +55,7 @@ fa00 F1 00 00 -> 00 00
                 Thread.Sleep(1000);
                 lock (output) { text = output.ToString(); }
                 if (!picked && text.Contains("[row 0] V.Dialogue_BLE_0007")) { host.StandardInput.WriteLine("pick 0"); picked = true; }
+                if (command != null && text.Contains(until)) { host.StandardInput.WriteLine(command); until = thenUntil; command = null; }
                 host.StandardInput.WriteLine("screen");
             }
             host.StandardInput.WriteLine("quit");
@@ -66,6 +71,15 @@ fa00 F1 00 00 -> 00 00
             Assert.Contains("#tv_brand \"PELVETRO\"", screen);
             Assert.Contains("#tv_vehicle_name \"GR 125\"", screen);
             Assert.Contains("#tv_vin \"LABCD123456789012\"", screen);
+        }
+
+        [Fact]
+        public void TheDtcTabShowsTheCodesTheDongleReportsWithTheirNames()
+        {
+            string screen = Run(Dongle, "#tv_vin \"LABCD123456789012\"", "tap btnDTC", "Crankshaft position sensor circuit");
+
+            Assert.Contains("TextView \"P0101  Mass air flow circuit range\"", screen);
+            Assert.Contains("TextView \"P0335  Crankshaft position sensor circuit\"", screen);
         }
 
         [Fact]
