@@ -53,12 +53,5 @@ namespace Com.Aigestudio.Wheelpicker
         public void SetAtmospheric(bool hasAtmospheric) { }
 
         public void SetCurtain(bool hasCurtain) { }
-
-        /// <summary> Turning the wheel to an item (what the host does). </summary>
-        public void SelectItem(int position)
-        {
-            SelectedItemPosition = position;
-            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, Java.Lang.Object.Wrap(Data[position]), position));
-        }
     }
 }

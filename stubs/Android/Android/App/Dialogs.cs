@@ -111,8 +111,6 @@ namespace Android.App
 
         public void SetButton2(string text, EventHandler<DialogClickEventArgs> handler) { SetButton((int)DialogButtonType.Negative, text, handler); }
 
-        public void SetButton3(string text, EventHandler<DialogClickEventArgs> handler) { SetButton((int)DialogButtonType.Neutral, text, handler); }
-
         public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) { buttons[whichButton] = (text, handler); }
 
         /// <summary> A tap on a button: runs its handler and, like Android, dismisses the dialog. </summary>

@@ -31,8 +31,6 @@ namespace Android.App
 
         public bool IsHidden { get; internal set; }
 
-        public bool IsVisible => IsAdded && !IsHidden && View != null && View.IsShown;
-
         public Resources Resources => (Activity ?? throw new InvalidOperationException("Fragment " + this + " not attached to Activity")).Resources;
 
         public FragmentManager FragmentManager => Activity?.FragmentManager;

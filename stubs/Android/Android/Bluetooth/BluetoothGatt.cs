@@ -31,8 +31,6 @@ namespace Android.Bluetooth
 
         public IList<BluetoothGattService> Services { get { lock (services) { return new List<BluetoothGattService>(services); } } }
 
-        public BluetoothGattService GetService(Java.Util.UUID uuid) { lock (services) { return services.Find(s => s.Uuid.Equals(uuid)); } }
-
         private bool Post(Action action)
         {
             if (queue.IsAddingCompleted) { return false; }

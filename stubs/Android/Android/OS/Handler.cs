@@ -67,27 +67,6 @@ namespace Android.OS
             }
         }
 
-        /// <summary> Runs what is due now on the calling thread, for hosts that drive the looper step by step. </summary>
-        public bool RunPending()
-        {
-            bool ran = false;
-            while (true)
-            {
-                Action next = null;
-                lock (queue)
-                {
-                    if (queue.Count > 0 && queue[0].due <= SystemClock.UptimeMillis())
-                    {
-                        next = queue[0].action;
-                        queue.RemoveAt(0);
-                    }
-                }
-                if (next == null) return ran;
-                next();
-                ran = true;
-            }
-        }
-
         public void Quit()
         {
             lock (queue) { quit = true; Monitor.PulseAll(queue); }
@@ -108,14 +87,8 @@ namespace Android.OS
     public class Message : Java.Lang.Object
     {
         public int What;
-        public int Arg1;
-        public int Arg2;
         public Java.Lang.Object Obj;
         public Handler Target;
-
-        public static Message Obtain() => new Message();
-
-        public void SendToTarget() { Target.SendMessage(this); }
     }
 
     public class Handler : Java.Lang.Object
@@ -143,8 +116,6 @@ namespace Android.OS
         public Message ObtainMessage(int what) => new Message { Target = this, What = what };
 
         public bool SendMessage(Message msg) { msg.Target = this; looper.Enqueue(() => HandleMessage(msg), 0); return true; }
-
-        public bool SendEmptyMessage(int what) => SendMessage(new Message { What = what });
     }
 
     public static class SystemClock

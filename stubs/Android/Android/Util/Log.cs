@@ -11,15 +11,11 @@ namespace Android.Util
             return 0;
         }
 
-        public static int Verbose(string tag, string msg) => Write("V", tag, msg);
-
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
 
         public static int Debug(string tag, string format, params object[] args) => Write("D", tag, string.Format(format, args));
 
         public static int Info(string tag, string msg) => Write("I", tag, msg);
-
-        public static int Warn(string tag, string msg) => Write("W", tag, msg);
 
         public static int Error(string tag, string msg) => Write("E", tag, msg);
     }

@@ -30,8 +30,6 @@ namespace Android.Views
 
         public virtual bool Enabled { get; set; } = true;
 
-        public bool Clickable { get; set; }
-
         public virtual bool Selected { get; set; }
 
         public float Alpha { get; set; } = 1f;
@@ -55,8 +53,6 @@ namespace Android.Views
         public int PaddingRight => 0;
 
         /// <summary> Nothing is drawn on this host, so invalidating does nothing. </summary>
-        public void Invalidate() { }
-
         public void PostInvalidate() { }
 
         protected virtual void OnDraw(Android.Graphics.Canvas canvas) { }
@@ -113,8 +109,6 @@ namespace Android.Views
 
         public void SetTag(int key, Java.Lang.Object tag) { keyedTags[key] = tag; }
 
-        public Java.Lang.Object GetTag(int key) => keyedTags.TryGetValue(key, out var t) ? t : null;
-
         public void SetBackgroundDrawable(Drawable d) { Background = d; }
 
         public void SetPadding(int left, int top, int right, int bottom) { }
@@ -131,7 +125,6 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int FillParent = -1;
             public const int WrapContent = -2;
 
             public int Width;
@@ -145,11 +138,6 @@ namespace Android.Views
             public int LeftMargin, TopMargin, RightMargin, BottomMargin;
 
             public MarginLayoutParams(int width, int height) : base(width, height) { }
-
-            public void SetMargins(int left, int top, int right, int bottom)
-            {
-                LeftMargin = left; TopMargin = top; RightMargin = right; BottomMargin = bottom;
-            }
         }
 
         private readonly List<View> children = new List<View>();

@@ -134,15 +134,6 @@ namespace Android.Widget
         /// <summary> Raised when the user lets go of the bar. </summary>
         public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
 
-        /// <summary> What the user does by dragging the bar to a value and letting go. </summary>
-        public void Drag(int progress)
-        {
-            int old = base.Progress;
-            base.Progress = progress;
-            if (old != base.Progress) ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, base.Progress, true));
-            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
-        }
-
         public override int Progress
         {
             get => base.Progress;

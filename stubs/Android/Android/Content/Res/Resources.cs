@@ -61,8 +61,6 @@ namespace Android.Content.Res
 
         public ColorStateList(int[][] states, int[] colors) { States = states; Colors = colors; }
 
-        public int DefaultColor => Colors.Length > 0 ? Colors[Colors.Length - 1] : 0;
-
         public static ColorStateList ValueOf(Android.Graphics.Color color) => new ColorStateList(new[] { new int[0] }, new[] { color.ToArgb() });
     }
 
