@@ -1,7 +1,7 @@
 // Stand-in for the Android system's part of a run (what the launcher and the window manager do): reads the
 // app's AndroidManifest.xml, starts its launcher activity on a main-thread looper, and lets a user (or a test)
-// tap views by id name, type text, pick dialog rows and buttons, press back and print the screen. Toasts and
-// dialogs are printed as they appear.
+// tap views by id name or text (the top dialog's first), type text, tap list rows, drag seek bars, pick dialog
+// rows and buttons, press back and print the screen. Toasts and dialogs are printed as they appear.
 using System;
 using System.IO;
 using System.Linq;
@@ -84,12 +84,19 @@ namespace Host
             return false;
         }
 
-        /// <summary> The visible view with this id name in the current activity, or null. </summary>
+        /// <summary> The views a user reaches: the showing dialogs' (top first), then the current activity's. </summary>
+        private System.Collections.Generic.IEnumerable<View> Roots()
+        {
+            foreach (Dialog d in Dialog.Showing.Reverse()) { if (d.ContentView != null) yield return d.ContentView; }
+            if (Current?.ContentView != null) yield return Current.ContentView;
+        }
+
+        /// <summary> The visible view with this id name, else the first whose text is this, or null. </summary>
         public View Find(string idName)
         {
             int id = ResourceTable.IdOf("id", idName);
-            View root = Current?.ContentView;
-            return id == 0 || root == null ? null : Visible(root).FirstOrDefault(v => v.Id == id);
+            var views = Roots().SelectMany(Visible).ToList();
+            return id != 0 ? views.FirstOrDefault(v => v.Id == id) : views.FirstOrDefault(v => (v as TextView)?.Text == idName);
         }
 
         private static System.Collections.Generic.IEnumerable<View> Visible(View v)
@@ -126,6 +133,34 @@ namespace Host
                 v.Text = text;
                 v.ChangeFocus(false);
                 result = "typed into " + idName;
+            });
+            return result;
+        }
+
+        /// <summary> Taps row n of a list (ListView, ExpandableListView, RecyclerView) on the page or in a dialog. </summary>
+        public string Row(string idName, int n)
+        {
+            string result = null;
+            OnMain(() =>
+            {
+                View list = Find(idName);
+                View row = (list as ViewGroup)?.GetChildAt(n);
+                if (row == null) { result = "no row " + n + " in " + idName; return; }
+                bool handled = list is AbsListView a ? a.PerformItemClick(row, n, a.Adapter?.GetItemId(n) ?? n) : row.PerformClick();
+                result = handled ? "tapped row " + n + " of " + idName : "nothing happens on row " + n + " of " + idName;
+            });
+            return result;
+        }
+
+        /// <summary> Drags a seek bar to `progress`, as a user's finger does. </summary>
+        public string Seek(string idName, int progress)
+        {
+            string result = null;
+            OnMain(() =>
+            {
+                if (!(Find(idName) is SeekBar bar)) { result = "no seek bar " + idName; return; }
+                bar.Drag(progress);
+                result = "moved " + idName + " to " + bar.Progress;
             });
             return result;
         }
@@ -173,7 +208,11 @@ namespace Host
                 Activity activity = Current;
                 sb.AppendLine("== " + (activity == null ? "(no activity)" : activity.GetType().FullName));
                 if (activity?.ContentView != null) Print(activity.ContentView, 0, sb);
-                foreach (Dialog d in Dialog.Showing) sb.AppendLine("[dialog] " + Describe(d));
+                foreach (Dialog d in Dialog.Showing)
+                {
+                    sb.AppendLine("[dialog] " + Describe(d));
+                    if (d.ContentView != null) Print(d.ContentView, 1, sb);
+                }
             });
             return sb.ToString();
         }
@@ -188,6 +227,9 @@ namespace Host
                 sb.Append(new string(' ', depth * 2)).Append(v.GetType().Name);
                 if (name != null) sb.Append(" #").Append(name);
                 if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text).Append('"');
+                if (v is ToggleButton t && !string.IsNullOrEmpty(t.Checked ? t.TextOn : t.TextOff)) sb.Append(" [").Append(t.Checked ? t.TextOn : t.TextOff).Append(']');
+                else if (v is CompoundButton c) sb.Append(c.Checked ? " [checked]" : " [unchecked]");
+                if (v is SeekBar bar) sb.Append(" [").Append(bar.Progress).Append('/').Append(bar.Max).Append(']');
                 sb.AppendLine();
                 depth++;
             }

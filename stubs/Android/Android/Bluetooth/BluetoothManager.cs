@@ -38,7 +38,14 @@ namespace Android.Bluetooth
 
         public bool Enable() { IsEnabled = true; return true; }
 
-        public bool Disable() { IsEnabled = false; return true; }
+        /// <summary> The radio going off: scans stop and every open GATT link drops (its callback hears the disconnect). </summary>
+        public bool Disable()
+        {
+            IsEnabled = false;
+            lock (scans) { scans.Clear(); }
+            foreach (BluetoothDevice device in KnownDevices()) { device.Gatt?.Disconnect(); }
+            return true;
+        }
 
         public BluetoothLeScanner BluetoothLeScanner => IsEnabled ? new BluetoothLeScanner() : null;
 

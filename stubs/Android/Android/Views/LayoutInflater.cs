@@ -71,6 +71,7 @@ namespace Android.Views
                 string text = (string)e.Attribute(A + "text");
                 if (text != null) tv.Text = ResourceTable.Text(text);
             }
+            if (view is Android.Widget.ToggleButton tb) { tb.TextOn = (string)e.Attribute(A + "textOn"); tb.TextOff = (string)e.Attribute(A + "textOff"); }
             if (view is Android.Widget.CompoundButton cb && (string)e.Attribute(A + "checked") == "true") cb.Checked = true;
             if (view is ViewGroup group) AddChildren(group, e);
             return view;

@@ -137,12 +137,21 @@ namespace Android.Widget
         public override int Progress
         {
             get => base.Progress;
-            set
-            {
-                int old = base.Progress;
-                base.Progress = value;
-                if (old != base.Progress) ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, base.Progress, false));
-            }
+            set { SetProgress(value, false); }
+        }
+
+        private void SetProgress(int value, bool fromUser)
+        {
+            int old = base.Progress;
+            base.Progress = value;
+            if (old != base.Progress) ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, base.Progress, fromUser));
+        }
+
+        /// <summary> A user's drag to `progress` (what the host does): progress changed from the user, then let go. </summary>
+        public void Drag(int progress)
+        {
+            SetProgress(progress, true);
+            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
         }
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for Android.Widget text views and buttons (Mono.Android): TextView, EditText, Button, the
 // compound buttons (CheckBox, RadioButton, ToggleButton, Switch) and RadioGroup. Text and checked state are
-// kept; a tap on a compound button toggles it and raises CheckedChange.
+// kept (text passes the input filters); a tap on a compound button toggles it and raises CheckedChange;
+// a RadioGroup gives a radio button added without an id a generated id.
 using System;
 using Android.Content;
 using Android.Content.Res;
@@ -17,7 +18,19 @@ namespace Android.Widget
 
         public TextView(Context context, Android.Util.IAttributeSet attrs) : base(context) { }
 
-        public virtual string Text { get => text; set => text = value ?? ""; }
+        private Android.Text.IInputFilter[] filters = new Android.Text.IInputFilter[0];
+
+        /// <summary> Text set or typed passes the input filters, as on Android. </summary>
+        public virtual string Text
+        {
+            get => text;
+            set
+            {
+                string t = value ?? "";
+                foreach (Android.Text.IInputFilter f in filters) { t = f.FilterFormatted(new Java.Lang.String(t), 0, t.Length, null, 0, 0)?.ToString() ?? t; }
+                text = t;
+            }
+        }
 
         public float TextSize { get; set; } = 14;
 
@@ -36,7 +49,7 @@ namespace Android.Widget
 
         public void SetTextColor(ColorStateList colors) { TextColors = colors; }
 
-        public void SetFilters(Android.Text.IInputFilter[] filters) { }
+        public void SetFilters(Android.Text.IInputFilter[] filters) { this.filters = filters ?? new Android.Text.IInputFilter[0]; }
     }
 
     public class EditText : TextView
@@ -144,8 +157,16 @@ namespace Android.Widget
         }
 
         private IOnCheckedChangeListener listener;
+        private static int nextGeneratedId = 1;
 
         public RadioGroup(Context context) : base(context) { }
+
+        /// <summary> A radio button added without an id gets a generated one, as on Android. </summary>
+        public override void AddView(View child, int index)
+        {
+            if (child is RadioButton && child.Id == -1) child.Id = System.Threading.Interlocked.Increment(ref nextGeneratedId) - 1;
+            base.AddView(child, index);
+        }
 
         public int CheckedRadioButtonId { get; private set; } = -1;
 
