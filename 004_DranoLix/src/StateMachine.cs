@@ -1158,14 +1158,14 @@ public class StateMachine : MonitorModel
                             break;
                     }
 
-                    // Ids are sent ten per command, each as a little-endian 16-bit value. For
-                    // example, id 205 (0x00CD) is written as CD 00, so a chunk of 10 ids is 20
+                    // Ids are sent ten per command, each as a big-endian 16-bit value. For
+                    // example, id 205 (0x00CD) is written as 00 CD, so a chunk of 10 ids is 20
                     // bytes. Every chunk queues the resulting status again.
                     foreach (var uploadLvIdChunk in uploadLvIds.ChunkBy(10))
                     {
                         using (MemoryStream sw = new MemoryStream(uploadLvIdChunk.Count))
                         {
-                            ByteBufferWriter bw = new ByteBufferWriter(sw, ByteOrder.LITTLE_EBDIAN);
+                            ByteBufferWriter bw = new ByteBufferWriter(sw, ByteOrder.BIG_ENDIAN);
                             foreach (int uploadLvId in uploadLvIdChunk)
                             {
                                 bw.Write((short)uploadLvId);
@@ -1200,6 +1200,11 @@ public class StateMachine : MonitorModel
                         Enqueue(Status);
                     }
                     System.Console.WriteLine("End Communication_LV");
+                    break;
+                }
+            case StateMachineStatus.Communication_LV_STOP:
+                {
+                    BLEComModel.ComProcess(CommMode.COMMUNICATION_LV_STOP);
                     break;
                 }
             case StateMachineStatus.MSG_SETTING_MONITTOR_DATA:
