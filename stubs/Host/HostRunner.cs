@@ -152,6 +152,20 @@ namespace Host
             return result;
         }
 
+        /// <summary> Shows a tab button the app hides as shipped, through the app's own UIModel.SetFunctionButtonStatus (for tests and tries). </summary>
+        public string Show(string idName)
+        {
+            string result = null;
+            OnMain(() =>
+            {
+                int id = ResourceTable.IdOf("id", idName);
+                if (!(Current?.FindViewById(id) is ImageButton button) || DranoLix.SRC.UIModel.Instance == null) { result = "no button " + idName; return; }
+                DranoLix.SRC.UIModel.Instance.SetFunctionButtonStatus(button, ViewStates.Visible);
+                result = "shown " + idName;
+            });
+            return result;
+        }
+
         /// <summary> Drags a seek bar to `progress`, as a user's finger does. </summary>
         public string Seek(string idName, int progress)
         {

@@ -1,6 +1,7 @@
 // Stand-in for the Android host: the console front of HostRunner. Usage:
 //   dotnet run --project stubs/Host -- <device file> [<sd card folder>] [--bluetooth-off]
-// Commands: tap <id or text>, type <id> <text>, row <list id> <n>, seek <id> <n>, pick <row>, press positive|negative|neutral, back, screen, wait <ms>,
+// Commands: tap <id or text>, type <id> <text>, row <list id> <n>, seek <id> <n>, show <button id>, pick <row>,
+// press positive|negative|neutral, back, screen, wait <ms>,
 // bluetooth on|off, quit.
 using System;
 using System.IO;
@@ -32,6 +33,7 @@ namespace Host
                     case "tap": Console.WriteLine(host.Tap(line.Trim().Substring(3).Trim())); break;
                     case "type": Console.WriteLine(host.Type(parts.Length > 1 ? parts[1] : "", parts.Length > 2 ? parts[2] : "")); break;
                     case "row": Console.WriteLine(host.Row(parts.Length > 1 ? parts[1] : "", parts.Length > 2 && int.TryParse(parts[2], out int n) ? n : -1)); break;
+                    case "show": Console.WriteLine(host.Show(parts.Length > 1 ? parts[1] : "")); break;
                     case "seek": Console.WriteLine(host.Seek(parts.Length > 1 ? parts[1] : "", parts.Length > 2 && int.TryParse(parts[2], out int p) ? p : 0)); break;
                     case "pick": Console.WriteLine(host.Pick(parts.Length > 1 && int.TryParse(parts[1], out int row) ? row : -1)); break;
                     case "press": Console.WriteLine(host.Press(parts.Length > 1 ? parts[1] : "positive")); break;
@@ -43,7 +45,7 @@ namespace Host
                         Console.WriteLine("bluetooth " + (BluetoothAdapter.DefaultAdapter.IsEnabled ? "on" : "off"));
                         break;
                     case "quit": return 0;
-                    default: Console.WriteLine("commands: tap <id or text>, type <id> <text>, row <list id> <n>, seek <id> <n>, pick <row>, press positive|negative|neutral, back, screen, wait <ms>, bluetooth on|off, quit"); break;
+                    default: Console.WriteLine("commands: tap <id or text>, type <id> <text>, row <list id> <n>, seek <id> <n>, show <button id>, pick <row>, press positive|negative|neutral, back, screen, wait <ms>, bluetooth on|off, quit"); break;
                 }
             }
             return 0;
