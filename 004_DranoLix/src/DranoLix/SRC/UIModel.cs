@@ -1067,6 +1067,8 @@ namespace DranoLix.SRC
                 {
                     SwitchFragment(valveFragment, "valveFragment");
                     CurrentPage = Page.VALVE;
+                    StateMachine.Instance.SendMessage(StateMachineStatus.Communication_LV_STOP);
+                    StateMachine.Instance.SendMessage(StateMachineStatus.Communication_LV);
                 }
             };
 
