@@ -118,7 +118,7 @@ namespace Host
             OnMain(() =>
             {
                 View v = Find(idName);
-                result = v == null ? "no view " + idName : (v.PerformClick() ? "tapped " + idName : "nothing happens on " + idName);
+                result = v == null ? "no view " + idName : (v.PerformClick() || v is CompoundButton ? "tapped " + idName : "nothing happens on " + idName);
             });
             return result;
         }
