@@ -2676,8 +2676,8 @@ public class StateMachine : MonitorModel
                                 }
                                 else
                                 {
-                                    ConcurrentDictionary<int, DtcData> dtcValuesMap = DataModel.DtcValuesMap[ecuId];
-                                    if (dtcValuesMap != null)
+                                    ConcurrentDictionary<int, DtcData> dtcValuesMap;
+                                    if (DataModel.DtcValuesMap.TryGetValue(ecuId, out dtcValuesMap))
                                     {
                                         foreach (DtcData item in dtcValuesMap.Values)
                                         {
