@@ -200,9 +200,10 @@ namespace DranoLix
             this.mContext = this.Activity;
             this.packageName = mActivity.ApplicationContext.PackageName;
 
-            // The list always starts with the placeholder entry, so the adapter has a row before
-            // any data arrives.
-            mList.Add(DataModel.NoDtcData);
+            // The list starts with the placeholder entry unless a read has already filled it, so
+            // the adapter has a row before any data arrives.
+            if (mList.Count == 0)
+            { mList.Add(DataModel.NoDtcData); }
 
             // The shared definitions replace the built-in group table only when they are present
             // and non-empty.
