@@ -203,7 +203,9 @@ namespace DranoLix
             // The list starts with the placeholder entry unless a read has already filled it, so
             // the adapter has a row before any data arrives.
             if (mList.Count == 0)
-            { mList.Add(DataModel.NoDtcData); }
+            {
+                mList.Add(DataModel.NoDtcData);
+            }
 
             // The shared definitions replace the built-in group table only when they are present
             // and non-empty.
