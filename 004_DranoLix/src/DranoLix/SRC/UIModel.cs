@@ -1175,20 +1175,17 @@ namespace DranoLix.SRC
             {
                 if (CurrentPage != Page.FLASH_ECU)
                 {
-                    // The flash ECU tab opens TakePhotoFragment, which FindCurrentBtnName does not
-                    // map, so no tab is highlighted.
-                    SwitchFragment(this.TakePhotoFragment, "TakePhotoFragment");
+                    SwitchFragment(this.FlashEcuFragment, "FlashEcuFragment");
                     CurrentPage = Page.FLASH_ECU;
                 }
             };
 
-            // CurrentPage is not changed here, so the check compares against a value this handler
-            // never sets.
             btnActuator.Click += (a, b) =>
             {
                 if (CurrentPage != Page.ACT_MAIN)
                 {
                     SwitchFragment(ActuatorMenuFragment, "ActuatorMenuFragment");
+                    CurrentPage = Page.ACT_MAIN;
                 }
             };
         }
