@@ -49,11 +49,18 @@ namespace DranoLix
         }
 
         /// <summary>
-        /// Back asks before leaving: professional mode first, otherwise the app.
+        /// Back leaves an actuator item for the actuator menu; otherwise it asks before leaving:
+        /// professional mode first, otherwise the app.
         /// </summary>
         public override void OnBackPressed()
         {
-            if (StateMachine.UIModel.CurrentPage == Page.ProfessionalMode)
+            if (StateMachine.UIModel.CurrentPage == Page.ACT_ITEM)
+            {
+                StateMachine.UIModel.SetFullScreen(false);
+                StateMachine.UIModel.SwitchFragment(StateMachine.UIModel.ActuatorMenuFragment, "ActuatorMenuFragment");
+                StateMachine.UIModel.CurrentPage = Page.ACT_MAIN;
+            }
+            else if (StateMachine.UIModel.CurrentPage == Page.ProfessionalMode)
             {
                 StateMachine.UIModel.ShowExitProfessionalDialog();
             }
