@@ -244,6 +244,8 @@ namespace Host
                 if (v is ToggleButton t && !string.IsNullOrEmpty(t.Checked ? t.TextOn : t.TextOff)) sb.Append(" [").Append(t.Checked ? t.TextOn : t.TextOff).Append(']');
                 else if (v is CompoundButton c) sb.Append(c.Checked ? " [checked]" : " [unchecked]");
                 if (v is SeekBar bar) sb.Append(" [").Append(bar.Progress).Append('/').Append(bar.Max).Append(']');
+                if (v is ImageButton && v.Background?.ResourceName != null) sb.Append(" [").Append(v.Background.ResourceName).Append(']');
+                if (v is Felipecsl.GifImageViewLibrary.GifImageView gif) sb.Append(gif.IsAnimating ? " [animating]" : " [still]");
                 sb.AppendLine();
                 depth++;
             }
