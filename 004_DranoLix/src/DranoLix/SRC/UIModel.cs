@@ -1088,6 +1088,7 @@ namespace DranoLix.SRC
                     SwitchFragment(lVIconFragment, "lVIconFragment");
                     CurrentPage = Page.LV_ICON;
                     StateMachine.Instance.SendMessage(StateMachineStatus.Communication_LV_STOP);
+                    StateMachine.Instance.SendMessage(StateMachineStatus.Communication_LV);
                 }
             };
 
