@@ -1615,25 +1615,26 @@ namespace DranoLix.SRC
                     try
                     {
                         int leftTopPos = LiveDataFragment.LetfTopPos;
-                        // ElementAt throws if a saved position is beyond the ID list; the catch
-                        // below then skips the whole refresh for this tick.
-                        int leftTopGauge = lvDataAllIDs.ElementAt(leftTopPos);
+                        // A saved position beyond the ID list gives 0, so that slot matches no
+                        // value and keeps its text.
+                        int leftTopGauge = lvDataAllIDs.ElementAtOrDefault(leftTopPos);
 
                         int rightTopPos = LiveDataFragment.RightTopPos;
-                        int rightTopGauge = lvDataAllIDs.ElementAt(rightTopPos);
+                        int rightTopGauge = lvDataAllIDs.ElementAtOrDefault(rightTopPos);
 
                         int leftBottomPos = LiveDataFragment.LeftBottomPos;
-                        int leftBottomGauge = lvDataAllIDs.ElementAt(leftBottomPos);
+                        int leftBottomGauge = lvDataAllIDs.ElementAtOrDefault(leftBottomPos);
 
                         int rightBottomPos = LiveDataFragment.RightBottomPos;
-                        int rightBottomGauge = lvDataAllIDs.ElementAt(rightBottomPos);
+                        int rightBottomGauge = lvDataAllIDs.ElementAtOrDefault(rightBottomPos);
 
                         for (int i = 0; i < currValues.Count; i++)
                         {
                             // Each entry is tab-separated as id, title, value and an optional
                             // fourth unit field; entries with fewer than three fields throw and
-                            // end this tick in the catch.
-                            string[] cgro = currValues.ElementAt(i).Split('\t', StringSplitOptions.None);
+                            // end this tick in the catch. The entry's line end is cut off first,
+                            // so the unit keeps none.
+                            string[] cgro = currValues.ElementAt(i).TrimEnd('\r', '\n').Split('\t', StringSplitOptions.None);
                             if (cgro != null)
                             {
                                 if (cgro[0].Equals(leftTopGauge.ToString()))
