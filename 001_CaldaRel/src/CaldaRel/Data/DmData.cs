@@ -118,16 +118,16 @@ namespace CaldaRel.Data
 
         public object Clone()
         {
-            // Shallow copy: PatternDisplay, RangeList and PatternDisplayCollection are shared with
-            // the source, so Clear on either object empties the shared PatternDisplay. RangeList
-            // is not copied at all, so the clone starts with an empty list. CurrentValue is not
-            // copied, and the data type is reset to None.
+            // Shallow copy but for PatternDisplay, which the clone gets a copy of, so Clear on
+            // either object leaves the other's patterns. PatternDisplayCollection is shared.
+            // RangeList is not copied at all, so the clone starts with an empty list. CurrentValue
+            // is not copied, and the data type is reset to None.
             DmData dataClone = new DmData
             {
                 ID = ID,
                 Name = Name,
                 NumberOfDecimals = NumberOfDecimals,
-                Unit = Unit, PatternDisplay = PatternDisplay,
+                Unit = Unit, PatternDisplay = new Dictionary<int, string>(PatternDisplay),
                 SupportChart = SupportChart,
                 ShortName = ShortName,
                 MinValue = MinValue,
@@ -151,8 +151,8 @@ namespace CaldaRel.Data
             Name = "";
             NumberOfDecimals = 0;
             Unit = "";
-            // Clearing empties the dictionary in place, which also empties it for any clone made
-            // earlier. ScaleInterval and RangeList are not reset here.
+            // Clearing empties the dictionary in place; clones hold their own copies. ScaleInterval
+            // and RangeList are not reset here.
             PatternDisplay.Clear();
             SupportChart = false;
             ShortName = "";
