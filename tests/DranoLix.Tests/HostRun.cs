@@ -21,6 +21,9 @@ namespace DranoLix.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "dranolix-start-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
+            // The run's sd card holds the app's own settings of the README start (the broker on this machine).
+            Directory.CreateDirectory(Path.Combine(dir, "IcmDB"));
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/sdcard/IcmDB/config.ini"), Path.Combine(dir, "IcmDB", "config.ini"));
             string file = Path.Combine(dir, "dongle.txt");
             File.WriteAllText(file, deviceFile);
             var psi = new ProcessStartInfo("dotnet", "Host.dll \"" + file + "\" \"" + dir + "\"")
