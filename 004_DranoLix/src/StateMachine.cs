@@ -1384,6 +1384,21 @@ public class StateMachine : MonitorModel
                     break;
                 }
             #endregion
+            #region Communication_Log
+            case StateMachineStatus.ExportZero2HundredDB:
+            case StateMachineStatus.ExportZero24HundredDB:
+                {
+                    Status = status;
+                    if (BLEComModel.ComProcess(CommMode.COMMUNICATION_LOG) > 0)
+                    {
+                        Status = StateMachineStatus.MSG_UI_CloseAlertDialog;
+                        myDebug.WriteLine("Communication_Log OK.");
+                    }
+
+                    Enqueue(Status);
+                    break;
+                }
+            #endregion
             #region Communication_SpeedTimeCalc
             case StateMachineStatus.COMMUNICATION_SpeedTimeCalc:
                 {
