@@ -869,7 +869,7 @@ namespace DranoLix.SRC
 								// The block position goes into byte 1 of the command. For counts
 								// above 0xFF, bytes 0 and 1 hold the total count in high and low
 								// order.
-								for (int i = 0; i < logBlockCount; i++)
+								for (int i = 1; i <= logBlockCount; i++)
 								{
 									//MCU 目前只支援Pos向上索引值(ex: 總筆數10 mcu Pos 1 2 3...10)
 									if (i < 0xFF)

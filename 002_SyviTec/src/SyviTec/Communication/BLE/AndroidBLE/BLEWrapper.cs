@@ -2854,19 +2854,19 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                         else
                         {
                             storedLogValues.Add(mReadLogValue);
-                            // The last block has index mLogBlocks - 1. For example, with 5 blocks,
-                            // requesting block 4 completes the log. The handler then receives the
-                            // joined LogRawValues, and the block count is reset.
-                            if (orderBlock >= mLogBlocks - 1)
+                            // The dongle numbers the blocks 1..mLogBlocks. For example, with 5
+                            // blocks, requesting block 5 completes the log. The handler then receives
+                            // the joined LogRawValues, and the block count is reset.
+                            if (orderBlock >= mLogBlocks)
                             {
                                 isLogOperationOk = true;
-                                BLEGetLogRawValueAction(orderBlock + 1, mLogBlocks, mReadLogValue, LogRawValues, isLogOperationOk);
+                                BLEGetLogRawValueAction(orderBlock, mLogBlocks, mReadLogValue, LogRawValues, isLogOperationOk);
                                 InitLogBlocksCount();
                             }
                         }
                         // The handler is also called for every notification, including the header
                         // and the final block, with null as the total.
-                        BLEGetLogRawValueAction(orderBlock + 1, mLogBlocks, mReadLogValue, null, isLogOperationOk);
+                        BLEGetLogRawValueAction(orderBlock, mLogBlocks, mReadLogValue, null, isLogOperationOk);
                     }
                 }
                 else if (characteristic.Uuid.Equals(IcmUuid.RW_RECV_UUID))
