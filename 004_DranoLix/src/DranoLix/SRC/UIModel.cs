@@ -995,6 +995,7 @@ namespace DranoLix.SRC
                     CurrentPage = Page.LOG;
                     StateMachine.Instance.SendMessage(StateMachineStatus.Communication_LV_STOP);
                     StateMachine.Instance.SendMessage(StateMachineStatus.Communication_GPS);
+                    StateMachine.Instance.SendMessage(StateMachineStatus.MSG_SETTING_FUEL_CONSUMPTION);
                 }
             };
 
@@ -1940,8 +1941,7 @@ namespace DranoLix.SRC
                                 circleProgressBarDialog.SetValue(0);
                                 circleProgressBarDialog.Show();
 
-                                // This page also sends Zero_100_Stop to end its measurement.
-                                StateMachine.Instance.SendMessage(StateMachineStatus.Zero_100_Stop);
+                                StateMachine.Instance.SendMessage(StateMachineStatus.COMMUNICATION_STOP0_400);
                                 zero24HundredFragment.SetDisplayChartButton(true);
                                 mDataModel.ClearLvDatas();
                             }
@@ -1955,8 +1955,8 @@ namespace DranoLix.SRC
                 if (logFragment.IsInited)
                 {
                     // Copies vehicle texts from the home page while the log page brand is blank or
-                    // "Empty".
-                    if (logFragment.tvBrand.Text.Equals("") || logFragment.tvBrand.Text.Equals("Empty"))
+                    // "EMPTY".
+                    if (logFragment.tvBrand.Text.Equals("") || logFragment.tvBrand.Text.Equals("EMPTY"))
                     {
                         logFragment.tvVIN.Text = homeFragment.tvVIN.Text;
                         logFragment.tvBrand.Text = homeFragment.tvBrand.Text;
