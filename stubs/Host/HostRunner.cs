@@ -235,7 +235,7 @@ namespace Host
         {
             if (v.Visibility != ViewStates.Visible) return;
             string name = ResourceTable.Lookup(v.Id).name;
-            string text = (v as TextView)?.Text;
+            string text = (v as TextView)?.Text ?? (v is Steema.TeeChart.TChart chart ? Points(chart) : null);
             if (name != null || !string.IsNullOrEmpty(text))
             {
                 sb.Append(new string(' ', depth * 2)).Append(v.GetType().Name);
@@ -252,6 +252,10 @@ namespace Host
                 for (int i = 0; i < g.ChildCount; i++) Print(g.GetChildAt(i), depth, sb);
             }
         }
+
+        /// <summary> A chart's header and the points (x,y) its lines show. </summary>
+        private static string Points(Steema.TeeChart.TChart chart) => chart.Header.Text + string.Concat(chart.Series.OfType<Steema.TeeChart.Styles.Line>()
+            .Select(l => " | " + l.Title + ":" + string.Concat(l.XValues.Zip(l.YValues, (x, y) => FormattableString.Invariant($" {x:0.##},{y:0.##}")))));
 
         private static string Describe(Dialog d)
         {
