@@ -58,9 +58,10 @@ namespace Android.Bluetooth
                 string[] words = (arrow < 0 ? line : line.Substring(0, arrow)).Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries).Select(w => w.Trim()).ToArray();
                 if (arrow >= 0)
                 {
-                    // "<service> <request hex> -> <reply hex> [| <reply hex> ...]"
+                    // "<service> <request hex> -> <reply hex> [| <reply hex> ...]"; a request ending in * matches any remaining bytes
                     List<byte[]> replies = line.Substring(arrow + 2).Split('|').Select(Hex).Where(r => r.Length > 0).ToList();
-                    table[(Convert.ToInt32(words[0], 16), Key(Hex(words.Length > 1 ? words[1] : "")))] = replies;
+                    string request = words.Length > 1 ? words[1] : "";
+                    table[(Convert.ToInt32(words[0], 16), Key(Hex(request.TrimEnd('*'))) + (request.EndsWith("*") ? "*" : ""))] = replies;
                 }
                 else if (words[0] == "name") { Name = words[1]; }
                 else if (words[0] == "address") { Address = words[1].ToUpperInvariant(); }
@@ -94,6 +95,14 @@ namespace Android.Bluetooth
         }
 
         private static string Key(byte[] bytes) => BitConverter.ToString(bytes);
+
+        /// <summary> The replies to a request: its own row, else a row whose request ends in * and begins it; null for none. </summary>
+        private List<byte[]> Replies(int service, byte[] value)
+        {
+            string key = Key(value);
+            return table.TryGetValue((service, key), out var replies) ? replies
+                : table.FirstOrDefault(e => e.Key.service == service && e.Key.request.EndsWith("*") && key.StartsWith(e.Key.request.TrimEnd('*'))).Value;
+        }
 
         private static BluetoothGattService Service(int code, params (int code, GattProperty props)[] characteristics)
         {
@@ -139,7 +148,7 @@ namespace Android.Bluetooth
             List<byte[]> replies;
             lock (this)
             {
-                replies = service == 0xfa00 ? DataLink(value) : table.TryGetValue((service, Key(value)), out var r) ? r : new List<byte[]>();
+                replies = service == 0xfa00 ? DataLink(value) : Replies(service, value) ?? new List<byte[]>();
                 if (service == 0xf100 && (replies.Count > 0 || Key(value) == "FF-FF")) { stream = replies.Count > 0 && Key(value) != "FF-FF" ? replies : null; }
             }
             Android.Util.Log.Debug("DongleStandIn", service.ToString("x4") + " <- " + Key(value) + " -> " + string.Join(" | ", replies.Select(Key)));
@@ -153,7 +162,7 @@ namespace Android.Bluetooth
 
         /// <summary>
         /// DataLink framing. App write: 90 LenH LenL N -> 91 N 01, N packets [seq][<=19 bytes] -> 93 LenH LenL N.
-        /// A payload found in the table is then announced 90 LenH LenL M; the app asks 91 count start
+        /// The payload's reply (EE when the table lacks it) is then announced 90 LenH LenL M; the app asks 91 count start
         /// and gets blocks [idx][<=19 bytes]; its 93 ends the read.
         /// </summary>
         private List<byte[]> DataLink(byte[] value)
@@ -179,7 +188,9 @@ namespace Android.Bluetooth
                 if (value[0] == writeBlocks)
                 {
                     replies.Add(new byte[] { 0x93, (byte)(writePayload.Count >> 8), (byte)writePayload.Count, (byte)writeBlocks });
-                    if (table.TryGetValue((0xfa00, Key(writePayload.ToArray())), out List<byte[]> payloads) && payloads.Count > 0)
+                    // A payload the table lacks gets EE, the dongle's "no answer from the vehicle".
+                    List<byte[]> payloads = Replies(0xfa00, writePayload.ToArray()) ?? new List<byte[]> { new byte[] { 0xEE } };
+                    if (payloads.Count > 0)
                     {
                         byte[] payload = payloads[0];
                         readBlocks = payload.Select((b, i) => (b, i)).GroupBy(x => x.i / 19)
