@@ -44,7 +44,8 @@ namespace Host
                         if (parts.Length > 1 && parts[1] == "off") BluetoothAdapter.DefaultAdapter.Disable(); else BluetoothAdapter.DefaultAdapter.Enable();
                         Console.WriteLine("bluetooth " + (BluetoothAdapter.DefaultAdapter.IsEnabled ? "on" : "off"));
                         break;
-                    case "quit": return 0;
+                    // As on a phone, ending the run ends the app's process, with the threads it left running.
+                    case "quit": Environment.Exit(0); break;
                     default: Console.WriteLine("commands: tap <id or text>, type <id> <text>, row <list id> <n>, seek <id> <n>, show <button id>, pick <row>, press positive|negative|neutral, back, screen, wait <ms>, bluetooth on|off, quit"); break;
                 }
             }
