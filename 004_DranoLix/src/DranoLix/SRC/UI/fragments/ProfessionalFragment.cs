@@ -19,6 +19,7 @@ namespace DranoLix.SRC.UI.fragments
         public bool IsInited = false;
         private AutoResizeTextView tvTilte;
         private AutoResizeTextView tvStatus;
+        private string statusText;
         private ProgressBar pbProgress;
         Animation animation;
         /// <summary>
@@ -39,6 +40,7 @@ namespace DranoLix.SRC.UI.fragments
             var view = inflater.Inflate(Resource.Layout.fragment_professional, container, false);
             tvTilte = view.FindViewById<AutoResizeTextView>(Resource.Id.tvTitle);
             tvStatus = view.FindViewById<AutoResizeTextView>(Resource.Id.tvStatus);
+            tvStatus.Text = statusText;
             pbProgress = view.FindViewById<ProgressBar>(Resource.Id.pbProgress);
             animation = new AlphaAnimation(0.0f, 1.0f)
             {
@@ -58,10 +60,11 @@ namespace DranoLix.SRC.UI.fragments
                 return tvStatus.Text;
             }
 
-            // Ignored before the view exists. The text is set on the UI thread, so callers may
-            // assign it from any thread; each change replays the fade-in.
+            // Kept until the view exists, which then shows it. The text is set on the UI thread, so
+            // callers may assign it from any thread; each change replays the fade-in.
             set
             {
+                statusText = value;
                 if (tvStatus == null) return;
                 mActivity.RunOnUiThread(()=> {
                     tvStatus.StartAnimation(animation);
