@@ -697,6 +697,7 @@ namespace DranoLix.SRC
                     {
                         DMFragment.IsAmqCtrlChPermissionEnable = true;
                         StateMachine.UIModel.SwitchFragment(StateMachine.UIModel.ProfessionalFragment, "ProfessionalFragment");
+                        StateMachine.UIModel.CurrentPage = Page.ProfessionalMode;
                         StateMachine.UIModel.SetFullScreen(true);
 
                         String permissionEnableStatus = this.mActivity.Resources.GetString(Resource.String.Program_Flash_PermissionEnable);
