@@ -838,7 +838,7 @@ public class StateMachine : MonitorModel
                             UIModel.DMFragment.SendCmdToAmqCtrlCh<ushort>(CtrlCmdFunction.CCF_MHR3_0_ACK_CHANGE_TO_RECORD_MODE, 1, 1);
                             UIModel.DMFragment.IsAmqCtrlChRecordSucceeded = true;
                         }
-
+                        break;
                     }
                     else
                     {
