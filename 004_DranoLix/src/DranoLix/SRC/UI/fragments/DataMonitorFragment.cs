@@ -137,8 +137,9 @@ namespace Icm.AndroidOS.UI.Fragments
 
         /// <summary>
         /// Answers the frames of the remote side: a permission request shows the permission
-        /// dialog, a record-mode request switches the dongle to record mode, an exit request
-        /// leaves professional mode.
+        /// dialog, a live-data request starts the upload of the chosen items' live data (the
+        /// state machine acknowledges it), a record-mode request switches the dongle to record
+        /// mode, an exit request leaves professional mode.
         /// </summary>
         private void RecvCtrlCmdLoop()
         {
@@ -159,6 +160,9 @@ namespace Icm.AndroidOS.UI.Fragments
                 {
                     case CtrlCmdFunction.ProfessionalPermission:
                         StateMachine.UIModel.ShowProfessionalPermissionRequestAlertDialog();
+                        break;
+                    case CtrlCmdFunction.RemoteSelectedLvItemsActiveMode:
+                        SendLvByAmqAfterClickButton();
                         break;
                     case CtrlCmdFunction.RecordActiveMode:
                         IsAmqCtrlChRecordSucceeded = false;
