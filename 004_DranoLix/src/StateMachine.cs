@@ -1237,10 +1237,11 @@ public class StateMachine : MonitorModel
                     // with a read on the device.
                     lock (MutexLocker)
                     {
-                        // DTC reads run only on the DTC, home and data-monitor pages; on any other
-                        // page the request is dropped.
+                        // DTC reads run only on the DTC, home, test and data-monitor pages; on any
+                        // other page the request is dropped.
                         if (UIModel.Instance.CurrentPage != Page.DtcPage &&
                             UIModel.Instance.CurrentPage != Page.HomePage &&
+                            UIModel.Instance.CurrentPage != Page.TestFuncPage &&
                             UIModel.Instance.CurrentPage != Page.DataMonitorMode)
                         {
                             break;

@@ -1101,6 +1101,9 @@ namespace DranoLix.SRC
                 {
                     SwitchFragment(testFuncFragment, "testFuncFragment");
                     CurrentPage = Page.TESTFUNC;
+                    mDataModel.ClearDtcValues();
+                    StateMachine.Instance.RemoveAllMessage();
+                    StateMachine.Instance.SendMessage(StateMachineStatus.MSG_SETTING_READ_DTC);
                     // Live data streaming is restarted only when the test function page has
                     // started its channel.
                     if (TestFuncFragment.IsStartAqmCommunication)
