@@ -1903,7 +1903,6 @@ public class StateMachine : MonitorModel
 
                             if (!DataModel.IsRemoteDiagnosticStart)
                             {
-                                Enqueue(StateMachineStatus.MSG_DEVICE_READ_RECORD_MODE_OK);
                                 break;
                             }
                         }
@@ -1913,7 +1912,9 @@ public class StateMachine : MonitorModel
                         }
                     }
 
-                    Status = StateMachineStatus.Communication_Remote_Diagnostic_Start_Process;
+                    // Without a received command (stopped, or the broker failed) the dongle gets
+                    // the exit command instead of the last command again.
+                    Status = recvByteBuffer != null ? StateMachineStatus.Communication_Remote_Diagnostic_Start_Process : StateMachineStatus.MSG_DEVICE_READ_RECORD_MODE_OK;
                     Enqueue(Status);
                     break;
                 }
