@@ -19,6 +19,15 @@ namespace DranoLix.Tests
         /// </summary>
         public static string Run(string deviceFile, string until, params (string command, string until)[] steps)
         {
+            return Run(deviceFile, until, null, steps);
+        }
+
+        /// <summary>
+        /// As above, but a step whose command starts with '!' is not typed: `act` gets the rest of it and returns when done
+        /// (e.g. the test, as the remote side, sends a message between two steps).
+        /// </summary>
+        public static string Run(string deviceFile, string until, Action<string> act, params (string command, string until)[] steps)
+        {
             string dir = Path.Combine(Path.GetTempPath(), "dranolix-start-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             // The run's sd card holds the app's own settings of the README start (the broker on this machine).
@@ -54,7 +63,8 @@ namespace DranoLix.Tests
                 {
                     if (step == steps.Length) break;
                     from = text.Length;
-                    host.StandardInput.WriteLine(steps[step].command);
+                    if (steps[step].command.StartsWith("!")) act(steps[step].command.Substring(1));
+                    else host.StandardInput.WriteLine(steps[step].command);
                     until = steps[step++].until;
                     continue;
                 }
