@@ -4,7 +4,8 @@ using Xunit;
 
 namespace DranoLix.Tests
 {
-    // Needs the broker's STOMP port on 127.0.0.1:61613 (bash .ci/broker.sh start).
+    // Needs the broker's STOMP port on 127.0.0.1:61613 (bash .ci/broker.sh start). AmqPagesTests use the same topics.
+    [Collection("Amq")]
     public class AmqTests
     {
         private const string BrokerUrl = "tcp://127.0.0.1:61613";
