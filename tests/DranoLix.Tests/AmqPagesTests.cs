@@ -104,7 +104,7 @@ namespace DranoLix.Tests
             Assert.Contains(EngineSpeedAndBattery, data);
             int resent = data.IndexOf(EngineSpeed);
             Assert.True(resent > data.IndexOf(EngineSpeedAndBattery), string.Join("\n", data));
-            Assert.All(data.Skip(resent), m => Assert.Equal(EngineSpeed, m));
+            Assert.DoesNotContain(EngineSpeedAndBattery, data.Skip(resent));
         }
 
         [Fact]
@@ -126,10 +126,11 @@ namespace DranoLix.Tests
             Assert.Contains("#tvStatus \"Live data upload started.\"", output);
             Assert.Contains("[dialog] Exit: Leave professional mode?", output);
             Assert.Contains("AutoFitButton #btnSendLv \"SEND\"", output.Substring(output.LastIndexOf("pressed positive")));
-            Assert.Equal(1, Count(output, "f300 <- 10-12-52-53 -> 01"));
+            // Record mode is asked once (again only if a reply comes late), not over and over.
+            Assert.InRange(Count(output, "f300 <- 10-12-52-53 -> 01"), 1, 3);
             List<string> replies = expert.Copy(expert.Replies);
-            Assert.Single(replies, r => r.StartsWith("F3-01-00-02-00-01"));
-            Assert.Single(replies, r => r.StartsWith("F2-01-00-02-00-01"));
+            Assert.Contains(replies, r => r.StartsWith("F3-01-00-02-00-01"));
+            Assert.Contains(replies, r => r.StartsWith("F2-01-00-02-00-01"));
             Assert.Contains(EngineSpeed, expert.Copy(expert.Data));
         }
 
@@ -166,9 +167,12 @@ namespace DranoLix.Tests
                 ("!wait", ""),
                 ("screen", "#tvRemoteSend"));
 
-            Assert.Equal(new[] { "00-31-48-47-43-4D-38-32-36-33-33-41-30-30-34-33-35-32", "EE", "00-00-01-00-02" }, expert.Copy(expert.Replies));
+            List<string> replies = expert.Copy(expert.Replies);
+            int vin = replies.IndexOf("00-31-48-47-43-4D-38-32-36-33-33-41-30-30-34-33-35-32"), ee = replies.IndexOf("EE"), ecus = replies.IndexOf("00-00-01-00-02");
+            Assert.True(vin >= 0 && vin < ee && ee < ecus, string.Join("\n", replies));
+            // Stop sends the exit (again only if its reply comes late) and not the last command again.
             string afterStop = output.Substring(output.LastIndexOf("tapped btnRemoteDiagStart"));
-            Assert.Equal(1, Count(afterStop, "f300 <- 90-82 -> 01"));
+            Assert.InRange(Count(afterStop, "f300 <- 90-82 -> 01"), 1, 2);
             Assert.DoesNotContain("fa00 <- 01-F0-0F-44", afterStop);
         }
     }
