@@ -838,7 +838,7 @@ public class StateMachine : MonitorModel
                             UIModel.DMFragment.SendCmdToAmqCtrlCh<ushort>(CtrlCmdFunction.CCF_MHR3_0_ACK_CHANGE_TO_RECORD_MODE, 1, 1);
                             UIModel.DMFragment.IsAmqCtrlChRecordSucceeded = true;
                         }
-
+                        break;
                     }
                     else
                     {
@@ -1237,10 +1237,11 @@ public class StateMachine : MonitorModel
                     // with a read on the device.
                     lock (MutexLocker)
                     {
-                        // DTC reads run only on the DTC, home and data-monitor pages; on any other
-                        // page the request is dropped.
+                        // DTC reads run only on the DTC, home, test and data-monitor pages; on any
+                        // other page the request is dropped.
                         if (UIModel.Instance.CurrentPage != Page.DtcPage &&
                             UIModel.Instance.CurrentPage != Page.HomePage &&
+                            UIModel.Instance.CurrentPage != Page.TestFuncPage &&
                             UIModel.Instance.CurrentPage != Page.DataMonitorMode)
                         {
                             break;
@@ -1917,7 +1918,6 @@ public class StateMachine : MonitorModel
 
                             if (!DataModel.IsRemoteDiagnosticStart)
                             {
-                                Enqueue(StateMachineStatus.MSG_DEVICE_READ_RECORD_MODE_OK);
                                 break;
                             }
                         }
@@ -1927,7 +1927,9 @@ public class StateMachine : MonitorModel
                         }
                     }
 
-                    Status = StateMachineStatus.Communication_Remote_Diagnostic_Start_Process;
+                    // Without a received command (stopped, or the broker failed) the dongle gets
+                    // the exit command instead of the last command again.
+                    Status = recvByteBuffer != null ? StateMachineStatus.Communication_Remote_Diagnostic_Start_Process : StateMachineStatus.MSG_DEVICE_READ_RECORD_MODE_OK;
                     Enqueue(Status);
                     break;
                 }

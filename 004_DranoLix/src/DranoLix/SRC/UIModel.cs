@@ -697,6 +697,7 @@ namespace DranoLix.SRC
                     {
                         DMFragment.IsAmqCtrlChPermissionEnable = true;
                         StateMachine.UIModel.SwitchFragment(StateMachine.UIModel.ProfessionalFragment, "ProfessionalFragment");
+                        StateMachine.UIModel.CurrentPage = Page.ProfessionalMode;
                         StateMachine.UIModel.SetFullScreen(true);
 
                         String permissionEnableStatus = this.mActivity.Resources.GetString(Resource.String.Program_Flash_PermissionEnable);
@@ -1101,6 +1102,9 @@ namespace DranoLix.SRC
                 {
                     SwitchFragment(testFuncFragment, "testFuncFragment");
                     CurrentPage = Page.TESTFUNC;
+                    mDataModel.ClearDtcValues();
+                    StateMachine.Instance.RemoveAllMessage();
+                    StateMachine.Instance.SendMessage(StateMachineStatus.MSG_SETTING_READ_DTC);
                     // Live data streaming is restarted only when the test function page has
                     // started its channel.
                     if (TestFuncFragment.IsStartAqmCommunication)
