@@ -18,7 +18,6 @@ namespace DranoLix.Tests
     [Collection("Amq")]
     public class AmqPagesTests
     {
-        const string Connected = "#tv_vin \"1HGCM82633A004352\"";
         const string EngineSpeedAndBattery = "00-00-04-45-3B-80-00-39-00-01-41-5C-CC-CD";
         const string EngineSpeed = "00-00-04-45-3B-80-00";
 
@@ -84,7 +83,7 @@ namespace DranoLix.Tests
         public void LvCloudsChosenItemsReachTheBrokerUnderTheirIdsAndAReSendUploadsOnlyItsItems()
         {
             using var expert = new Expert();
-            string output = HostRun.Run(HostRun.DemoDevice, Connected, command => expert.Await(expert.Data, m => m == command),
+            string output = HostRun.Run(HostRun.DemoDevice, HostRun.Connected, command => expert.Await(expert.Data, m => m == command),
                 ("tap btnLvCloud", "OrderToggleButton \"ABS\""),
                 ("tap ABS", "TextView \"Battery voltage\""),
                 ("row lvItems 0", "tapped row 0 of lvItems"),
@@ -111,7 +110,7 @@ namespace DranoLix.Tests
         public void TheExpertsCommandsEnterProfessionalModeAndBackLeavesIt()
         {
             using var expert = new Expert();
-            string output = HostRun.Run(HostRun.DemoDevice, Connected, expert.Act,
+            string output = HostRun.Run(HostRun.DemoDevice, HostRun.Connected, expert.Act,
                 ("tap btnLvCloud", "#btnSendLv"),
                 ("row lvItems 0", "tapped row 0 of lvItems"),
                 ("tap btnSendLv", "#tvDMValue \"3000\""),
@@ -138,7 +137,7 @@ namespace DranoLix.Tests
         public void TestFuncWithAmqOnUploadsLiveDataAndTheDonglesDtcs()
         {
             using var expert = new Expert();
-            HostRun.Run(HostRun.DemoDevice, Connected, command => expert.Await(expert.Data, m => m.Length == 23),
+            HostRun.Run(HostRun.DemoDevice, HostRun.Connected, command => expert.Await(expert.Data, m => m.Length == 23),
                 ("show btnTestFunc", "shown btnTestFunc"),
                 ("tap btnTestFunc", "#btnAmqStart"),
                 ("tap btnAmqStart", "#tvAmqStatus \"tcp://127.0.0.1:61613"),
@@ -156,7 +155,7 @@ namespace DranoLix.Tests
         public void RemoteDiagnosisRelaysTheExpertsCommandsAndRepliesAndStopSendsTheExitOnce()
         {
             using var expert = new Expert();
-            string output = HostRun.Run(HostRun.DemoDevice, Connected, command => { if (command == "wait") Thread.Sleep(3000); else expert.Act(command); },
+            string output = HostRun.Run(HostRun.DemoDevice, HostRun.Connected, command => { if (command == "wait") Thread.Sleep(3000); else expert.Act(command); },
                 ("show btnRemoteDiag", "shown btnRemoteDiag"),
                 ("tap btnRemoteDiag", "#btnRemoteDiagStart"),
                 ("tap btnRemoteDiagStart", "tapped btnRemoteDiagStart"),

@@ -31,7 +31,7 @@ namespace DranoLix.Tests
         [Fact]
         public void TheEcuInfoTabClosesItsProgressAndShowsEachEcusValues()
         {
-            string text = HostRun.Run(HostRun.DemoDevice, "#tv_vin \"1HGCM82633A004352\"",
+            string text = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("tap btnEcuInfo", "#tvEcuValue \"Active\""), ("tap ABS", "#tvEcuValue \"HW2.0\""));
 
             string last = Screens(text).Last();

@@ -5,12 +5,10 @@ namespace DranoLix.Tests
     /// <summary> The Flash ECU and Actuator tabs (hidden as shipped, shown for the run), from the README's start. </summary>
     public class FlashActuatorTests
     {
-        const string Connected = "#tv_vin \"1HGCM82633A004352\"";
-
         [Fact]
         public void TheFlashTabOpensItsPageAndLoadStartsTheGif()
         {
-            string output = HostRun.Run(HostRun.DemoDevice, Connected,
+            string output = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("show btnFlashEcu", "shown btnFlashEcu"), ("tap btnFlashEcu", "#btnLoadGif"), ("tap btnLoadGif", "[animating]"));
             string screen = output.Substring(output.LastIndexOf("tapped btnLoadGif"));
 
@@ -21,7 +19,7 @@ namespace DranoLix.Tests
         [Fact]
         public void BackOnAnActuatorItemReturnsToTheActuatorMenu()
         {
-            string output = HostRun.Run(HostRun.DemoDevice, Connected,
+            string output = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("show btnActuator", "shown btnActuator"), ("tap btnActuator", "#lvActFunction"),
                 ("row lvActFunction 1", "#wheelPicker1"), ("back", "#LLHeaderWrapper"));
             string screen = output.Substring(output.LastIndexOf("\nback\n"));
@@ -34,7 +32,7 @@ namespace DranoLix.Tests
         [Fact]
         public void TheMapTabLeavesTheActuatorMenuOpenedFromTheMap()
         {
-            string output = HostRun.Run(HostRun.DemoDevice, Connected,
+            string output = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("show btnActuator", "shown btnActuator"), ("tap btnMap", "TextView \"MAP\""),
                 ("tap btnActuator", "#lvActFunction"), ("tap btnMap", "TextView \"MAP\""));
             string screen = output.Substring(output.LastIndexOf("tapped btnMap"));

@@ -12,6 +12,9 @@ namespace DranoLix.Tests
         /// <summary> The device file of the README's start command. </summary>
         public static readonly string DemoDevice = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/devices/vdi-demo.txt"));
 
+        /// <summary> What the screen shows once the demo device file's vehicle is read. </summary>
+        public const string Connected = "#tv_vin \"1HGCM82633A004352\"";
+
         /// <summary>
         /// Runs the host, picks the dongle when the device list shows, and polls the screen until it contains `until`;
         /// then, for each step, types its command and polls until what was printed after it contains the step's `until`.

@@ -5,14 +5,12 @@ namespace DranoLix.Tests
     /// <summary> The Live data and LV icon tabs (hidden as shipped, shown through UIModel), run by the host against the README's device file. </summary>
     public class LiveDataTests
     {
-        const string Connected = "#tv_vin \"1HGCM82633A004352\"";
-
         static string LastScreen(string output) => output.Substring(output.LastIndexOf("== DranoLix.MainActivity"));
 
         [Fact]
         public void ASlotShowsTheValueOfTheItemChosenForItInTheDialog()
         {
-            string output = HostRun.Run(HostRun.DemoDevice, Connected,
+            string output = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("show btnLiveData", "shown btnLiveData"),
                 ("tap btnLiveData", "#tvRightBottomValue \"13.8\""),
                 ("tap rlLeftTop", "Battery voltage"),
@@ -28,7 +26,7 @@ namespace DranoLix.Tests
         [Fact]
         public void APatternItemShowsItsText()
         {
-            string output = HostRun.Run(HostRun.DemoDevice, Connected,
+            string output = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("show btnLiveData", "shown btnLiveData"),
                 ("tap btnLiveData", "#tvRightBottomValue \"13.8\""));
 
@@ -39,7 +37,7 @@ namespace DranoLix.Tests
         public void WithTwoItemsTheirSlotsAreShown()
         {
             string twoItems = HostRun.DemoDevice.Replace("f000 01 -> 00 02 03 87 00 32 03 90", "f000 01 -> 00 02 03 87");
-            string output = HostRun.Run(twoItems, Connected,
+            string output = HostRun.Run(twoItems, HostRun.Connected,
                 ("show btnLiveData", "shown btnLiveData"),
                 ("tap btnLiveData", "#tvRightTopValue \"12.5\""));
 
@@ -49,7 +47,7 @@ namespace DranoLix.Tests
         [Fact]
         public void TheLvIconTabShowsItsItemsValues()
         {
-            string output = HostRun.Run(HostRun.DemoDevice, Connected,
+            string output = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("show btnLVIcon", "shown btnLVIcon"),
                 ("tap btnLVIcon", "TextView \"TPS  12.5\""));
 

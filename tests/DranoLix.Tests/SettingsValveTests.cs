@@ -5,12 +5,10 @@ namespace DranoLix.Tests
     /// <summary> The Settings tab (device memory) and the Valve tab, through the start against the README's device file. </summary>
     public class SettingsValveTests
     {
-        const string Connected = "#tv_vin \"1HGCM82633A004352\"";
-
         [Fact]
         public void SettingsShowsTheDongleMemoryAndWritesTheMovedSunBar()
         {
-            string screen = HostRun.Run(HostRun.DemoDevice, Connected,
+            string screen = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("tap btnSettings", "#etAutoMode3DelayTime \"200\""),
                 ("seek sbSunBrightness 80", "f600 <- 3B-C8-42-A0-00-00 -> 7B"));
 
@@ -23,7 +21,7 @@ namespace DranoLix.Tests
         [Fact]
         public void TheValveTabShowsTheDongleModeAndAModeTapSendsItsCommand()
         {
-            string screen = HostRun.Run(HostRun.DemoDevice, Connected,
+            string screen = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("show btnValve", "shown btnValve"),
                 ("tap btnValve", "RadioButton #rbValveMODE2 \"MODE 2\" [checked]"),
                 ("tap rbValveMODE1", "[toast] Demo 1 Mode Actuator Succeeded."));

@@ -6,12 +6,10 @@ namespace DranoLix.Tests
     /// <summary> The 0-100 / 0-400 timed runs, their replay chart and the Log page, from the start with their tabs shown. </summary>
     public class TimedRunLogTests
     {
-        const string Connected = "#tv_vin \"1HGCM82633A004352\"";
-
         [Fact]
         public void A0To100RunShowsItsTimeAndItsChartPlaysEveryPointOfTheRunLog()
         {
-            string screen = HostRun.Run(HostRun.DemoDevice, Connected,
+            string screen = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("show btn0_100", "shown btn0_100"),
                 ("tap btn0_100", "tapped btn0_100"),
                 ("tap btnStart", "f500 <- 00-03"),
@@ -27,7 +25,7 @@ namespace DranoLix.Tests
         [Fact]
         public void TheFinishOfA0To400RunStopsThe0To400Mode()
         {
-            string screen = HostRun.Run(HostRun.DemoDevice, Connected,
+            string screen = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("show btn0_400", "shown btn0_400"),
                 ("tap btn0_400", "tapped btn0_400"),
                 ("tap btnStart", "f300 <- 30-20-02-00 -> 01"));
@@ -39,7 +37,7 @@ namespace DranoLix.Tests
         [Fact]
         public void LogShowsTheDonglesAverageFuelAndItsClearButtonClearsIt()
         {
-            string screen = HostRun.Run(HostRun.DemoDevice, Connected,
+            string screen = HostRun.Run(HostRun.DemoDevice, HostRun.Connected,
                 ("show btnLog", "shown btnLog"),
                 ("tap btnLog", "#tvAVG \"12.5\""),
                 ("tap btnClearAVG", "f600 <- 3B-CD-00-00-00-00 -> 7B"),
