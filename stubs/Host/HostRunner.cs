@@ -1,7 +1,7 @@
 // Stand-in for the Android system's part of a run (what the launcher and the window manager do): reads the
 // app's AndroidManifest.xml, starts its launcher activity on a main-thread looper, and lets a user (or a test)
-// tap views by id name or text (the top dialog's first), type text, tap list rows, drag seek bars, pick dialog
-// rows and buttons, press back and print the screen. Toasts and dialogs are printed as they appear.
+// tap views by id name or text (the top dialog's first), type text, tap list rows, drag seek bars, scroll wheel
+// pickers, pick dialog rows and buttons, press back (the top dialog's first) and print the screen. Toasts and dialogs are printed as they appear.
 using System;
 using System.IO;
 using System.Linq;
@@ -137,13 +137,20 @@ namespace Host
             return result;
         }
 
-        /// <summary> Taps row n of a list (ListView, ExpandableListView, RecyclerView) on the page or in a dialog. </summary>
+        /// <summary> Taps row n of a list (ListView, ExpandableListView, RecyclerView) on the page or in a dialog, or scrolls a wheel picker to item n. </summary>
         public string Row(string idName, int n)
         {
             string result = null;
             OnMain(() =>
             {
                 View list = Find(idName);
+                if (list is Com.Aigestudio.Wheelpicker.WheelPicker wheel)
+                {
+                    if (n < 0 || n >= (wheel.Data?.Count ?? 0)) { result = "no item " + n + " in " + idName; return; }
+                    wheel.Scroll(n);
+                    result = "selected item " + n + " of " + idName;
+                    return;
+                }
                 View row = (list as ViewGroup)?.GetChildAt(n);
                 if (row == null) { result = "no row " + n + " in " + idName; return; }
                 bool handled = list is AbsListView a ? a.PerformItemClick(row, n, a.Adapter?.GetItemId(n) ?? n) : row.PerformClick();
@@ -208,9 +215,15 @@ namespace Host
             return result;
         }
 
+        /// <summary> Back, as on a phone: the top dialog is cancelled if it is cancelable (else nothing happens); with no dialog, the activity's back. </summary>
         public void Back()
         {
-            OnMain(() => Current?.OnBackPressed());
+            OnMain(() =>
+            {
+                Dialog top = Dialog.Showing.LastOrDefault();
+                if (top == null) Current?.OnBackPressed();
+                else if (top.Cancelable) top.Cancel();
+            });
         }
 
         /// <summary> The visible views of the current activity, one a line, with their id names and texts, then the dialogs. </summary>
@@ -235,8 +248,10 @@ namespace Host
         {
             if (v.Visibility != ViewStates.Visible) return;
             string name = ResourceTable.Lookup(v.Id).name;
-            string text = (v as TextView)?.Text ?? (v is Steema.TeeChart.TChart chart ? Points(chart) : null);
-            if (name != null || !string.IsNullOrEmpty(text))
+            string text = (v as TextView)?.Text ?? (v is Steema.TeeChart.TChart chart ? Points(chart) : null)
+                ?? (v is Com.Aigestudio.Wheelpicker.WheelPicker w && w.Data != null ? string.Join(" | ", w.Data.Cast<object>()) : null);
+            bool checkedRow = v.Parent is AbsListView list && list.ChoiceMode != ChoiceMode.None && list.IsItemChecked(Enumerable.Range(0, list.ChildCount).First(i => list.GetChildAt(i) == v));
+            if (name != null || !string.IsNullOrEmpty(text) || checkedRow)
             {
                 sb.Append(new string(' ', depth * 2)).Append(v.GetType().Name);
                 if (name != null) sb.Append(" #").Append(name);
@@ -246,6 +261,9 @@ namespace Host
                 if (v is SeekBar bar) sb.Append(" [").Append(bar.Progress).Append('/').Append(bar.Max).Append(']');
                 if (v is ImageButton && v.Background?.ResourceName != null) sb.Append(" [").Append(v.Background.ResourceName).Append(']');
                 if (v is Felipecsl.GifImageViewLibrary.GifImageView gif) sb.Append(gif.IsAnimating ? " [animating]" : " [still]");
+                if (v is Com.Aigestudio.Wheelpicker.WheelPicker wheel && wheel.Data?.Count > wheel.SelectedItemPosition) sb.Append(" [selected ").Append(wheel.Data[wheel.SelectedItemPosition]).Append(']');
+                if (checkedRow) sb.Append(" [checked]");
+                if (!v.Enabled) sb.Append(" [disabled]");
                 sb.AppendLine();
                 depth++;
             }

@@ -1,6 +1,6 @@
 // Stand-in for the Android host: the console front of HostRunner. Usage:
 //   dotnet run --project stubs/Host -- <device file> [<sd card folder>] [--bluetooth-off]
-// Commands: tap <id or text>, type <id> <text>, row <list id> <n>, seek <id> <n>, show <button id>, pick <row>,
+// Commands: tap <id or text>, type <id> <text>, row <list or wheel id> <n>, seek <id> <n>, show <button id>, pick <row>,
 // press positive|negative|neutral, back, screen, wait <ms>,
 // bluetooth on|off, quit.
 using System;

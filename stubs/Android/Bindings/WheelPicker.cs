@@ -48,6 +48,13 @@ namespace Com.Aigestudio.Wheelpicker
 
         public bool Curved { get; set; }
 
+        /// <summary> A user's scroll to item `position` (what the host does): it is selected and ItemSelected raised. </summary>
+        public void Scroll(int position)
+        {
+            SelectedItemPosition = position;
+            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, Data[position] as Java.Lang.Object ?? Data[position]?.ToString(), position));
+        }
+
         public void SetIndicator(bool hasIndicator) { }
 
         public void SetAtmospheric(bool hasAtmospheric) { }

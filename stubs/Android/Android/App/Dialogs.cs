@@ -62,7 +62,14 @@ namespace Android.App
             lock (showing) { showing.Remove(this); }
         }
 
-        public void Cancel() { Dismiss(); }
+        /// <summary> Raised by Cancel (Back on a cancelable dialog), before it is dismissed. </summary>
+        internal event Action Canceled;
+
+        public void Cancel()
+        {
+            Canceled?.Invoke();
+            Dismiss();
+        }
 
         public void Hide() { Dismiss(); }
     }

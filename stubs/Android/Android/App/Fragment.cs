@@ -98,6 +98,8 @@ namespace Android.App
         internal void Attach(Activity activity)
         {
             Dialog = new Dialog(activity);
+            // As on Android, a cancelled dialog (Back) dismisses its fragment.
+            Dialog.Canceled += Dismiss;
         }
 
         internal void ShowDialog()

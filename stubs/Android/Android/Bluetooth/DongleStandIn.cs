@@ -1,6 +1,7 @@
 // Stand-in for the diagnostic dongle (VDI) on the far side of the Bluetooth link. It exposes the
 // services of the app's protocol and answers each write from the table in its device file
-// (format: README, "Stand-ins"). It computes nothing about a vehicle: the replies are the run's input.
+// (format: README, "Stand-ins"), keeps its memory (f600) and composes live data (f100) for any list of the
+// ids it has rows for. It computes nothing about a vehicle: the replies are the run's input.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,6 +49,9 @@ namespace Android.Bluetooth
         // Live data (f100): the last answered request's replies repeat until the app writes FF FF.
         private List<byte[]> stream;
 
+        // Device memory (f600): the 4-byte values by id; the file's "22 <id>" rows give them at power-on.
+        private readonly Dictionary<byte, byte[]> memory = new Dictionary<byte, byte[]>();
+
         public DongleStandIn(string path)
         {
             foreach (string raw in File.ReadAllLines(path))
@@ -61,7 +65,10 @@ namespace Android.Bluetooth
                     // "<service> <request hex> -> <reply hex> [| <reply hex> ...]"; a request ending in * matches any remaining bytes
                     List<byte[]> replies = line.Substring(arrow + 2).Split('|').Select(Hex).Where(r => r.Length > 0).ToList();
                     string request = words.Length > 1 ? words[1] : "";
-                    table[(Convert.ToInt32(words[0], 16), Key(Hex(request.TrimEnd('*'))) + (request.EndsWith("*") ? "*" : ""))] = replies;
+                    int service = Convert.ToInt32(words[0], 16);
+                    byte[] read = Hex(request.TrimEnd('*'));
+                    table[(service, Key(read) + (request.EndsWith("*") ? "*" : ""))] = replies;
+                    if (service == 0xf600 && read.Length == 2 && read[0] == 0x22 && replies.Count == 1 && replies[0].Length == 5) { memory[read[1]] = replies[0].Skip(1).ToArray(); }
                 }
                 else if (words[0] == "name") { Name = words[1]; }
                 else if (words[0] == "address") { Address = words[1].ToUpperInvariant(); }
@@ -148,11 +155,41 @@ namespace Android.Bluetooth
             List<byte[]> replies;
             lock (this)
             {
-                replies = service == 0xfa00 ? DataLink(value) : Replies(service, value) ?? new List<byte[]>();
+                replies = service == 0xfa00 ? DataLink(value) : service == 0xf600 ? Memory(value) ?? Replies(service, value)
+                    : Replies(service, value) ?? (service == 0xf100 ? LiveData(value) : null);
+                replies ??= new List<byte[]>();
                 if (service == 0xf100 && (replies.Count > 0 || Key(value) == "FF-FF")) { stream = replies.Count > 0 && Key(value) != "FF-FF" ? replies : null; }
             }
             Android.Util.Log.Debug("DongleStandIn", service.ToString("x4") + " <- " + Key(value) + " -> " + string.Join(" | ", replies.Select(Key)));
             return replies.Select(r => (notify, r)).ToList();
+        }
+
+        /// <summary> Device memory: 3B <id> <4 bytes> stores the value -> 7B; 22 <id> -> 62 <stored value>; else null. </summary>
+        private List<byte[]> Memory(byte[] value)
+        {
+            if (value.Length == 6 && value[0] == 0x3B)
+            {
+                memory[value[1]] = value.Skip(2).ToArray();
+                return new List<byte[]> { new byte[] { 0x7B } };
+            }
+            return value.Length == 2 && value[0] == 0x22 && memory.TryGetValue(value[1], out byte[] stored) ? new List<byte[]> { new byte[] { 0x62 }.Concat(stored).ToArray() } : null;
+        }
+
+        /// <summary>
+        /// Live data for an id list without its own row: the 32-bit mask, one bit per id, then each id's float32
+        /// from its single-id row, in request order; null when an id has no such row.
+        /// </summary>
+        private List<byte[]> LiveData(byte[] value)
+        {
+            int n = value.Length / 2;
+            uint mask = (uint)((1L << n) - 1);
+            var reply = new List<byte> { (byte)(mask >> 24), (byte)(mask >> 16), (byte)(mask >> 8), (byte)mask };
+            for (int i = 0; i < n; i++)
+            {
+                if (!table.TryGetValue((0xf100, Key(value.Skip(i * 2).Take(2).ToArray())), out var single) || single.Count != 1 || single[0].Length != 8) { return null; }
+                reply.AddRange(single[0].Skip(4));
+            }
+            return n == 0 || value.Length % 2 != 0 ? null : new List<byte[]> { reply.ToArray() };
         }
 
         internal List<(UUID, byte[])> Stream()
