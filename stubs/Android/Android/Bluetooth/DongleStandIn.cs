@@ -49,7 +49,7 @@ namespace Android.Bluetooth
         // Live data (f100): the last answered request's replies repeat until the app writes FF FF.
         private List<byte[]> stream;
 
-        // Device memory (f600): the 4-byte values by id; the file's "22 <id>" rows give them at power-on.
+        // Device memory (f600): the 4-byte values written since power-on, by id; the file's "22 <id>" rows answer the others.
         private readonly Dictionary<byte, byte[]> memory = new Dictionary<byte, byte[]>();
 
         public DongleStandIn(string path)
@@ -65,10 +65,7 @@ namespace Android.Bluetooth
                     // "<service> <request hex> -> <reply hex> [| <reply hex> ...]"; a request ending in * matches any remaining bytes
                     List<byte[]> replies = line.Substring(arrow + 2).Split('|').Select(Hex).Where(r => r.Length > 0).ToList();
                     string request = words.Length > 1 ? words[1] : "";
-                    int service = Convert.ToInt32(words[0], 16);
-                    byte[] read = Hex(request.TrimEnd('*'));
-                    table[(service, Key(read) + (request.EndsWith("*") ? "*" : ""))] = replies;
-                    if (service == 0xf600 && read.Length == 2 && read[0] == 0x22 && replies.Count == 1 && replies[0].Length == 5) { memory[read[1]] = replies[0].Skip(1).ToArray(); }
+                    table[(Convert.ToInt32(words[0], 16), Key(Hex(request.TrimEnd('*'))) + (request.EndsWith("*") ? "*" : ""))] = replies;
                 }
                 else if (words[0] == "name") { Name = words[1]; }
                 else if (words[0] == "address") { Address = words[1].ToUpperInvariant(); }
@@ -164,7 +161,7 @@ namespace Android.Bluetooth
             return replies.Select(r => (notify, r)).ToList();
         }
 
-        /// <summary> Device memory: 3B <id> <4 bytes> stores the value -> 7B; 22 <id> -> 62 <stored value>; else null. </summary>
+        /// <summary> Device memory: 3B <id> <4 bytes> stores the value -> 7B; 22 <id> of a written id -> 62 <stored value>; else null (the table answers). </summary>
         private List<byte[]> Memory(byte[] value)
         {
             if (value.Length == 6 && value[0] == 0x3B)
@@ -182,6 +179,7 @@ namespace Android.Bluetooth
         private List<byte[]> LiveData(byte[] value)
         {
             int n = value.Length / 2;
+            if (n == 0 || value.Length % 2 != 0) { return null; }
             uint mask = (uint)((1L << n) - 1);
             var reply = new List<byte> { (byte)(mask >> 24), (byte)(mask >> 16), (byte)(mask >> 8), (byte)mask };
             for (int i = 0; i < n; i++)
@@ -189,7 +187,7 @@ namespace Android.Bluetooth
                 if (!table.TryGetValue((0xf100, Key(value.Skip(i * 2).Take(2).ToArray())), out var single) || single.Count != 1 || single[0].Length != 8) { return null; }
                 reply.AddRange(single[0].Skip(4));
             }
-            return n == 0 || value.Length % 2 != 0 ? null : new List<byte[]> { reply.ToArray() };
+            return new List<byte[]> { reply.ToArray() };
         }
 
         internal List<(UUID, byte[])> Stream()
