@@ -72,23 +72,23 @@ namespace CaldaRel.Data
         }
         public override int Read(byte[] buffer, int index, int count)
         {
+            int read = base.Read(buffer, index, count);
             if (this.mByteOrder == ByteOrder.BIG_ENDIAN)
             {
-                // The caller's buffer is reversed before it is filled, so reversing does not
-                // reorder the data that was just read.
-                Array.Reverse(buffer);
+                // The bytes just read into the caller's buffer are reversed in place.
+                Array.Reverse(buffer, index, read);
             }
-            return base.Read(buffer, index, count);
+            return read;
         }
         public override int Read(char[] buffer, int index, int count)
         {
+            int read = base.Read(buffer, index, count);
             if (this.mByteOrder == ByteOrder.BIG_ENDIAN)
             {
-                // The buffer is reversed before it is filled, so reversing has no effect on the
-                // characters that were read.
-                Array.Reverse(buffer);
+                // The characters just read into the caller's buffer are reversed in place.
+                Array.Reverse(buffer, index, read);
             }
-            return base.Read(buffer, index, count);
+            return read;
         }
         public override char[] ReadChars(int count)
         {
