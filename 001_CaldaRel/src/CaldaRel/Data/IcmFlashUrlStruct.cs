@@ -80,9 +80,14 @@ namespace CaldaRel.Data
         /// <returns></returns>
         public IcmFlashUrlStruct Clone()
         {
-            // Shallow copy: all four dictionaries are shared with the source, so Clear on either
-            // object empties them for both.
-            return (IcmFlashUrlStruct)MemberwiseClone();
+            // Copy: all four dictionaries are duplicated from the source, so Clear on either
+            // object leaves the other intact.
+            var clone = (IcmFlashUrlStruct)MemberwiseClone();
+            clone.CalibrationFiles = new Dictionary<string, string>(CalibrationFiles, CalibrationFiles.Comparer);
+            clone.SoftwareFiles = new Dictionary<string, string>(SoftwareFiles, SoftwareFiles.Comparer);
+            clone.DisplayMemoShowFalgs = new Dictionary<string, bool>(DisplayMemoShowFalgs, DisplayMemoShowFalgs.Comparer);
+            clone.DisplayMemos = new Dictionary<string, string>(DisplayMemos, DisplayMemos.Comparer);
+            return clone;
         }
     }
 }
