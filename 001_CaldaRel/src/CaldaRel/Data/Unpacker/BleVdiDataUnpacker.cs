@@ -145,9 +145,8 @@ namespace CaldaRel.Data.Unpacker {
             } else if (unpackMode == LvDataUnpackMode.WithoutDmIcmDB) {
                 MemoryStream stream = new MemoryStream(lvIds);
                 beReader = new ByteBufferReader(stream, ByteOrder.BIG_ENDIAN);
-                // Each entry is taken as 4 bytes, yet only one 2-byte read is made per entry.
-                // Entry count is Length / 4.
-                int maxLen = lvIds.Length / 4;
+                // Each entry is a 2-byte id, as SendLvData writes them. Entry count is Length / 2.
+                int maxLen = lvIds.Length / 2;
                 Int16 nLvId = 0;
                 try {
                     int currentAllLvIdTableIndex = mAllLvIdTable.Count;
