@@ -260,6 +260,8 @@ namespace CaldaRel.Data.Unpacker
                     // total dtc count
                     long totalDtcsCount = (datas.Length - sum) / dtcCountPerUnit;
 
+                    dtcs.Clear();
+
                     for (int i = 0; i < totalDtcsCount; i++)
                     {
                         byte[] rawDtcIdData = ibr.ReadBytes((int)dtcCountPerUnit);
@@ -297,8 +299,8 @@ namespace CaldaRel.Data.Unpacker
                     }
                     dtcsDict[ecuId].AddRange(new List<int>(dtcs));
                     // dtcs is cleared after it is copied, so the next call starts empty. On the
-                    // failure path it is not cleared, and its content carries over to the next
-                    // call.
+                    // failure path it is not cleared here; each call also clears it before
+                    // reading.
                     dtcs.Clear();
 
                     // DB Query to get description strings
