@@ -151,12 +151,12 @@ namespace CaldaRel.Data.Unpacker
                 mMotorVinData = null;
             }
 
-            // Any dictionary that is not null counts as success, even when it has no "Unknown"
-            // entry. In that case the indexer throws instead of returning false.
+            // Success needs a dictionary with a non-null "Unknown" entry.
             Dictionary<string, MotorVinData> dict = motorVinDBHelper.GetMotorVinDatas();
-            if (dict != null)
+            MotorVinData unknownData;
+            if (dict != null && dict.TryGetValue(UnknownModuleCodeStr, out unknownData) && unknownData != null)
             {
-                mMotorVinData = dict[UnknownModuleCodeStr]?.Clone() as MotorVinData;
+                mMotorVinData = unknownData.Clone() as MotorVinData;
                 mMotorVinData.VehicleName = UnknownModuleCodeStr;
                 mModuleCode = BitConverter.ToString(data);
                 mMotorVinData.ModuleCode = mModuleCode;
@@ -206,14 +206,14 @@ namespace CaldaRel.Data.Unpacker
 
             using (IcmBinaryReader ibr = new IcmBinaryReader(datas))
             {
-                // ecu id
-                ushort ecuId = ibr.ReadUInt16();
-
                 int blockLen = datas.Count() - 2;
                 if (blockLen <= 0)
                 {
                     return false;
                 }
+
+                // ecu id
+                ushort ecuId = ibr.ReadUInt16();
 
                 byte[] curDecoderData = null;
                 try
@@ -229,12 +229,8 @@ namespace CaldaRel.Data.Unpacker
                     return false;
                 }
 
-                // The helper's ECU is set only once. A later call with a different id keeps the
-                // helper on the first ECU.
-                if (motorVinDBHelper.EcuID == 0)
-                {
-                    motorVinDBHelper.EcuID = this.EcuID;
-                }
+                // The helper follows the ECU of this call.
+                motorVinDBHelper.EcuID = this.EcuID;
                 List<EcuDecoder> decoders = motorVinDBHelper.GetDecoders();
                 if (decoders == null)
                 {
@@ -294,10 +290,7 @@ namespace CaldaRel.Data.Unpacker
                     return false;
                 }
 
-                if (motorVinDBHelper.EcuID == 0)
-                {
-                    motorVinDBHelper.EcuID = this.EcuID;
-                }
+                motorVinDBHelper.EcuID = this.EcuID;
                 List<EcuDecoder> decoders = motorVinDBHelper.GetDecoders();
                 if (decoders == null)
                 {
@@ -332,17 +325,14 @@ namespace CaldaRel.Data.Unpacker
             }
 
             this.EcuID = ecuId;
-            if (motorVinDBHelper.EcuID == 0)
-            {
-                motorVinDBHelper.EcuID = this.EcuID;
-            }
+            motorVinDBHelper.EcuID = this.EcuID;
 
             var moudleCodesInfoList = motorVinDBHelper.GetAllMotorVinDatasList().Where(x => x.VehicleID.Equals(vehicleId));
             if (moudleCodesInfoList != null && moudleCodesInfoList.Count() > 0)
             {
-                // The database object is stored as it is, not cloned, unlike the byte-based paths.
+                // A clone of the database object is stored, as in the byte-based paths.
                 // It is the first match in list order.
-                mMotorVinData = moudleCodesInfoList.ToList()[0];
+                mMotorVinData = moudleCodesInfoList.ToList()[0].Clone() as MotorVinData;
                 mModuleCode = mMotorVinData.ModuleCode;
                 return true;
             }
