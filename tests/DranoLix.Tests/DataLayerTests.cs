@@ -132,5 +132,20 @@ namespace DranoLix.Tests
             Assert.Null(german.GetMultiLangTextByKey("1_2"));
             Assert.Equal("Engine speed", MultiLang("LV_MTL.dat", MultiLangTypeForIcmDB.Lv, "USA").GetMultiLangTextByKey("1_2"));
         }
+
+        [Fact]
+        public void APatternsNumericFieldIsPrintedZeroPaddedAsRead()
+        {
+            // Byte 0, bit 0, 16 bits of standard length: unsigned (type 2), then signed (type 1).
+            var unsigned = new PatterncodeUnpacker();
+            Assert.True(unsigned.Parse("0 0 2 0 0 4 16 0 0"));
+            Assert.True(unsigned.Unpack(new byte[] { 0x05, 0x00 }));
+            Assert.Equal("0005", unsigned.Result);
+
+            var signed = new PatterncodeUnpacker();
+            Assert.True(signed.Parse("0 0 1 0 0 4 16 0 0"));
+            Assert.True(signed.Unpack(new byte[] { 0x05, 0x00 }));
+            Assert.Equal("0005", signed.Result);
+        }
     }
 }

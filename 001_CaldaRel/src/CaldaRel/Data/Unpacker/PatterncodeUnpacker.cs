@@ -299,6 +299,15 @@ namespace CaldaRel.Data.Unpacker
 
 
 
+        private static byte[] PadToInt32(byte[] datas)
+        {
+            if (datas.Length >= 4)
+                return datas;
+            byte[] padded = new byte[4];
+            Array.Copy(datas, padded, datas.Length);
+            return padded;
+        }
+
         /// <summary>
         /// 数据抠取
         /// </summary>
@@ -323,15 +332,16 @@ namespace CaldaRel.Data.Unpacker
                 int BytePos = patterncode.BytePos;
                 //先取出一些数据
                 datas = datas.Take(trueBytelength).ToArray();
-                byte fdata = datas[0];
+                long fdata = 0;
+                for (int i = 0; i < datas.Length; i++)
+                    fdata |= (long)datas[i] << (8 * i);
 
-                byte maskData = 0x00;
+                long maskData = 0;
                 //抠取mask
                 for (int i = BitPos; i < BitPos + patterncode.BitLength; i++)
                 {
-                    // Bits at index 8 or higher overflow the byte cast, so the mask only holds
-                    // when BitPos+BitLength is at most 8.
-                    maskData += (byte)Math.Pow(2, i);
+                    // The mask spans all bytes of the field, counting bits from the lowest byte.
+                    maskData += (long)1 << i;
                 }
 
                 if (maskData != 0)
@@ -340,9 +350,10 @@ namespace CaldaRel.Data.Unpacker
                 fdata >>= BitPos;
 
                 if (patterncode.BitMask != 0)
-                    fdata &= (byte)patterncode.BitMask;
+                    fdata &= patterncode.BitMask;
 
-                datas[0] = fdata;
+                for (int i = 0; i < datas.Length; i++)
+                    datas[i] = (byte)(fdata >> (8 * i));
             }
             else
             {
@@ -367,11 +378,11 @@ namespace CaldaRel.Data.Unpacker
         {
             string resultStr = "";
 
-            // Two hex digits per byte set the zero-padded width: 16 bits gives format "04", so 5
+            // Two hex digits per byte set the zero-padded width: 16 bits gives format "D4", so 5
             // prints as "0005".
             int byteLength = patterncode.BitLength / 8 * 2;
 
-            string fmt = "0" + byteLength;
+            string fmt = "D" + byteLength;
 
             datas = ExtractDatas(datas, patterncode);
 
@@ -380,6 +391,7 @@ namespace CaldaRel.Data.Unpacker
             {
 
                 case AsamBaseDataType.Int32:
+                    datas = PadToInt32(datas);
                     //根据解码参数确定解码细节
                     switch (patterncode.EncodingType)
                     {
@@ -399,10 +411,9 @@ namespace CaldaRel.Data.Unpacker
                         case AsamEncodingType.BinaryCodedDecinal_UP:
                         default:
                             tmpReuslt = BitConverter.ToInt32(datas, 0);
-                            // Default and two's-complement values are negated before printing.
+                            // Default and two's-complement values are printed as read.
                             // BitConverter reads host (little-endian) order and needs at least 4
                             // bytes.
-                            tmpReuslt = ~tmpReuslt + 1;
                             resultStr = tmpReuslt.ToString(fmt);
                             break;
                     }
