@@ -260,7 +260,7 @@ namespace CaldaRel.Database.IcmDBHelper
                     var testStr= strings[index][_tempIndex];
                     // Any parse failure, including a missing column, leaves the limit null,
                     // meaning no limit is set. It does not become 0.
-                    _unpackedData.MinValue = float.Parse(testStr);                    
+                    _unpackedData.MinValue = float.Parse(testStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
@@ -271,7 +271,7 @@ namespace CaldaRel.Database.IcmDBHelper
                 {
                     _tempIndex = unpackedTable.GetFeildIndexByName("Max");
                     var testStr = strings[index][_tempIndex];
-                    _unpackedData.MaxValue = float.Parse(testStr);
+                    _unpackedData.MaxValue = float.Parse(testStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch(Exception ex)
                 {
@@ -281,7 +281,7 @@ namespace CaldaRel.Database.IcmDBHelper
                 try
                 {
                     _tempIndex = unpackedTable.GetFeildIndexByName("Scale Interval");
-                    Double.TryParse(strings[index][_tempIndex], out _tempDouble);
+                    Double.TryParse(strings[index][_tempIndex], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out _tempDouble);
                     _unpackedData.ScaleInterval = _tempDouble;
                 }
                 catch (Exception ex)
@@ -298,7 +298,7 @@ namespace CaldaRel.Database.IcmDBHelper
                 try
                 {
                     _tempIndex = unpackedTable.GetFeildIndexByName("Multiple Rate");
-                    Double.TryParse(strings[index][_tempIndex], out _tempDouble);
+                    Double.TryParse(strings[index][_tempIndex], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out _tempDouble);
                     _unpackedData.MultipleRate = _tempDouble;
                 }
                 catch (Exception ex)
@@ -550,7 +550,7 @@ namespace CaldaRel.Database.IcmDBHelper
                 {
                     _tempIndex = unpackedTable.GetFeildIndexByName("Min");
                     string testStr = strings[index][_tempIndex];
-                    _unpackedData.MinValue = float.Parse(testStr);
+                    _unpackedData.MinValue = float.Parse(testStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
@@ -561,7 +561,7 @@ namespace CaldaRel.Database.IcmDBHelper
                 {
                     _tempIndex = unpackedTable.GetFeildIndexByName("Max");
                     string testStr = strings[index][_tempIndex];
-                    _unpackedData.MaxValue = float.Parse(testStr);
+                    _unpackedData.MaxValue = float.Parse(testStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
@@ -569,14 +569,14 @@ namespace CaldaRel.Database.IcmDBHelper
                 }                
 
                 _tempIndex = unpackedTable.GetFeildIndexByName("Scale Interval");
-                Double.TryParse(strings[index][_tempIndex], out _tempDouble);
+                Double.TryParse(strings[index][_tempIndex], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out _tempDouble);
                 _unpackedData.ScaleInterval = _tempDouble;
 
                 _tempIndex = unpackedTable.GetFeildIndexByName("Chart Display Text");
                 _unpackedData.ChartDisplayText = (strings[index][_tempIndex]);
 
                 _tempIndex = unpackedTable.GetFeildIndexByName("Multiple Rate");
-                Double.TryParse(strings[index][_tempIndex], out _tempDouble);
+                Double.TryParse(strings[index][_tempIndex], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out _tempDouble);
                 _unpackedData.MultipleRate = _tempDouble;
 
                 #endregion
@@ -670,7 +670,7 @@ namespace CaldaRel.Database.IcmDBHelper
                 {
                     _tempIndex = unpackedTable.GetFeildIndexByName("Min");
                     var testStr = strings[index][_tempIndex];
-                    _unpackedData.MinValue = float.Parse(testStr);
+                    _unpackedData.MinValue = float.Parse(testStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
@@ -681,7 +681,7 @@ namespace CaldaRel.Database.IcmDBHelper
                 {
                     _tempIndex = unpackedTable.GetFeildIndexByName("Max");
                     var testStr = strings[index][_tempIndex];
-                    _unpackedData.MaxValue = float.Parse(testStr);
+                    _unpackedData.MaxValue = float.Parse(testStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
