@@ -32,11 +32,12 @@ namespace CaldaRel.Database.IcmDBHelper
         {
             get
             {
-                // ToDictionary throws ArgumentException if the same item ID exists under two ECUs,
-                // because the inner dictionaries are merged on item ID alone.
+                // The inner dictionaries are merged on item ID alone, so when the same item ID
+                // exists under two ECUs the later one is kept.
                 return this.EcuInfosDict.Values
                         .SelectMany(x => x)
-                        .ToDictionary(x => x.Key, x => x.Value);
+                        .GroupBy(x => x.Key)
+                        .ToDictionary(g => g.Key, g => g.Last().Value);
             }
         }
 
@@ -50,11 +51,12 @@ namespace CaldaRel.Database.IcmDBHelper
             var AllEcuInfosFilter = new Dictionary<uint, EcuInfoData>();
             foreach (var ecuId in ecuIdFilterList)
             {
-                // Each Concat plus ToDictionary rebuilds the whole result, and it throws if an
-                // item ID already added from an earlier ECU appears again.
+                // Each Concat plus ToDictionary rebuilds the whole result, and an item ID already
+                // added from an earlier ECU is replaced by the later one.
                 if (EcuInfosDictFilter.ContainsKey(ecuId))
                     AllEcuInfosFilter = AllEcuInfosFilter.Concat(EcuInfosDictFilter[ecuId])
-                                                   .ToDictionary(x => x.Key, x => x.Value);
+                                                   .GroupBy(x => x.Key)
+                                                   .ToDictionary(g => g.Key, g => g.Last().Value);
             }
 
             return AllEcuInfosFilter;
@@ -365,7 +367,7 @@ namespace CaldaRel.Database.IcmDBHelper
                         tempEcuInfoData.LSBText = rows[rowIdx][(int)tempIndex];
                         tempDouble = 0;
                         tempIndex = table.GetFeildIndexByName("Offset");
-                        double.TryParse(rows[rowIdx][(int)tempIndex], out tempDouble);
+                        double.TryParse(rows[rowIdx][(int)tempIndex], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out tempDouble);
                         tempEcuInfoData.Offset = tempDouble;
 
                         tempIndex = table.GetFeildIndexByName("Byte position");
@@ -386,12 +388,12 @@ namespace CaldaRel.Database.IcmDBHelper
 
                         tempDouble = 0;
                         tempIndex = table.GetFeildIndexByName("Minimum value");
-                        double.TryParse(rows[rowIdx][(int)tempIndex], out tempDouble);
+                        double.TryParse(rows[rowIdx][(int)tempIndex], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out tempDouble);
                         tempEcuInfoData.MinValue = tempDouble;
 
                         tempDouble = 0;
                         tempIndex = table.GetFeildIndexByName("Maximum value");
-                        double.TryParse(rows[rowIdx][(int)tempIndex], out tempDouble);
+                        double.TryParse(rows[rowIdx][(int)tempIndex], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out tempDouble);
                         tempEcuInfoData.MaxValue = tempDouble;
 
                         tempBool = false;
