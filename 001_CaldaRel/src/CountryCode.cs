@@ -3,7 +3,7 @@
 /// </summary>
 public enum ISO2CountryCode
 {
-  US, TW, JP, DE, FR, PT, DK, IT, ES, TR, SE, CN, VI, RU, ID, IR, TH
+  US, TW, JP, DE, FR, PT, DK, IT, ES, TR, SE, CN, VN, RU, ID, IR, TH
 }
 
 /// <summary>
@@ -11,5 +11,5 @@ public enum ISO2CountryCode
 /// </summary>
 public enum ISO3CountryCode
 {
-  USA, TWN, JPN, DEU, FRA, PRT, DNK, ITA, ESP, TUR, SWE, CHN, VIR, RUS, IDN, IRN, THA
+  USA, TWN, JPN, DEU, FRA, PRT, DNK, ITA, ESP, TUR, SWE, CHN, VNM, RUS, IDN, IRN, THA
 }

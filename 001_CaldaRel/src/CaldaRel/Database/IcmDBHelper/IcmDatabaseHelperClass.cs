@@ -71,7 +71,7 @@ namespace CaldaRel.Database.IcmDBHelper
             ISO2CountryCode.SE.ToString(),
             ISO2CountryCode.CN.ToString(),
             //## ICM added
-            ISO2CountryCode.VI.ToString(),
+            ISO2CountryCode.VN.ToString(),
             ISO2CountryCode.RU.ToString(),
             ISO2CountryCode.ID.ToString(),
             ISO2CountryCode.IR.ToString(),
@@ -91,7 +91,7 @@ namespace CaldaRel.Database.IcmDBHelper
             ISO3CountryCode.SWE.ToString(),
             ISO3CountryCode.CHN.ToString(),
             //## ICM added
-            ISO3CountryCode.VIR.ToString(),
+            ISO3CountryCode.VNM.ToString(),
             ISO3CountryCode.RUS.ToString(),
             ISO3CountryCode.IDN.ToString(),
             ISO3CountryCode.IRN.ToString(),
@@ -712,7 +712,7 @@ namespace CaldaRel.Database.IcmDBHelper
                         int.TryParse(rawValue, out decodeTypeValue);
                     }
 
-                    dtcData.DtcDecodeTypeRawValue = ecuTypeId;
+                    dtcData.DtcDecodeTypeRawValue = (uint)decodeTypeValue;
                 }
                 catch (Exception) { }
 
