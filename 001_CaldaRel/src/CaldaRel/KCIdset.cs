@@ -8,7 +8,7 @@ namespace CaldaRel
         [FieldOffset(0)]
         public readonly KwpId KwpId;
 
-        [FieldOffset(0)]
+        [FieldOffset(8)]
         public readonly CanId CanId;
 
         public KCIdset(KwpId kwpId)
