@@ -16,7 +16,7 @@ public static class StrConverter
         Byte[] asciiBytes = Encoding.ASCII.GetBytes(asciiStr);
         Byte[] unicodeBytes = Encoding.Convert(Encoding.ASCII, Encoding.Unicode, asciiBytes);
 
-        return String.Intern(new string(Encoding.ASCII.GetString(unicodeBytes).ToCharArray()));
+        return String.Intern(new string(Encoding.Unicode.GetString(unicodeBytes).ToCharArray()));
     }
 
     /// <summary>
