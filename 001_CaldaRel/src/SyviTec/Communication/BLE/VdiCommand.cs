@@ -39,9 +39,8 @@ namespace SyviTec.Communication.BLE
                     }
                     foreach (long data in dataList.ToArray())
                     {
-                        // The counter goes up once per data value, not once per byte written. So
-                        // with perDataUnitSize 2 or 4 the marker spacing follows the value count
-                        // rather than the byte offset.
+                        // The counter follows the byte offset, marker bytes included, so with
+                        // perDataUnitSize 2 or 4 a marker can fall inside a value's bytes.
                         modIndex = packNoCounter % 20;
                         if (packNoCounter != 0 && modIndex == 0)
                         {
@@ -49,6 +48,7 @@ namespace SyviTec.Communication.BLE
                             // The block number is cast to a byte, so it wraps after 255. That
                             // happens after about 5100 counted items.
                             bw.Write((byte)circlePackNo);
+                            packNoCounter++;
                         }
 
                         // Only sizes 1, 2 and 4 write anything. Any other size writes no data for
@@ -64,7 +64,7 @@ namespace SyviTec.Communication.BLE
                             // and the reverse turns it big-endian.
                             byte[] dataBytes = BitConverter.GetBytes((short)data);
                             if (isBigEndian) { Array.Reverse(dataBytes); }
-                            bw.Write(dataBytes);
+                            WriteUnitBytes(bw, dataBytes, ref packNoCounter);
                         }
                         else if (perDataUnitSize == 4)
                         {
@@ -72,7 +72,7 @@ namespace SyviTec.Communication.BLE
                             // applies as for the 2-byte case.
                             byte[] dataBytes = BitConverter.GetBytes((uint)data);
                             if (isBigEndian) { Array.Reverse(dataBytes); }
-                            bw.Write(dataBytes);
+                            WriteUnitBytes(bw, dataBytes, ref packNoCounter);
                         }
 
                         packNoCounter++;
@@ -85,6 +85,19 @@ namespace SyviTec.Communication.BLE
             return result;
         }
 
+        private static void WriteUnitBytes(BinaryWriter bw, byte[] dataBytes, ref int packNoCounter)
+        {
+            for (int i = 0; i < dataBytes.Length; i++)
+            {
+                if (i > 0 && ++packNoCounter % 20 == 0)
+                {
+                    bw.Write((byte)(packNoCounter / 20));
+                    packNoCounter++;
+                }
+                bw.Write(dataBytes[i]);
+            }
+        }
+
         /// <summary> 獲取頭文件加上多個16進位數值組合的指令 </summary>
         /// <param name="hexCommands">將多個 16進位數值合併成為一陣列</param>
         /// <param name="dataList">數值集合</param>
@@ -93,8 +106,8 @@ namespace SyviTec.Communication.BLE
         /// <returns>最終命令(Multiple Commands)</returns>
         public static List<byte[]> GetSolneraWriteCmdsList(ref byte[] hexCommands, List<long> dataList, int perDataUnitSize = 1, bool isBigEndian = false)
         {
-            // The framed buffer is cut into 20-byte chunks to match the 20-counted-item spacing of
-            // the block markers above.
+            // The framed buffer is cut into 20-byte chunks to match the 20-byte spacing of the
+            // block markers above.
             return CaldaRel.Utilities.BytesTools.SplitByteArray(GetSolneraWriteCmds(ref hexCommands, dataList, perDataUnitSize, isBigEndian), 20);
         }
 
