@@ -159,8 +159,8 @@ namespace tw.com.kc.network
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                 var request = WebRequest.Create(requestUrl);
-                var response = request.GetResponse();
-                responseUri = response.ResponseUri;
+                using (var response = request.GetResponse())
+                    responseUri = response.ResponseUri;
             }
             catch (Exception ex)
             {
@@ -307,7 +307,7 @@ namespace tw.com.kc.network
 
                 Uri uri = null;
 
-                if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
+                if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                     uri = new Uri(url);
                 else
                     uri = new Uri("http://" + url);
