@@ -93,7 +93,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
 
         public override void OnScanResult(ScanCallbackType callbackType, ScanResult result)
         {
-            Log.Debug(BLEWrapper.CLASS_NAME, result.Device.Name);
+            Log.Debug(BLEWrapper.CLASS_NAME, result.Device.Name ?? "");
 
             // Scan results may come on a binder thread; the lock keeps the map, latest device and
             // info text updated together.
