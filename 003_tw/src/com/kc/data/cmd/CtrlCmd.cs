@@ -110,14 +110,14 @@ namespace tw.com.kc.data.cmd
                         Array.Reverse(length_binary);
 
                         writer.Write(length_binary);
-                        var payLoad = (byte[])payLoadRawVals.Clone();
+                        var payLoad = (byte[])(payLoadRawVals ?? new byte[0]).Clone();
                         Array.Reverse(payLoad);
                         writer.Write(payLoad);
                     }
                     else
                     {
                         writer.Write(Length);
-                        writer.Write(payLoadRawVals);
+                        writer.Write(payLoadRawVals ?? new byte[0]);
                     }
 
                     //CheckSum
