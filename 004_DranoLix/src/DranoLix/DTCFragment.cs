@@ -224,18 +224,27 @@ namespace DranoLix
             set
             {
                 // The list is filled in place rather than replaced, because the adapter keeps a
-                // reference to this same list. The notify call is posted to the UI thread because
-                // this setter may be called from another thread.
-                mList.Clear();
-                foreach (DtcData data in value)
+                // reference to this same list. The refill and notify call are posted to the UI
+                // thread because this setter may be called from another thread.
+                List<DtcData> newData = new List<DtcData>(value);
+                Action refill = () =>
                 {
-                    mList.Add(data);
-                }
+                    mList.Clear();
+                    foreach (DtcData data in newData)
+                    {
+                        mList.Add(data);
+                    }
+                };
 
-                if (mActivity != null)
+                if (mActivity == null)
+                {
+                    refill();
+                }
+                else
                 {
                     mActivity.RunOnUiThread(new Action(() =>
                     {
+                        refill();
                         if (adapter != null)
                         {
                             adapter.NotifyDataSetChanged();
