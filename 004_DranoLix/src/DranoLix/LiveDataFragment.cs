@@ -294,7 +294,7 @@ namespace DranoLix
                 return;
             }
             Drawable dr = null;
-            // The value is truncated to int. Codes outside 0, 1, 2, 4, 8 and 10 leave the icon
+            // The value is truncated to int. Codes outside 0, 1, 2, 4, 8 and 16 leave the icon
             // unchanged, although they are still recorded as the previous value.
             switch ((int)value)
             {
@@ -313,7 +313,7 @@ namespace DranoLix
                 case 8:
                     dr = drOlFaultRed;
                     break;
-                case 10:
+                case 16:
                     dr = drClFaultRed;
                     break;
             }
@@ -347,7 +347,7 @@ namespace DranoLix
                 case 8:
                     dr = drOlFaultRed;
                     break;
-                case 10:
+                case 16:
                     dr = drClFaultRed;
                     break;
             }
