@@ -1522,7 +1522,7 @@ namespace DranoLix.SRC
             // is built it is not rebuilt if icmdbPath changes later.
             if (IsDmIcmdbFileExist())
             {
-                ioStream = new System.IO.FileStream(this.icmdbDmPath.ToString(), System.IO.FileMode.Open);
+                ioStream = new System.IO.FileStream(this.icmdbDmPath.ToString(), System.IO.FileMode.Open, System.IO.FileAccess.Read);
             }
             else
             {
@@ -1804,9 +1804,9 @@ namespace DranoLix.SRC
                             // and the second 16 bits are the ECU id. A 10-byte input gives
                             // itemCount 2, and the last 2 bytes are ignored.
                             reader.ReadInt16();
-                            // ReadInt16 is signed, so a raw value of 0x8000 or higher becomes a
-                            // negative short and casts to a large uint, not to 0x8000..0xFFFF.
-                            tmpEcuId = (uint)reader.ReadInt16();
+                            // ReadInt16 is signed, so the value is taken as unsigned 16 bits
+                            // first, keeping raw values of 0x8000..0xFFFF as they are.
+                            tmpEcuId = (uint)(ushort)reader.ReadInt16();
                             // Ids are kept in first-seen order with duplicates dropped. If a read
                             // fails partway, the ids gathered so far are still returned.
                             if (!resultEcuIds.Contains(tmpEcuId))
