@@ -80,7 +80,8 @@ namespace DranoLix.SRC
 			var InterfaceList = new List<InterfaceInfo> ();
 			InterfaceList.Add (new InterfaceInfo { InterfaceSN = "5", FW_Version="FW", SW_Version="SW" });
 			InterfaceList.Add (new InterfaceInfo { InterfaceSN = "6", FW_Version="FW", SW_Version="SW" });
-			db.InsertAll (InterfaceList,true);
+			foreach (var iface in InterfaceList)
+				db.InsertOrReplace (iface);
 
 			var info = db.Table<InterfaceInfo>().ToList();
 			foreach (var item in info) {
@@ -109,6 +110,7 @@ namespace DranoLix.SRC
 		}
 
 		public void PutDtcDataSql(int id, int ecuID, List<int> hexCode, long diagTimestamp) {
+			db.Close ();
 			db = new SQLiteConnection(dbPath, true);
 			var DTCDList = new List<DtcDataSql> ();
 			foreach (var code in hexCode) {
@@ -134,6 +136,7 @@ namespace DranoLix.SRC
 
 		public void PutLvDataSql(int id, int ecuID, ConcurrentDictionary<int, float> LvValues, 
 								 long diagTimestamp) {
+			db.Close ();
 			db = new SQLiteConnection(dbPath, true);
 			if (LVDataInListTimes >= 50) {
 				LvDatas.Clear ();	
