@@ -62,11 +62,11 @@ namespace DranoLix.SRC.UI.fragments {
         }
 
         /// <summary>
-        /// This appends to the list and never clears it, so each new view adds the four states to
-        /// the list again.
+        /// This clears the list before adding, so each new view shows the four states only once.
         /// </summary>
         private void InitListItems()
         {
+            itemList.Clear();
             itemList.Add("IG ON");
             itemList.Add("IG OFF");
             itemList.Add("START ENGINE");
@@ -160,8 +160,8 @@ namespace DranoLix.SRC.UI.fragments {
 
             //fonts controls
             wheelPicker.ItemTextSize = DisplayMetricConverter.ConvertToDPSize(mContext, 22);
-            // A Color built from a single int is read as ARGB, so 0x8d8d8d has an alpha of 0.
-            wheelPicker.ItemTextColor = (int)new Color(0x8d8d8d);
+            // A Color built from r, g, b components is fully opaque.
+            wheelPicker.ItemTextColor = (int)new Color(0x8d, 0x8d, 0x8d);
 
             wheelPicker.Curved = true;
 
