@@ -104,8 +104,10 @@ namespace DranoLix.SRC.UI.fragments
         protected void CloseKeyboard()
         {
             InputMethodManager imm = (InputMethodManager)mContext.GetSystemService(Context.InputMethodService);
-            // CurrentFocus is null when no view has focus, which makes this line throw.
-            imm.HideSoftInputFromWindow(mActivity.CurrentFocus.WindowToken, 0);
+            // CurrentFocus is null when no view has focus; then there is no window token to use.
+            View focusedView = mActivity.CurrentFocus;
+            if (focusedView == null) { return; }
+            imm.HideSoftInputFromWindow(focusedView.WindowToken, 0);
         }
     }
 }
