@@ -99,8 +99,11 @@ namespace DranoLix.SRC.UI.fragments
 
             // Clear and AddAll already notify by default; the posted notify keeps the refresh on
             // the UI thread when called from elsewhere.
-            this.adapter.Clear();
-            this.adapter.AddAll(itemNames);
+            if (itemNames != null)
+            {
+                this.adapter.Clear();
+                this.adapter.AddAll(itemNames);
+            }
             mActivity.RunOnUiThread(() =>
             {
                 adapter.NotifyDataSetChanged();
