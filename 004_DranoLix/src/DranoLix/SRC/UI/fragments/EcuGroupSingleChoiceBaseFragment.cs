@@ -316,6 +316,7 @@ namespace DranoLix.SRC.UI.fragments
                 CreateEcuGroupBtnResources();
 
                 btnLp.LeftMargin = 0;
+                buttonInOrderList.Clear();
 
                 foreach (uint ecuId in EcuGroupDefinesDict.Keys)
                 {
@@ -387,6 +388,8 @@ namespace DranoLix.SRC.UI.fragments
 
             // Groups ECUs by group id. The communication type recorded for a group is that of the
             // last ECU listed in it.
+            SystemAndEcuIdListDict.Clear();
+            SystemAndCommunicationTypeDict.Clear();
             foreach (uint ecuId in ecuIdList)
             {
                 if (EcuGroupsDict.ContainsKey(ecuId))
