@@ -1124,7 +1124,7 @@ namespace DranoLix.SRC.UI.fragments
             foreach (string previousCheckedItem in selectedItemNames)
             {
                 int index = ecuNames.FindIndex(x => x.Equals(previousCheckedItem));
-                if (index != -1 && !mListView.IsItemChecked(index))
+                if (index != -1 && !mListView.IsItemChecked(index) && mListView.CheckedItemCount < choiceItemMaxCount)
                 {
                     mListView.SetItemChecked(index, true);
                 }
