@@ -95,9 +95,9 @@ namespace DranoLix.SRC.UI.fragments
             base.OnHiddenChanged(hidden);
             // Hide events before the view is created are not passed to the state machine.
             if (IsInited == false) return;
-            if (hidden)
+            if (!hidden)
             {
-                // Tells the state machine each time this screen is hidden; showing it sends
+                // Tells the state machine each time this screen is shown; hiding it sends
                 // nothing.
                 StateMachine.Instance.SendMessage(StateMachineStatus.SHOW_PROFESSIONAL);
             }
