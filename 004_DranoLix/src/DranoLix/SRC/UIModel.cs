@@ -185,7 +185,10 @@ namespace DranoLix.SRC
             // Runs on the UI thread because callers may be on the communication thread.
             mActivity.RunOnUiThread(() => {
                 if (rightGestureShowToast.View.IsShown)
-                    rightGestureShowToast.Dispose();
+                {
+                    rightGestureShowToast.Cancel();
+                    rightGestureShowToast = Toast.MakeText(mContext, "GET RIGHT POS.", ToastLength.Short);
+                }
                 rightGestureShowToast.Show();
             });
         }

@@ -43,5 +43,8 @@ namespace Android.Widget
             lock (shown) { shown.Add(Text); }
             Shown?.Invoke(Text);
         }
+
+        /// <summary> Hides the toast; a shown toast leaves the screen at once. </summary>
+        public void Cancel() { }
     }
 }
