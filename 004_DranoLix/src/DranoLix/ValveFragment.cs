@@ -213,8 +213,11 @@ namespace DranoLix
             {
                 // Set on the UI thread right before the change so the CheckedChange it raises does
                 // not send a new mode.
-                isActNotWork = true;
-                RadioButtonList[radioButtonID].Checked = true;
+                if (!RadioButtonList[radioButtonID].Checked)
+                {
+                    isActNotWork = true;
+                    RadioButtonList[radioButtonID].Checked = true;
+                }
             });
         }
 
