@@ -230,7 +230,7 @@ namespace DranoLix
                         }
                     }
 
-                    // Min() and Max() throw on an empty list, so an empty log file throws here.
+                    // Min() and Max() throw on an empty list, so an empty log file is left unscaled.
                     ConvertValue2Percentage(ref rpmYValues);
                     ConvertValue2Percentage(ref vssYValues);
                     ConvertValue2Percentage(ref tpsYValues);
@@ -245,7 +245,7 @@ namespace DranoLix
         /// </summary>
         public void ConvertValue2Percentage(ref List<float> values)
         {
-            if (values == null)
+            if (values == null || values.Count == 0)
             {
                 return;
             }

@@ -127,6 +127,11 @@ namespace DranoLix
         /// </summary>
         private void ConvertValue2Percentage(List<float> values)
         {
+            // Min() and Max() throw on an empty list, so an empty log file is left unscaled.
+            if (values.Count == 0)
+            {
+                return;
+            }
             float min = values.Min();
             float max = values.Max();
             for (int i = 0; i < values.Count; ++i)
