@@ -632,32 +632,32 @@ public class StateMachine : MonitorModel
 
     #region Message Queue
     /// <summary>
-    /// The queue is a plain List shared by the state-machine thread, BLE callbacks and UI code
-    /// without a lock. Each state either re-queues itself to retry or queues the next state.
+    /// The queue is a plain List shared by the state-machine thread, BLE callbacks and UI code,
+    /// guarded by a lock on the list. Each state either re-queues itself to retry or queues the next state.
     /// </summary>
     public void SendMessage(StateMachineStatus status)
     {
-        this.msgQueue.Add(status);
+        lock (this.msgQueue) { this.msgQueue.Add(status); }
     }
 
     public void RemoveMessage(StateMachineStatus status)
     {
-        this.msgQueue.Remove(status);
+        lock (this.msgQueue) { this.msgQueue.Remove(status); }
     }
 
     public void RemoveAllSpecificMessage(StateMachineStatus status)
     {
-        this.msgQueue.RemoveAll(it => it == status);
+        lock (this.msgQueue) { this.msgQueue.RemoveAll(it => it == status); }
     }
 
     public void RemoveAllMessage()
     {
-        this.msgQueue.Clear();
+        lock (this.msgQueue) { this.msgQueue.Clear(); }
     }
 
     private void Enqueue(StateMachineStatus status)
     {
-        this.msgQueue.Add(status);
+        lock (this.msgQueue) { this.msgQueue.Add(status); }
     }
 
     /// <summary>
@@ -666,11 +666,14 @@ public class StateMachine : MonitorModel
     /// </summary>
     private StateMachineStatus Dequeue()
     {
-        if (this.msgQueue.Count > 0)
+        lock (this.msgQueue)
         {
-            StateMachineStatus first = this.msgQueue[0];
-            this.msgQueue.RemoveAt(0);
-            return first;
+            if (this.msgQueue.Count > 0)
+            {
+                StateMachineStatus first = this.msgQueue[0];
+                this.msgQueue.RemoveAt(0);
+                return first;
+            }
         }
         return 0;
     }
@@ -1252,8 +1255,8 @@ public class StateMachine : MonitorModel
                             if (UIModel.CurrentPage == Page.DtcPage || UIModel.CurrentPage == Page.DataMonitorMode)
                             {
                                 // On the DTC and data-monitor pages another read is posted one
-                                // second later on the UI handler. An immediate status is also
-                                // queued, so a read can be queued twice.
+                                // second later on the UI handler. No immediate status is
+                                // queued, so only that delayed read follows.
                                 MainActivity.handler.PostDelayed(() =>
                                 {
                                     Status = StateMachineStatus.MSG_SETTING_READ_DTC;
@@ -1263,8 +1266,8 @@ public class StateMachine : MonitorModel
                             else
                             {
                                 Status = StateMachineStatus.MSG_UI_CloseAlertDialog;
+                                Enqueue(Status);
                             }
-                            Enqueue(Status);
                             break;
                         }
 
@@ -2507,16 +2510,16 @@ public class StateMachine : MonitorModel
                         }
                     }
 
-                    String choiceModuleCode = motorVinData.ModuleCode;
+                    String choiceModuleCode = motorVinData?.ModuleCode;
 
                     #endregion
                     #region Get Veh. VIN
                     // A missing CmdHexValue falls back to 0, so the lookup below then searches for
                     // key 0.
-                    uint? vinId = motorVinData.CmdHexValue ?? default(uint);
+                    uint? vinId = motorVinData?.CmdHexValue ?? default(uint);
                     var VIN = (uint)vinId;
 
-                    if (motorVinData.CmdByteValue != null)
+                    if (motorVinData?.CmdByteValue != null)
                     {
 
                         String choiceVIN = null;
