@@ -16,6 +16,7 @@ namespace icm.com.tw.Util
         public static readonly bool DEBUG = true;
         private static readonly DateTime Jan1st1970 = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         Thread.IUncaughtExceptionHandler mDefaultHandler;
+        readonly System.Threading.ManualResetEvent mLogWritten = new System.Threading.ManualResetEvent (false);
         static CrashHandler INSTANCE;
         CrashHandler() { }
         public static CrashHandler Instance {
@@ -34,6 +35,7 @@ namespace icm.com.tw.Util
             // handleException runs first in every case, so the log thread starts before either
             // branch; it returns false, so a saved previous handler always takes over.
             if (!handleException(ex) && mDefaultHandler != null) {
+                mLogWritten.WaitOne (3000);
                 mDefaultHandler.UncaughtException (thread, ex);
             } else {
                 try {
@@ -78,6 +80,7 @@ namespace icm.com.tw.Util
                     outputFile.WriteLine(stack);
                     outputFile.WriteLine(message);
                 }
+                mLogWritten.Set ();
                 Looper.Loop();
             }).Start ();
             return false;
