@@ -1,5 +1,6 @@
-// Resource ids the code uses that the two designer files lack (layouts, ids, raw, colours, style, and the
-// drawables and strings missing from them), for the files under Resources/. LvCloudFragmentt's literal
+// Resource ids the code uses that Resource.Drawable.Designer.cs and Resource.String.Designer.cs lack
+// (layouts, ids, raw, colours, style, and the drawables and strings missing from them), for the files
+// under Resources/. LvCloudFragmentt's literal
 // numbers are the ids of fragment_lv_cloud, list_item, lvItems, btnSendLv, btnChoiceAllItems,
 // btnCancelAllItems and llBtnContainer.
 // Files in namespaces outside DranoLix (TheUI, UI.Adapters) reach the class through this alias.
