@@ -1804,9 +1804,8 @@ namespace DranoLix.SRC
                             // and the second 16 bits are the ECU id. A 10-byte input gives
                             // itemCount 2, and the last 2 bytes are ignored.
                             reader.ReadInt16();
-                            // ReadInt16 is signed, so the value is taken as unsigned 16 bits
-                            // first, keeping raw values of 0x8000..0xFFFF as they are.
-                            tmpEcuId = (uint)(ushort)reader.ReadInt16();
+                            // Read unsigned, so raw values of 0x8000..0xFFFF stay as they are.
+                            tmpEcuId = reader.ReadUInt16();
                             // Ids are kept in first-seen order with duplicates dropped. If a read
                             // fails partway, the ids gathered so far are still returned.
                             if (!resultEcuIds.Contains(tmpEcuId))

@@ -11,8 +11,8 @@ namespace tw.com.kc.data.cmd
 
         public byte[] Create<T>(CtrlCmdFunction ctrlCmdFunction, T payload, int status = 0) where T : struct
         {
-            var binary = payload is byte
-                ? new byte[] { (byte)(object)payload }
+            var binary = payload is byte b
+                ? new byte[] { b }
                 : (byte[])typeof(BitConverter).GetMethod("GetBytes", new Type[] { payload.GetType() }).Invoke(null, new object[] { payload });
 
             return Create(ctrlCmdFunction, binary, status);
