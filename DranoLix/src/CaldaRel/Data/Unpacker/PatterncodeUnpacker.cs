@@ -299,15 +299,6 @@ namespace CaldaRel.Data.Unpacker
 
 
 
-        private static byte[] PadToInt32(byte[] datas)
-        {
-            if (datas.Length >= 4)
-                return datas;
-            byte[] padded = new byte[4];
-            Array.Copy(datas, padded, datas.Length);
-            return padded;
-        }
-
         /// <summary>
         /// 数据抠取
         /// </summary>
@@ -391,7 +382,9 @@ namespace CaldaRel.Data.Unpacker
             {
 
                 case AsamBaseDataType.Int32:
-                    datas = PadToInt32(datas);
+                    // A field shorter than 4 bytes is zero-filled up to the 4 bytes BitConverter reads.
+                    if (datas.Length < 4)
+                        Array.Resize(ref datas, 4);
                     //根据解码参数确定解码细节
                     switch (patterncode.EncodingType)
                     {
