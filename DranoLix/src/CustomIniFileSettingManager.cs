@@ -1,6 +1,7 @@
 /// <summary>
 /// The app's own settings file (config.ini in the IcmDB folder), section [External] with keys
-/// AmqUrl, AmqDestination, YoutubeVideoUri and YoutubeVideoId; an absent file or key gives null.
+/// AmqUrl, AmqDestination, YoutubeVideoUri, YoutubeVideoId and the MySQL account DbHost, DbUser, DbPass;
+/// an absent file or key gives null.
 /// </summary>
 public class CustomIniFileSettingManager : AppExternalConfigManager
 {
@@ -15,4 +16,7 @@ public class CustomIniFileSettingManager : AppExternalConfigManager
     public string ExternalAmqDestination { get { return GetValues(SectionName, "AmqDestination"); } }
     public string ExternalYoutubeVideoUri { get { return GetValues(SectionName, "YoutubeVideoUri"); } }
     public string ExternalYoutubeVideoId { get { return GetValues(SectionName, "YoutubeVideoId"); } }
+    public string ExternalDbHost { get { return GetValues(SectionName, "DbHost"); } }
+    public string ExternalDbUser { get { return GetValues(SectionName, "DbUser"); } }
+    public string ExternalDbPass { get { return GetValues(SectionName, "DbPass"); } }
 }

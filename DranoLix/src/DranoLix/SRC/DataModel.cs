@@ -947,8 +947,8 @@ namespace DranoLix.SRC
 
         #region Load IcmDB   
         /// <summary>
-        /// Reads config.ini from the external IcmDB (or customer) folder into the static Amq and
-        /// Youtube fields. Any failure is ignored, and the fields then keep their previous values.
+        /// Reads config.ini from the external IcmDB (or customer) folder into the static Amq,
+        /// Youtube and Db fields. Any failure is ignored, and the fields then keep their previous values.
         /// </summary>
         public void InitCustomIniFile()
         {
@@ -963,6 +963,9 @@ namespace DranoLix.SRC
                 ExternalAmqDestination = customIniFileSettingMgr.ExternalAmqDestination;
                 ExternalYoutubeVideoUri = customIniFileSettingMgr.ExternalYoutubeVideoUri;
                 ExternalYoutubeVideoId = customIniFileSettingMgr.ExternalYoutubeVideoId;
+                ExternalDbHost = customIniFileSettingMgr.ExternalDbHost;
+                ExternalDbUser = customIniFileSettingMgr.ExternalDbUser;
+                ExternalDbPass = customIniFileSettingMgr.ExternalDbPass;
             }
             catch (System.Exception ex)
             {
@@ -998,6 +1001,10 @@ namespace DranoLix.SRC
 
         public static string ExternalYoutubeVideoUri = null;
         public static string ExternalYoutubeVideoId = null;
+
+        public static string ExternalDbHost = null;
+        public static string ExternalDbUser = null;
+        public static string ExternalDbPass = null;
 
         /// <summary>
         /// The ini settings are read before the databases are loaded, and both use CustomerManager,

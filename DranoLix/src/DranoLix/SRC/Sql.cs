@@ -163,9 +163,9 @@ namespace DranoLix.SRC
 
 	public class PelvetroSchema {
 
-		private string dbHost = "203.0.113.10";
-		private string dbUser = "diag_user";
-		private string dbPass = "<db-password>";
+		private string dbHost = DataModel.ExternalDbHost;
+		private string dbUser = DataModel.ExternalDbUser;
+		private string dbPass = DataModel.ExternalDbPass;
 		private string dbName = "PELVETRO_SCHEMA";
 
 		private static string sqlInterfaceInfo = " REPLACE into INTERFACE_INFO ( InterfaceSN, FW_Version, SW_Version) "+
