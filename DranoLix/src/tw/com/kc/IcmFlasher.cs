@@ -15,7 +15,7 @@ namespace tw.com.kc
         protected static IcmFlashUrlStruct urlStruct = new IcmFlashUrlStruct();
         protected static bool isUseIcmWebsite =  false;
 
-        protected static string flashRequestBaseUrl =  "http://primary-server.example/ecu/test03.asp";
+        protected static string flashRequestBaseUrl =  "https://primary-server.example/ecu/test03.asp";
         protected static string requestUrl = "";
         protected static string responseUrl = "";
 
@@ -36,11 +36,11 @@ namespace tw.com.kc
                 isUseIcmWebsite = value;
                 if (isUseIcmWebsite)
                 {
-                    flashRequestBaseUrl =  "http://secondary-server.example/qry_flash_filename.php";
+                    flashRequestBaseUrl =  "https://secondary-server.example/qry_flash_filename.php";
                 }
                 else
                 {
-                    flashRequestBaseUrl = "http://primary-server.example/ecu/test03.asp";
+                    flashRequestBaseUrl = "https://primary-server.example/ecu/test03.asp";
                 }
             }
             get
