@@ -66,8 +66,8 @@ namespace CaldaRel.Data
         {
             if (this.mByteOrder == ByteOrder.BIG_ENDIAN)
             {
-                // Reverses the caller's array in place, so after the call the caller's array is
-                // left reversed.
+                // A reversed copy is written; the caller's array is left as it is.
+                buffer = (byte[])buffer.Clone();
                 Array.Reverse(buffer);
             }
             base.Write(buffer);
@@ -83,9 +83,10 @@ namespace CaldaRel.Data
         {
             if (this.mByteOrder == ByteOrder.BIG_ENDIAN)
             {
-                // The whole array is reversed before index and count are applied, so the slice is
-                // taken from the reversed array: with index 0 and count 2 on {1,2,3}, the bytes
-                // written are 3 2.
+                // Only the slice is reversed, in a copy: with index 0 and count 2 on {1,2,3}, the
+                // bytes written are 2 1.
+                buffer = buffer.AsSpan(index, count).ToArray();
+                index = 0;
                 Array.Reverse(buffer);
             }
             base.Write(buffer, index, count);
@@ -99,8 +100,8 @@ namespace CaldaRel.Data
         {
             if (this.mByteOrder == ByteOrder.BIG_ENDIAN)
             {
-                // Reverses the character order, not the bytes inside each character, and changes
-                // the caller's array.
+                // Reverses the character order, not the bytes inside each character, in a copy.
+                chars = (char[])chars.Clone();
                 Array.Reverse(chars);
             }
             base.Write(chars);
@@ -116,7 +117,9 @@ namespace CaldaRel.Data
         {
             if (this.mByteOrder == ByteOrder.BIG_ENDIAN)
             {
-                // The whole array is reversed before the slice is taken, as with byte arrays.
+                // Only the slice is reversed, in a copy, as with byte arrays.
+                chars = chars.AsSpan(index, count).ToArray();
+                index = 0;
                 Array.Reverse(chars);
             }
             base.Write(chars, index, count);
@@ -236,12 +239,11 @@ namespace CaldaRel.Data
         {
             if (this.mByteOrder == ByteOrder.BIG_ENDIAN)
             {
-                // The decimal passes through double, so precision beyond double is lost. It is
-                // still written in decimal's 16-byte form, so the result is not a byte-swapped
-                // decimal.
-                this.a64 = BitConverter.GetBytes(Convert.ToDouble(value));
-                Array.Reverse(this.a64);
-                value = Convert.ToDecimal(BitConverter.ToDouble(this.a64, 0));
+                // The decimal's own 16 bytes (lo, mid, hi, flags) are written in reversed order.
+                byte[] bytes = decimal.GetBits(value).SelectMany(BitConverter.GetBytes).ToArray();
+                Array.Reverse(bytes);
+                base.Write(bytes);
+                return;
             }
             base.Write(value);
         }
