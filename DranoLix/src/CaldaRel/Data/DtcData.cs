@@ -50,9 +50,9 @@ namespace CaldaRel.Data
         {
             get
             {
-                // Unlike DtcCmdInfo, this shifts by 8 bits, not 4, so the decode type comes from
-                // the second byte of the value. For 0x0123, the type is 1 and UnpackPerBytes is 3.
-                int type = (byte)((DtcDecodeTypeRawValue) >> 8);
+                // As in DtcCmdInfo, the high nibble of the one-byte value is the decode type. For
+                // 0x12, the type is 1 and UnpackPerBytes is 2.
+                int type = (byte)((DtcDecodeTypeRawValue) >> 4);
 
                 try
                 {
