@@ -46,6 +46,21 @@ namespace DranoLix.Tests
         }
 
         [Fact]
+        public void PaddedDtcBlocksAfterAZeroCodeGiveTheirCodeAndDecodeType()
+        {
+            var db = new MemoryStream(Encoding.Unicode.GetBytes("[Diagnostic Code]\r\nECU_ID\tDiagnosis codes\tDTC name\tDTC code for display\tImgName\tDTC_Decode_Type\r\n"
+                + "1\t0101\tMass air flow circuit range\tP0101\timg_p0101\t0x12\r\n"));
+            var unpacker = new DtcDataUnpacker(db, "DTC.dat", "USA", Encoding.Unicode);
+
+            // 3-byte blocks, a 2-byte code at offset 0: an empty block, then 0101.
+            Assert.True(unpacker.Unpack(new byte[] { 0x00, 0x00, 0xAA, 0x01, 0x01, 0xAA }, 3, 0, 2));
+            var dtc = unpacker.ValuesMap.Values.Single();
+            Assert.Equal("P0101", dtc.DtcCodeForDisplay);
+            Assert.Equal(DtcDecodeType.BytesBitsPosDecode, dtc.DtcDecodeType);
+            Assert.Equal(2u, dtc.UnpackPerBytes);
+        }
+
+        [Fact]
         public void LiveDataIdGivesNameUnitAndPatternText()
         {
             var lvMtl = MultiLang("LV_MTL.dat", MultiLangTypeForIcmDB.Lv, "TWN");

@@ -111,13 +111,13 @@ namespace CaldaRel.Data.Unpacker {
                             temp = reader.ReadUInt16();
                         }
 
-                        // A zero code skips the rest of its block, so the reader falls out of step
-                        // with later blocks whenever a block is longer than the code.
+                        // The rest of every block is skipped, a zero code's too, so the reader
+                        // stays in step with later blocks; a zero code is not kept.
+                        int otherLen = perDtcDataBlockLen - (startPos + dataLen);
+                        if (otherLen > 0) {
+                            reader.ReadBytes(otherLen);
+                        }
                         if (temp != 0) {
-                            int otherLen = perDtcDataBlockLen - (startPos + dataLen);
-                            if (otherLen > 0) {
-                                reader.ReadBytes(otherLen);
-                            }
                             if (!dtcs.Contains(temp)) {
                                 dtcs.Add(temp);
                             } else {
