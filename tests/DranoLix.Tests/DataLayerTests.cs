@@ -162,5 +162,15 @@ namespace DranoLix.Tests
             Assert.True(signed.Unpack(new byte[] { 0x05, 0x00 }));
             Assert.Equal("0005", signed.Result);
         }
+
+        [Fact]
+        public void ABigEndianPatternFieldIsReadMostSignificantByteFirst()
+        {
+            // Byte order 1 (big-endian): 16-bit unsigned and signed, 24-bit unsigned, a float.
+            var unpacker = new PatterncodeUnpacker();
+            Assert.True(unpacker.Parse("0 0 2 0 1 4 16 0 0 \"/\",2 0 1 0 1 4 16 0 0 \"/\",4 0 2 0 1 4 24 0 0 \"/\",7 0 4 0 1 4 32 0 0"));
+            Assert.True(unpacker.Unpack(new byte[] { 0x01, 0x02, 0x01, 0x02, 0x01, 0x02, 0x03, 0x40, 0x00, 0x00, 0x00 }));
+            Assert.Equal("0258/0258/066051/2", unpacker.Result);
+        }
     }
 }

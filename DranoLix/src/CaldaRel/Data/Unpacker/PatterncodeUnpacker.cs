@@ -382,6 +382,9 @@ namespace CaldaRel.Data.Unpacker
             {
 
                 case AsamBaseDataType.Int32:
+                    // A big-endian field is reversed to the little-endian order BitConverter reads.
+                    if (patterncode.ByteOrder == ByteOrder.BIG_ENDIAN)
+                        Array.Reverse(datas);
                     // A field shorter than 4 bytes is zero-filled up to the 4 bytes BitConverter reads.
                     if (datas.Length < 4)
                         Array.Resize(ref datas, 4);
@@ -428,6 +431,8 @@ namespace CaldaRel.Data.Unpacker
 
                         case AsamEncodingType.None:
                         default:
+                            if (patterncode.ByteOrder == ByteOrder.BIG_ENDIAN)
+                                Array.Reverse(datas);
                             //特别判断一个字节和两个字节的情况
                             if (datas.Length == 1)
                             {
@@ -439,6 +444,9 @@ namespace CaldaRel.Data.Unpacker
                             }
                             else
                             {
+                                // A field shorter than 4 bytes is zero-filled up to the 4 bytes BitConverter reads.
+                                if (datas.Length < 4)
+                                    Array.Resize(ref datas, 4);
                                 resultStr = BitConverter.ToUInt32(datas, 0).ToString(fmt);
                             }
 
@@ -474,6 +482,8 @@ namespace CaldaRel.Data.Unpacker
                     switch (patterncode.EncodingType)
                     {
                         default:
+                            if (patterncode.ByteOrder == ByteOrder.BIG_ENDIAN)
+                                Array.Reverse(datas);
                             resultStr = BitConverter.ToSingle(datas, 0).ToString();
                             break;
                     }
@@ -483,6 +493,8 @@ namespace CaldaRel.Data.Unpacker
                     switch (patterncode.EncodingType)
                     {
                         default:
+                            if (patterncode.ByteOrder == ByteOrder.BIG_ENDIAN)
+                                Array.Reverse(datas);
                             resultStr = BitConverter.ToDouble(datas, 0).ToString();
                             break;
                     }
