@@ -83,6 +83,19 @@ namespace DranoLix.Tests
         }
 
         [Fact]
+        public void StandardValuesOfIdsAndVehiclesWithTheSameDigitsStayApart()
+        {
+            string text = new StreamReader(Asset("DM.dat"), Encoding.Unicode).ReadToEnd()
+                + "\r\n[DM_STANDARD_VALUE]\r\nID\tVEHICLE_ID\tMin\tMax\r\n12\t3\t1\t2\r\n1\t23\t5\t6\r\n";
+            var dm = new DmIcmDBHelper(new MemoryStream(Encoding.Unicode.GetBytes(text)), "DM.dat", "USA", Encoding.Unicode);
+
+            // The keys are the ones DataMonitorAdapter looks up: item ID, "_", vehicle ID.
+            Assert.Equal(2, dm.StandardValuesDict.Count);
+            Assert.Equal(1f, dm.StandardValuesDict["12_3"].MinValue);
+            Assert.Equal(6f, dm.StandardValuesDict["1_23"].MaxValue);
+        }
+
+        [Fact]
         public void ModelCodeGivesBrandAndVehicleName()
         {
             var vinMtl = MultiLang("VIN_MTL.dat", MultiLangTypeForIcmDB.VIN, "USA");

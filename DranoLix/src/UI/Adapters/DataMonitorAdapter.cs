@@ -94,9 +94,9 @@ namespace UI.Adapters
             float? minValue = mData[position].MinValue;
             float? maxValue = mData[position].MaxValue;
 
-            // The key is the ID text followed by the vehicle id, e.g. ID 12 with vehicle "A1"
-            // gives "12A1".
-            string bretITSDBIDAndVehicleID = (mData[position].ID).ToString() + DataModel.VehicleIdValue;
+            // The key is the ID text, "_", then the vehicle id, e.g. ID 12 with vehicle "A1"
+            // gives "12_A1".
+            string bretITSDBIDAndVehicleID = (mData[position].ID).ToString() + "_" + DataModel.VehicleIdValue;
             Dictionary<string, StandardValueData> bretIcmDbStandardValuesDict = DataModel.IcmDbStandardValuesDict;
             if (bretIcmDbStandardValuesDict.ContainsKey(bretITSDBIDAndVehicleID) == true)
             {

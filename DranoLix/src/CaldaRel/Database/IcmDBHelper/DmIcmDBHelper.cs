@@ -35,8 +35,8 @@ namespace CaldaRel.Database.IcmDBHelper
         private Dictionary<int, DmData> ReadinessDatas                = new Dictionary<int, DmData>(); 
                 
         /// <summary>
-        /// Keyed by item ID followed directly by vehicle ID with no separator, so ID 12 with
-        /// vehicle "3" and ID 1 with vehicle "23" both give "123" and share one entry.
+        /// Keyed by item ID, "_", then vehicle ID, so ID 12 with vehicle "3" gives "12_3" and ID 1
+        /// with vehicle "23" gives "1_23".
         /// </summary>
         private Dictionary<string, StandardValueData> mStandardValuesDict = new Dictionary<string, StandardValueData>();
         /// <summary>
@@ -690,7 +690,7 @@ namespace CaldaRel.Database.IcmDBHelper
 
                 UInt32 _ID = _unpackedData.ID;
                 string _VEHICLE_ID = _unpackedData.VehicleID;
-                string _Key = _ID.ToString() + _VEHICLE_ID;
+                string _Key = _ID.ToString() + "_" + _VEHICLE_ID;
 
                 StandardValueData _SVData = _unpackedData.Clone() as StandardValueData;
 
