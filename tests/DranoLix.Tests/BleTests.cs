@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Bluetooth;
 using Android.OS;
@@ -37,6 +38,7 @@ namespace DranoLix.Tests
                 "f200 0F 44 -> 00 01",
                 "f100 00 01 00 02 -> 00 00 00 03 45 3B 80 00 42 B4 00 00",
                 "fa00 F0 0F 3F -> 00 31 48 47 43 4D 38 32 36 33 33 41 30 30 34 33 35 32",
+                "f300 22 30 00 00 00 -> 41 20 00 00",
             });
             DongleStandIn.DeviceFile = file;
 
@@ -85,6 +87,25 @@ namespace DranoLix.Tests
         {
             Assert.True(ble.InitCommunication());
             Assert.Equal(new byte[] { 0x01 }, ble.GetSettingValue());
+        }
+
+        [Fact]
+        public void SettingWaitsForItsOwnAnswerAndTestPresentSelectsItsWriteOnlyService()
+        {
+            Assert.True(ble.Setting(ProtocolType.SETTING));
+            Assert.Equal(1, ble.SendAndReadData(VdiCommand.InitCmd));
+            Assert.Equal(0, ble.SendAndReadData(new byte[] { 0x10, 0x01, 0x00, 0x00 }));
+            Assert.True(ble.Setting(ProtocolType.TEST_PRESENT));
+        }
+
+        [Fact]
+        public void MemoryReadOfAnIdTheDongleDoesNotAnswerEndsWithNull()
+        {
+            Assert.True(ble.InitCommunication());
+            Assert.Equal(10f, ble.ReadSettingValueFromMemory(new List<uint> { 0x30000000 })[0x30000000]);
+            var read = Task.Run(() => ble.ReadSettingValueFromMemory(new List<uint> { 0x30000000, 0x30000004 }));
+            Assert.True(read.Wait(5000));
+            Assert.Null(read.Result);
         }
 
         [Fact]

@@ -536,14 +536,15 @@ namespace SyviTec.Communication.BLE.AndroidBLE
 
         /// <summary>
         /// A null write UUID is allowed for read-only services, and the previous writeCh is then
-        /// kept. Notifications are enabled only once per connection for UUIDs listed in
+        /// kept; a null notify UUID, for a write-only service, selects only the write
+        /// characteristic. Notifications are enabled only once per connection for UUIDs listed in
         /// notificationEnabledList. UUIDs not in the list are never enabled by this overload.
         /// </summary>
         protected bool InitSendAndReadData(UUID serviceUUID, UUID writeChUUID, UUID notifyChUUID)
         {
             mBluetoothSelectedService = null;
             IsDescriptorWriteOk = false;
-            if (serviceUUID == null || notifyChUUID == null || mBluetoothGatt == null || mBluetoothGattServices == null)
+            if (serviceUUID == null || (writeChUUID == null && notifyChUUID == null) || mBluetoothGatt == null || mBluetoothGattServices == null)
             {
                 isSendAndReadDataInit = false;
                 return false;
@@ -564,6 +565,10 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             if (writeChUUID != null)
             {
                 writeCh = mBluetoothSelectedService.GetCharacteristic(writeChUUID);
+            }
+            if (notifyChUUID == null)
+            {
+                return writeCh != null;
             }
             notifyCh = mBluetoothSelectedService.GetCharacteristic(notifyChUUID);
             if (notifyCh == null)
@@ -2125,6 +2130,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             if (mProtocolType == ProtocolType.SETTING)
             {
                 InitSettingValue();
+                InitReadValue();
             }
             else if (mProtocolType == ProtocolType.DATA_MONITOR_ITEM)
             {
@@ -2218,7 +2224,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                         {
                             // For Setting, only a reply whose first byte is 0x01 ends the wait.
                             // Note that this checks mReadRawValue, the most recent notification on
-                            // any characteristic.
+                            // any characteristic since InitRawValue cleared it.
                             if (GetReadValue()[0] == 0x01)
                             {
                                 recvLen = GetReadValue().Length;
@@ -3335,9 +3341,9 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                 {
                     bleDeviceInfo.DeviceName = mBluetoothDevice.Name;
                 }
-                // connectTimer is static and set to null when it elapses, so this call assumes the
-                // timeout has not fired yet.
-                connectTimer.Stop();
+                // connectTimer is static and null once it has elapsed, or when no Connect call
+                // created it.
+                connectTimer?.Stop();
                 if (BLEConnectedAction != null)
                 {
                     BLEConnectedAction();
@@ -3736,20 +3742,10 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                         mReadMemorySettingValue[item] = readValue.Value;
                     }
                 }
-                // A failed read retries the same id while connected. Because i <= 0 is forced to
-                // -1, a failure at index 0 or 1 restarts from the first id, and this can loop
-                // forever while the link stays up.
+                // A failed read (a lost link or a timed-out reply) ends the read with null.
                 if (readValue == null)
                 {
-                    i--;
-                    if (i <= 0)
-                    {
-                        i = -1;
-                    }
-                    if (!IsConnected)
-                    {
-                        return null;
-                    }
+                    return null;
                 }
             }
             return mReadMemorySettingValue;
@@ -3895,8 +3891,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                 System.Console.WriteLine("Lv Id Count : {0}", countOfBlocks);
             }
             // Block indexes start at 1: the counter is incremented before each request. A failure
-            // retries; at i <= 1 it jumps back to i = 1, so a failure at block 1 or 2 resumes with
-            // the counter one past the last attempt.
+            // steps the counter and i back, so the same block is requested again.
             for (int i = 0; i < countOfBlocks; i++)
             {
                 VdiCommand.GetDMItemMultiBlockIdCmd[0]++;
@@ -3917,14 +3912,8 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                 }
                 else
                 {
-                    if (i <= 1)
-                    {
-                        i = 1;
-                    }
-                    else
-                    {
-                        i--;
-                    }
+                    VdiCommand.GetDMItemMultiBlockIdCmd[0]--;
+                    i--;
                     if (!IsConnected)
                     {
                         return null;
