@@ -38,7 +38,9 @@ namespace DranoLix.Tests
                 "f200 0F 44 -> 00 01",
                 "f100 00 01 00 02 -> 00 00 00 03 45 3B 80 00 42 B4 00 00",
                 "fa00 F0 0F 3F -> 00 31 48 47 43 4D 38 32 36 33 33 41 30 30 34 33 35 32",
+                "fa00 F0 0F 40 -> " + string.Join(" ", Enumerable.Range(0, 190).Select(b => b.ToString("X2"))),
                 "f300 22 30 00 00 00 -> 41 20 00 00",
+                "f800 01 02 -> AA", "f800 00 -> 02", "f800 01 -> 01 11 12", "f800 02 -> 02 21 22",
             });
             DongleStandIn.DeviceFile = file;
 
@@ -143,6 +145,38 @@ namespace DranoLix.Tests
             Assert.Equal(1, ble.SendDataAsync(new byte[] { 0x91, (byte)dlp.RecvTotalBlockCount, 0x01 }).Result);
             Assert.True(BleFixture.Wait(() => dlp.IsReadCompleted, 1000));
             Assert.Equal("1HGCM82633A004352", Encoding.ASCII.GetString(dlp.AllRecvDataBytes.Skip(1).ToArray()));
+        }
+
+        [Fact]
+        public void DataLinkReadTakesEachWindowOfBlocksOnce()
+        {
+            DataLinkProtocol dlp = ble.DataLinkProtocol;
+            Assert.True(ble.Setting(ProtocolType.DATA_LINK_J1939));
+            RemoteDiagnositcVdiCommand.Build(new byte[] { 0xF0, 0x0F, 0x40 }, RemoteDiagnositcVdiCommand.Mode.Send);
+            ble.SendAndReadDataAsync(RemoteDiagnositcVdiCommand.SendCommand).Wait();
+            Assert.Equal(1, ble.SendDataAsync(RemoteDiagnositcVdiCommand.SendDataValues[0].ToArray()).Result);
+
+            Assert.True(BleFixture.Wait(() => dlp.RecvTotalBlockCount == 10, 1000));
+            Assert.Equal(1, ble.SendDataAsync(new byte[] { 0x91, 0x05, 0x01 }).Result);
+            Assert.True(BleFixture.Wait(() => dlp.IsReadyForCheck, 1000));
+            Assert.Equal(1, ble.SendDataAsync(new byte[] { 0x91, 0x05, 0x06 }).Result);
+            Assert.True(BleFixture.Wait(() => dlp.IsReadCompleted, 1000));
+            Assert.Equal(Enumerable.Range(0, 190).Select(b => (byte)b), dlp.AllRecvDataBytes);
+        }
+
+        [Fact]
+        public void CommandProtocolReadsEachBlockOnEveryRunAndFailsWhenUnanswered()
+        {
+            CommandProtocol cp = ble.CommandProtocol;
+            for (int run = 0; run < 2; run++)
+            {
+                var write = Task.Run(() => cp.WriteValueProcess(new byte[] { 0x01, 0x02 }));
+                Assert.True(write.Wait(5000));
+                Assert.Equal(1, write.Result);
+                Assert.True(BleFixture.Wait(() => cp.IsCompleted, 1000));
+                Assert.Equal(new[] { new byte[] { 0x01, 0x11, 0x12 }, new byte[] { 0x02, 0x21, 0x22 } }, cp.ReadValueList);
+            }
+            Assert.Equal(-1, cp.WriteValueProcess(new byte[] { 0x0F, 0x77 }));
         }
 
         [Fact]

@@ -55,8 +55,9 @@ namespace SyviTec.Communication.BLE.AndroidBLE
         }
 
         /// <summary>
-        /// Returns -1 with no peripheral, on an empty reply, or when the device does not answer the
-        /// first write with the single byte 0xAA; otherwise returns the result of the block loop.
+        /// Returns -1 with no peripheral, on a missing or empty reply, or when the device does not
+        /// answer the first write with the single byte 0xAA; otherwise returns the result of the
+        /// block loop.
         /// </summary>
         public override int WriteValueProcess(byte[] cmd)
         {
@@ -74,8 +75,8 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             // Blocks the calling thread on the asynchronous send until the reply arrives.
             ReadValue = BLEPeripheral.SendAndReadDataAsync(WriteValue).Result;
 
-            // An empty reply is rejected here; a null reply would throw at this line.
-            if (ReadValue.Length == 0) return -1;
+            // A missing (timed-out) or empty reply is rejected here.
+            if (ReadValue == null || ReadValue.Length == 0) return -1;
 
             if (ReadValue?.Length == 1 && ReadValue[0] == 0xAA)
             {
@@ -89,18 +90,19 @@ namespace SyviTec.Communication.BLE.AndroidBLE
         private int RunCommandRecvProcess()
         {
 
-            // Keeps asking for the block count until the device reports a value other than 0 or
-            // 255; this loop has no retry limit.
+            // Asks for the block count; a count of 0 or 255 fails the command as a missing or empty
+            // reply does.
             while (true)
             {
                 // DataLink協定的訊息有 256 bytes 大小，為避免硬體異常，最多只接受到255個blocks。
                 WriteValue = VdiCommand.GetDtcItemMultiBlockIdCmd.Clone() as byte[];
                 ReadValue = BLEPeripheral.SendAndReadDataAsync(WriteValue).Result;
-                if (ReadValue.Length == 0) return -1;
+                if (ReadValue == null || ReadValue.Length == 0) return -1;
                 if( ReadValue != null ) {
                     totalBlocks = ReadValue[0];
                     if (totalBlocks != 255 && totalBlocks != 0) break;
                 } 
+                return -1;
             }
             // Blocks are requested by their 1-based index, for example 1, 2 and 3 when the device
             // reports three blocks.
@@ -116,22 +118,13 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                     currentBlock = i;
                 }
 
-                // The shared command template is modified in place, so its first byte keeps the
-                // last requested index after this method returns.
-                VdiCommand.GetDtcItemMultiBlockIdCmd[0] = (byte)i;
+                // The index goes into a copy of the shared command template, which keeps its 0.
                 WriteValue = VdiCommand.GetDtcItemMultiBlockIdCmd.Clone() as byte[];
-                ReadValue = BLEPeripheral.SendAndReadDataAsync(VdiCommand.GetDtcItemMultiBlockIdCmd).Result;
-                // WriteLength is not set anywhere in this class, so this branch depends on code
-                // outside it; when it runs, the same index is requested again, and index 1 never
-                // goes lower.
-                if (WriteLength <= 0)
-                {
-                    // 若硬體在傳送過程中遺失訊息則可能會得到diff
-                    // retry the same index again
-                    i--; // Retry
-                    if (i <= 1) i = 1;
-                    currentBlock = i;
-                }
+                WriteValue[0] = (byte)i;
+                ReadValue = BLEPeripheral.SendAndReadDataAsync(WriteValue).Result;
+                // 若硬體在傳送過程中遺失訊息則可能會得到diff
+                // A lost block fails the command, as a lost block-count reply does.
+                if (ReadValue == null || ReadValue.Length == 0) return -1;
             }
 
             return 1; // OK
@@ -240,7 +233,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
             BLEPeripheral.Setting(ProtocolType.DATA_LINK_J1939);
             ReadValue = BLEPeripheral.SendAndReadDataAsync(WriteValue).Result;
 
-            if (ReadValue.Length == 0) return -1;
+            if (ReadValue == null || ReadValue.Length == 0) return -1;
 
             if (ReadValue?.Length == 1 && ReadValue[0] == 0xAA)
             {
@@ -252,8 +245,8 @@ namespace SyviTec.Communication.BLE.AndroidBLE
         }
 
         /// <summary>
-        /// Same block-request loop as CommandProtocol, including the unbounded wait for a count
-        /// other than 0 or 255 and the index that stays at 1 when the count is 255.
+        /// Same block-request loop as CommandProtocol: a count of 0 or 255, or a lost reply, fails
+        /// the command with -1.
         /// </summary>
         private int RunCommandRecvProcess()
         {
@@ -263,12 +256,13 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                 // DataLink協定的訊息有 256 bytes 大小，為避免硬體異常，最多只接受到255個blocks。
                 WriteValue = VdiCommand.GetDtcItemMultiBlockIdCmd.Clone() as byte[];
                 ReadValue = BLEPeripheral.SendAndReadDataAsync(WriteValue).Result;
-                if (ReadValue.Length == 0) return -1;
+                if (ReadValue == null || ReadValue.Length == 0) return -1;
                 if (ReadValue != null)
                 {
                     totalBlocks = ReadValue[0];
                     if (totalBlocks != 255 && totalBlocks != 0) break;
                 }
+                return -1;
             }
             for (var i = 1; i <= totalBlocks; i++)
             {
@@ -280,17 +274,11 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                     currentBlock = i;
                 }
 
-                VdiCommand.GetDtcItemMultiBlockIdCmd[0] = (byte)i;
                 WriteValue = VdiCommand.GetDtcItemMultiBlockIdCmd.Clone() as byte[];
-                ReadValue = BLEPeripheral.SendAndReadDataAsync(VdiCommand.GetDtcItemMultiBlockIdCmd).Result;
-                if (WriteLength <= 0)
-                {
-                    // 若硬體在傳送過程中遺失訊息則可能會得到diff
-                    // retry the same index again
-                    i--; // Retry
-                    if (i <= 1) i = 1;
-                    currentBlock = i;
-                }
+                WriteValue[0] = (byte)i;
+                ReadValue = BLEPeripheral.SendAndReadDataAsync(WriteValue).Result;
+                // 若硬體在傳送過程中遺失訊息則可能會得到diff
+                if (ReadValue == null || ReadValue.Length == 0) return -1;
             }
 
             return 1; // OK
@@ -517,9 +505,10 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                         // 可以進行 CHECKSUM 的步驟
                         isReadyForCheck = true;
 
-                        // The whole window is copied, but tempValueList is never cleared here, so
-                        // a later window copies earlier blocks again.
+                        // The whole window is copied and then cleared, so the next window is
+                        // counted afresh.
                         readValueList.AddRange(tempValueList);
+                        tempValueList.Clear();
                     }
                 }
                 // Completion needs at least one block; with both counts at -1 the counts are equal
