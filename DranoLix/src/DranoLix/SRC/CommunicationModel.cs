@@ -1016,15 +1016,15 @@ namespace DranoLix.SRC
 
 								try
 								{
-									// Byte 1 of the reply is both the number of packets to send
-									// and the 1-based packet index used in sendDataValues.
+									// Byte 1 of the reply is the number of packets to send and
+									// byte 2 the 1-based index in sendDataValues of the first.
 									count = resultVal[1];
-									psn = resultVal[1];
+									psn = resultVal[2];
 									sendBytes = null;
 
 									for (int j = 0; j < count; j++)
 									{
-										sendBytes = sendDataValues[psn - 1].ToArray();
+										sendBytes = sendDataValues[psn - 1 + j].ToArray();
 										recvLen = mBLECentral.SendDataAsync(sendBytes).Result;
 
 										// Without the J1939 data link flag a failed send stops the
