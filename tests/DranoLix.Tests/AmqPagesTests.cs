@@ -174,5 +174,22 @@ namespace DranoLix.Tests
             Assert.InRange(Count(afterStop, "f300 <- 90-82 -> 01"), 1, 2);
             Assert.DoesNotContain("fa00 <- 01-F0-0F-44", afterStop);
         }
+
+        [Fact]
+        public void RemoteDiagnosisSendsACommandOfTwoPacketsAndReadsAReplyOfSixBlocksWhole()
+        {
+            // 20 command bytes go in two DataLink packets; the 100 reply bytes come in six blocks, read in two rounds (5 + 1).
+            string command = "F0 0F 40 " + string.Join(" ", Enumerable.Repeat("11", 17));
+            string reply = string.Join("-", Enumerable.Range(0, 100).Select(i => i.ToString("X2")));
+            using var expert = new Expert();
+            HostRun.Run(HostRun.DemoDevice + "\nfa00 " + command + " -> " + reply.Replace('-', ' ') + "\n", HostRun.Connected, expert.Act,
+                ("show btnRemoteDiag", "shown btnRemoteDiag"),
+                ("tap btnRemoteDiag", "#btnRemoteDiagStart"),
+                ("tap btnRemoteDiagStart", "tapped btnRemoteDiagStart"),
+                ("!" + command, ""),
+                ("tap btnRemoteDiagStart", "tapped btnRemoteDiagStart"));
+
+            Assert.Contains(reply, expert.Copy(expert.Replies));
+        }
     }
 }

@@ -1097,7 +1097,8 @@ namespace DranoLix.SRC
 									int blockStartIndex = -1;
 
 									// Blocks are requested at most 5 at a time. For example, 12
-									// blocks gives 3 requests of 5 each, because ceil(12/5) is 3.
+									// blocks gives 3 requests, of 5, 5 and 2 blocks, because
+									// ceil(12/5) is 3.
 									if (dlp.RecvTotalBlockCount <= maxRecvCount)
 									{
 										transBlockCount = dlp.RecvTotalBlockCount;
@@ -1156,7 +1157,8 @@ namespace DranoLix.SRC
 											}
 
 											// For a partial batch the same round is repeated,
-											// starting from the block where reception stopped.
+											// starting from the block where reception stopped and
+											// asking for the rest of the batch just requested.
 											if (dlp.IsRecvIncompleted)
 											{
 												k--;
@@ -1166,14 +1168,15 @@ namespace DranoLix.SRC
 												}
 
 												blockStartIndex = (byte)dlp.CurrentRecvBlockIndex;
-												retryWriteValues[1] = (byte)(transBlockCount - blockStartIndex);
+												retryWriteValues[1] = (byte)(retryWriteValues[2] + retryWriteValues[1] - blockStartIndex);
 											}
 											else
 											{
-												// Round k starts at block 5k+1. For example, round 2
-												// starts at block 11.
-												blockStartIndex = (maxRecvCount * k) + 1;									
-												retryWriteValues[1] = (byte)transBlockCount;
+												// The next round, k+1, starts at block 5(k+1)+1 and asks
+												// for at most 5 blocks, up to the last. For example, with
+												// 12 blocks round 2 asks for blocks 11 and 12.
+												blockStartIndex = (maxRecvCount * (k + 1)) + 1;									
+												retryWriteValues[1] = (byte)Math.Min(transBlockCount, dlp.RecvTotalBlockCount - blockStartIndex + 1);
 											}
 
 											retryWriteValues[2] = (byte)blockStartIndex;
