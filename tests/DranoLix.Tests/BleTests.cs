@@ -186,5 +186,18 @@ namespace DranoLix.Tests
             Assert.Null(ble.SendAndReadDataAsync(new byte[] { 0x0F, 0x77 }).Result);
             Assert.Null(ble.GetInfoValue());
         }
+
+        [Fact]
+        public void CommunicationModelStartedAgainAfterStopTakesQueuedRequests()
+        {
+            var model = new DranoLix.SRC.CommunicationModel(new Activity(), "V.Dialogue_BLE_", null);
+            model.Start();
+            model.Stop();
+            Thread.Sleep(300);
+            model.Start();
+            model.SetMessageQueue(CommMode.NONE);
+            Assert.True(BleFixture.Wait(() => !model.MessageIsExist(CommMode.NONE), 2000));
+            model.Stop();
+        }
     }
 }

@@ -107,8 +107,10 @@ namespace DranoLix.SRC
 		 **/ 
 		public void Start()
 		{
-			if (mComTask == null)
+			if (mComTask == null || mComTask.IsCompleted)
 			{
+				// A Start after Stop gets a new token source, as the stopped task has ended.
+				mCts = new CancellationTokenSource();
 				// Connect is queued before the task starts, so it is always the first request
 				// handled.
 				messageQueue.Enqueue(CommMode.CONNECT);
@@ -121,7 +123,7 @@ namespace DranoLix.SRC
 					{
 						// Queued requests are dropped on cancel so they do not run after a later
 						// Start. ThrowIfCancellationRequested throws, so the two lines after it
-						// never run.
+						// never run; the ended task lets a later Start launch a new one.
 						if (mCts.IsCancellationRequested)
 						{
 							ClearMessageQueue();//clear message which be blocked in Queue
