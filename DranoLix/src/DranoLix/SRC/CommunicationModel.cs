@@ -33,6 +33,7 @@ namespace DranoLix.SRC
 		byte[] mCmdBuffer;
 		DataModel mDataModel;
 		readonly object DTC_OP_LOCKER = new object();
+		readonly object QUEUE_LOCKER = new object();
 
 		private Queue<CommMode> messageQueue = new Queue<CommMode>();
 		private List<DtcData> dtcList = new List<DtcData>();
@@ -113,7 +114,10 @@ namespace DranoLix.SRC
 				mCts = new CancellationTokenSource();
 				// Connect is queued before the task starts, so it is always the first request
 				// handled.
-				messageQueue.Enqueue(CommMode.CONNECT);
+				lock (QUEUE_LOCKER)
+				{
+					messageQueue.Enqueue(CommMode.CONNECT);
+				}
 
 				// One task serves the whole connection. Each pass handles at most one queued
 				// request, and requests run in the order they were queued.
@@ -171,7 +175,10 @@ namespace DranoLix.SRC
 			{
 				return false;
 			}
-			messageQueue.Enqueue(msg);
+			lock (QUEUE_LOCKER)
+			{
+				messageQueue.Enqueue(msg);
+			}
 			return true;
 		}
 
@@ -190,39 +197,42 @@ namespace DranoLix.SRC
 		{
 			try
 			{
-				CommMode[] oldMessageArray = messageQueue.ToArray();
-				if (oldMessageArray == null)
+				lock (QUEUE_LOCKER)
 				{
-					return false;
-				}
+					CommMode[] oldMessageArray = messageQueue.ToArray();
+					if (oldMessageArray == null)
+					{
+						return false;
+					}
 
-				int oldMessageLen = oldMessageArray.Length;
-				if (oldMessageLen == 0 || position > oldMessageLen)
-				{
-					return false;
-				}
+					int oldMessageLen = oldMessageArray.Length;
+					if (oldMessageLen == 0 || position > oldMessageLen)
+					{
+						return false;
+					}
 
-				// The queue has no insert operation, so it is emptied from a snapshot and refilled
-				// in order.
-				messageQueue.Clear();
+					// The queue has no insert operation, so it is emptied from a snapshot and refilled
+					// in order.
+					messageQueue.Clear();
 
-				for (int i = 0; i < oldMessageLen; i ++)
-				{
-					if (i == position)
+					for (int i = 0; i < oldMessageLen; i ++)
+					{
+						if (i == position)
+						{
+							messageQueue.Enqueue(msg);
+						}
+						messageQueue.Enqueue(oldMessageArray[i]);
+					}
+
+					// The loop never reaches i == oldMessageLen, so appending at the end is handled
+					// here.
+					if (position == oldMessageLen)
 					{
 						messageQueue.Enqueue(msg);
 					}
-					messageQueue.Enqueue(oldMessageArray[i]);
-				}
 
-				// The loop never reaches i == oldMessageLen, so appending at the end is handled
-				// here.
-				if (position == oldMessageLen)
-				{
-					messageQueue.Enqueue(msg);
+					return true;
 				}
-
-				return true;
 			}
 			catch (Exception)
 			{
@@ -236,7 +246,10 @@ namespace DranoLix.SRC
 			{
 				return false;
 			}
-			return messageQueue.Contains(msg);
+			lock (QUEUE_LOCKER)
+			{
+				return messageQueue.Contains(msg);
+			}
 		}
 
 		public void ClearMessageQueue()
@@ -246,7 +259,10 @@ namespace DranoLix.SRC
 				return;
 			}
 
-			messageQueue.Clear();
+			lock (QUEUE_LOCKER)
+			{
+				messageQueue.Clear();
+			}
 		}
 
 		public bool IsConnected
@@ -382,9 +398,19 @@ namespace DranoLix.SRC
 			{			
 				recvLen = 0;
 
-				if (messageQueue.Count > 0)
+				// The request is taken under the queue's lock and handled outside it.
+				CommMode msg = CommMode.NONE;
+				lock (QUEUE_LOCKER)
 				{
-					recvLen = ComProcess(messageQueue.Dequeue());
+					if (messageQueue.Count > 0)
+					{
+						msg = messageQueue.Dequeue();
+					}
+				}
+
+				if (msg != CommMode.NONE)
+				{
+					recvLen = ComProcess(msg);
 				}
 
 				return recvLen;
