@@ -593,15 +593,9 @@ namespace DranoLix.SRC
 									}
 									else
 									{
-										//  不成功的場合
-										if (i <= 1)
-										{
-											i = 1;
-										}
-										else
-										{
-											i = i - 1;
-										}
+										//  不成功的場合: the same block is requested again
+										VdiCommand.GetDMItemMultiBlockIdCmd[0] = (byte)(VdiCommand.GetDMItemMultiBlockIdCmd[0] - 1);
+										i = i - 1;
 									}
 								}
 
@@ -719,6 +713,8 @@ namespace DranoLix.SRC
 												if (UIModel.Instance.CurrentPage != Page.TestFunc && UIModel.Instance.CurrentPage != Page.TestFunc_DM)
 												{
 													StateMachine.Instance.RemoveAllSpecificMessage(StateMachineStatus.DTCCmd);
+													// Reset MUX01 to 00, so the next read asks for the count.
+													VdiCommand.GetDtcItemMultiBlockIdCmd[0] = 0x00;
 													return 1;
 												}
 
