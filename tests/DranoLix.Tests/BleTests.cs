@@ -188,6 +188,28 @@ namespace DranoLix.Tests
         }
 
         [Fact]
+        public void AnEcuPresenceNotificationBeforeAnyLiveDataIsReported()
+        {
+            var other = new BLEWrapper(new Activity(), "V.Dialogue_BLE_");
+            bool? present = null;
+            other.BLECheckEcuExistStatus = exist => present = exist;
+            var presence = new BluetoothGattCharacteristic(LorbefenUuid.ECU_EXIST_CHECK_READ_UUID, GattProperty.Notify, GattPermission.Read);
+            presence.SetValue(new byte[] { 0x21 });
+
+            Assert.Null(Record.Exception(() => other.OnCharacteristicChanged(null, presence)));
+            Assert.True(present);
+        }
+
+        [Fact]
+        public void ALinkLostByTimeoutConnectsAgainToTheSameAddress()
+        {
+            ble.OnConnectionStateChange(ble.GetBluetoothGatt(), (GattStatus)8, ProfileState.Disconnected);
+            Assert.False(ble.IsConnected);
+            Assert.True(ble.Connect("00:80:E1:00:00:07"));
+            Assert.True(BleFixture.Wait(() => ble.IsConnected, 10000));
+        }
+
+        [Fact]
         public void CommunicationModelStartedAgainAfterStopTakesQueuedRequests()
         {
             var model = new DranoLix.SRC.CommunicationModel(new Activity(), "V.Dialogue_BLE_", null);

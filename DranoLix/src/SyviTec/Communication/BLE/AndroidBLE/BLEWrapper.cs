@@ -2803,7 +2803,7 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                                 case (int)CaldaRel.GesturePos.LEFT: mGesturePos = CaldaRel.GesturePos.LEFT; break;
                                 default: mGesturePos = CaldaRel.GesturePos.NONE; break;
                             }
-                            lvUnpacker.GesturePosValue = mGesturePos;
+                            lvUnpacker?.GesturePosValue = mGesturePos;
                         }
                     }
                 }
@@ -2971,9 +2971,9 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                         {
                             BLECheckEcuExistStatus(mReadHardWareValue);
                         }
-                        // lvUnpacker is used here without a null check.
-                        lvUnpacker.HardwareStatus = mReadHardWareValue;
-                        lvUnpacker.GesturePosValue = mGesturePos;
+                        // lvUnpacker is null until live data is first set up.
+                        lvUnpacker?.HardwareStatus = mReadHardWareValue;
+                        lvUnpacker?.GesturePosValue = mGesturePos;
                         Log.Debug(CLASS_NAME, "mReadGestureValue : " + BitConverter.ToString(mReadGestureValue));
                         Log.Debug(CLASS_NAME, "mGesturePos : " + mGesturePos.ToString());
                     }
@@ -3194,8 +3194,8 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                                 // gesture, high nibble is the presence flag.
                                 mGesturePos = (CaldaRel.GesturePos)(mReadGestureValue[0] & 0x0f);
                                 mReadHardWareValue = (mReadGestureValue[0] >> 4) > 0;
-                                lvUnpacker.HardwareStatus = mReadHardWareValue;
-                                lvUnpacker.GesturePosValue = mGesturePos;
+                                lvUnpacker?.HardwareStatus = mReadHardWareValue;
+                                lvUnpacker?.GesturePosValue = mGesturePos;
 
                                 Log.Debug(CLASS_NAME, "mReadGestureValue : " + BitConverter.ToString(mReadGestureValue));
                                 Log.Debug(CLASS_NAME, "mGesturePos : " + mGesturePos.ToString());
@@ -3442,8 +3442,10 @@ namespace SyviTec.Communication.BLE.AndroidBLE
                 initCommunicationOk = false;
                 // On disconnect, the callback's gatt is closed and the cached device-info
                 // characteristics and notification flags are cleared, so the next connection finds
-                // them again. mBluetoothGatt itself is left unchanged.
+                // them again. mBluetoothGatt is dropped when it is the gatt closed here, so the next
+                // Connect opens a new one.
                 if (gatt != null) { gatt.Close(); }
+                if (mBluetoothGatt == gatt) { mBluetoothGatt = null; }
                 gatt = null;
                 InitGattDeviceInfoServiceCharacteristics();
                 ResetNotificationEnabledList();
