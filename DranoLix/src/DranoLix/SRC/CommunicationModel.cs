@@ -565,6 +565,8 @@ namespace DranoLix.SRC
 								resultVal = mBLECentral.SendAndReadDataAsync(VdiCommand.GetDMItemMultiBlockIdCmd).Result;
 
 								recvLen = (resultVal == null) ? -1 : resultVal.Length;
+								// A failed count reply reads no blocks.
+								lvIdCount = 0;
 								if (recvLen > 0)
 								{									
 									lvIdCount = mBLECentral.GetLvIdCount();
@@ -921,7 +923,7 @@ namespace DranoLix.SRC
 										//不成功，需再取回先前那個值
 										if (i <= 1)
 										{
-											i = 1;
+											i = 0;
 										}
 										else
 										{
